@@ -1,0 +1,7 @@
+[System.Serializable]
+public class SprintReplayData
+{
+	public int sprintID;
+	public SimpleReplayDataPoint[] allSimpleDataPoints;
+
+}

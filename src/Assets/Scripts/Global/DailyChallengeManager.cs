@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class DailyChallengeManager : MonoBehaviour
+{
+    public DailyChallengeData dc_Data;
+
+    public void SetupDailyChallenge()
+    {
+
+    }
+
+    public void DailyChallengeCrashed()
+    { 
+    
+    }
+
+    public void DailyChallengeComplete()
+    { 
+    
+    }
+}

@@ -1,0 +1,7 @@
+public class SocialChallengeRequestSend
+{
+    public int trackId;
+    public float pbTime;
+    public string userID;
+    public string version;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Data/BoxTypeCollection")]
+public class BoxTypeCollection : ScriptableObject
+{
+    public BoxTypeData[] allBoxTypes;
+}
