@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>The start: it does the Unity player's part. It loads scene 0, runs frames and reads the typed commands
+/// of the device (touch screen and display) from standard input.</summary>
+public static class Host
+{
+    public static int Main()
+    {
+        Start();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            if (!Execute(line)) break;
+        Quit();
+        return 0;
+    }
+
+    public static void Start()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene(0);
+        EngineLoop.RunFrame();
+    }
+
+    public static void Quit()
+    {
+        EngineLoop.Quit();
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>Runs one typed command; false when it is quit.</summary>
+    public static bool Execute(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return true;
+        switch (words[0])
+        {
+            case "frames": EngineLoop.RunFrames(int.Parse(words[1])); break;
+            case "wait": EngineLoop.RunFor(Number(words[1])); break;
+            case "click": Click(Find(words[1])); break;
+            case "drag": Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3]))); break;
+            case "tap": Tap(new Vector2(Number(words[1]), Number(words[2]))); break;
+            case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
+            case "show": Show(words.Length > 1 ? Find(words[1]) : null); break;
+            case "prefs": foreach (KeyValuePair<string, string> pref in HostDevice.SavedKeys()) Console.WriteLine(pref.Key + " = " + pref.Value); break;
+            case "quit": return false;
+            default: Console.WriteLine("Unknown command: " + words[0]); break;
+        }
+        return true;
+    }
+
+    static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
+
+    /// <summary>An object by hierarchy path from its root ("Root/Child"), else by name; active objects first.</summary>
+    static GameObject Find(string path)
+    {
+        GameObject found = HostDevice.AllObjects().OrderBy(go => go.activeInHierarchy ? 0 : 1)
+            .FirstOrDefault(go => HostDevice.PathOf(go) == path || (path.IndexOf('/') < 0 && go.name == path));
+        if (found == null) Console.WriteLine("Not found: " + path);
+        return found;
+    }
+
+    static void Click(GameObject target)
+    {
+        if (target == null) return;
+        HostDevice.Click(target);
+        EngineLoop.RunFrame();
+    }
+
+    static void Drag(GameObject target, Vector2 delta)
+    {
+        if (target == null) return;
+        HostDevice.Drag(target, delta);
+    }
+
+    static void Tap(Vector2 position)
+    {
+        HostDevice.Touch(position, TouchPhase.Began, Vector2.zero);
+        EngineLoop.RunFrame();
+        HostDevice.Touch(position, TouchPhase.Ended, Vector2.zero);
+        EngineLoop.RunFrame();
+    }
+
+    static void Show(GameObject target)
+    {
+        IEnumerable<GameObject> roots = target != null ? new[] { target } : HostDevice.Roots();
+        foreach (GameObject root in roots) Print(root, 0);
+    }
+
+    static void Print(GameObject go, int depth)
+    {
+        string pad = new string(' ', depth * 2);
+        Console.WriteLine(pad + go.name + (go.activeInHierarchy ? "" : " [inactive]"));
+        foreach (string text in HostDevice.Texts(go)) Console.WriteLine(pad + "  \"" + text + "\"");
+        foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);
+    }
+}

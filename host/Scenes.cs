@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+/// <summary>The scenes of the build, as the Unity player has them: each builder creates the scene's root objects
+/// with their components; the engine stand-in fills their serialized references.</summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        EngineLoop.RegisterScene(0, "Loading", () => Roots(typeof(SprintAndroidLauncher)));
+        EngineLoop.RegisterScene(1, "MetaMap", () => Roots());
+        EngineLoop.RegisterScene(2, "Race", () => Roots());
+    }
+
+    static void Roots(params Type[] components)
+    {
+        foreach (Type type in components) new GameObject(type.Name).AddComponent(type);
+    }
+}

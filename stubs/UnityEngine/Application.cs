@@ -1,0 +1,71 @@
+// Stand-in for UnityEngine.Application, Debug and Screen: the game runs as its Android player (DESIGN.md), logs go
+// to standard output, and the screen is the host's portrait display.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        public static bool isEditor { get { return false; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+
+        /// <summary>$GAME_DATA_DIR when set, else a folder under the user's home.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+                if (string.IsNullOrEmpty(dir))
+                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "StickSprint");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        /// <summary>The phone would open the link; here it is printed.</summary>
+        public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
+
+        internal static void Log(string message, string stackTrace, LogType type)
+        {
+            Console.WriteLine(message);
+            logMessageReceived?.Invoke(message, stackTrace, type);
+        }
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return false; } }
+
+        public static void Log(object message) { Application.Log(message?.ToString() ?? "Null", "", LogType.Log); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Application.Log("Warning: " + message, "", LogType.Warning); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogError(object message) { Application.Log("Error: " + message, "", LogType.Error); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception exception)
+        {
+            Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width = 1080;
+        public static int height = 1920;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+    }
+}

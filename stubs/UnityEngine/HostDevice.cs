@@ -1,0 +1,107 @@
+// Stand-in only (no Unity counterpart): the device that the host program plays. It feeds touches and keys to
+// Input for the next frame, delivers taps and drags to buttons and pointer handlers, and reads what the screen
+// shows (objects, their active state and texts) and what is saved.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class HostDevice
+    {
+        const int DragSteps = 4;
+
+        public static void Touch(Vector2 position, TouchPhase phase, Vector2 deltaPosition)
+        {
+            Input.s_touches.Clear();
+            Input.s_touches.Add(new Touch { position = position, phase = phase, deltaPosition = deltaPosition, deltaTime = EngineLoop.FrameTime });
+            Input.s_mousePosition = position;
+        }
+
+        public static void PressKey(KeyCode key) { Input.s_keysDown.Add(key); }
+
+        internal static void EndFrame()
+        {
+            Input.s_touches.Clear();
+            Input.s_keysDown.Clear();
+        }
+
+        public static IEnumerable<GameObject> AllObjects() { return SceneManager.AllSceneObjects(); }
+
+        public static IEnumerable<GameObject> Roots() { return AllObjects().Where(go => go.transform.parent == null); }
+
+        public static string PathOf(GameObject go)
+        {
+            return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+        }
+
+        /// <summary>The texts that the object's own components show.</summary>
+        public static IEnumerable<string> Texts(GameObject go)
+        {
+            foreach (Component c in go.m_components)
+            {
+                if (!UnitySerialization.IsEngineType(c.GetType())) continue;
+                MemberInfo member = c.GetType().GetMember("text").FirstOrDefault();
+                object text = (member as FieldInfo)?.GetValue(c) ?? (member as PropertyInfo)?.GetValue(c);
+                if (text is string s) yield return s;
+            }
+        }
+
+        public static Dictionary<string, string> SavedKeys() { return PlayerPrefs.Entries(); }
+
+        /// <summary>A tap on the object: its Button if it has an interactable one, else its pointer handlers.</summary>
+        public static void Click(GameObject target)
+        {
+            if (!target.activeInHierarchy) { Debug.Log("Inactive: " + PathOf(target)); return; }
+            UI.Button button = target.GetComponent<UI.Button>();
+            if (button != null)
+            {
+                if (button.interactable && button.enabled) button.onClick.Invoke();
+                return;
+            }
+            var data = new PointerEventData { position = ScreenPosition(target) };
+            data.pressPosition = data.position;
+            Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
+            Handler<IPointerUpHandler>(target)?.OnPointerUp(data);
+            Handler<IPointerClickHandler>(target)?.OnPointerClick(data);
+        }
+
+        /// <summary>A drag from the object over a few frames: touches for Input, and the pointer and drag events.</summary>
+        public static void Drag(GameObject target, Vector2 delta)
+        {
+            Vector2 start = ScreenPosition(target), step = delta / DragSteps;
+            var data = new PointerEventData { position = start, pressPosition = start };
+            Touch(start, TouchPhase.Began, Vector2.zero);
+            Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
+            Handler<IBeginDragHandler>(target)?.OnBeginDrag(data);
+            EngineLoop.RunFrame();
+            for (int i = 1; i <= DragSteps; i++)
+            {
+                data.position = start + step * i;
+                data.delta = step;
+                Touch(data.position, TouchPhase.Moved, step);
+                Handler<IDragHandler>(target)?.OnDrag(data);
+                EngineLoop.RunFrame();
+            }
+            data.delta = Vector2.zero;
+            Touch(data.position, TouchPhase.Ended, Vector2.zero);
+            Handler<IEndDragHandler>(target)?.OnEndDrag(data);
+            Handler<IPointerUpHandler>(target)?.OnPointerUp(data);
+            EngineLoop.RunFrame();
+        }
+
+        static Vector2 ScreenPosition(GameObject target) { return new Vector2(Screen.width / 2f, Screen.height / 2f); }
+
+        static T Handler<T>(GameObject target) where T : class
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                T handler = t.gameObject.m_components.OfType<T>().FirstOrDefault(h => !(h is Behaviour b) || b.isActiveAndEnabled);
+                if (handler != null) return handler;
+            }
+            return null;
+        }
+    }
+}
