@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -46,11 +48,21 @@ public static class Host
             case "tap": Tap(new Vector2(Number(words[1]), Number(words[2]))); break;
             case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
             case "show": Show(words.Length > 1 ? Find(words[1]) : null); break;
-            case "prefs": foreach (KeyValuePair<string, string> pref in HostDevice.SavedKeys()) Console.WriteLine(pref.Key + " = " + pref.Value); break;
+            case "prefs": Prefs(); break;
             case "quit": return false;
             default: Console.WriteLine("Unknown command: " + words[0]); break;
         }
         return true;
+    }
+
+    /// <summary>The device's saved keys, then the keys of the game's save file.</summary>
+    static void Prefs()
+    {
+        foreach (KeyValuePair<string, string> pref in HostDevice.SavedKeys()) Console.WriteLine(pref.Key + " = " + pref.Value);
+        string save = Path.Combine(Application.persistentDataPath, "StickSprintSave.stk");
+        if (!File.Exists(save)) return;
+        foreach (KeyValuePair<string, string> pref in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(save)))
+            Console.WriteLine(pref.Key + " = " + pref.Value);
     }
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }

@@ -16,6 +16,23 @@ namespace Spine
         public string attachmentName;
     }
 
+    public class TrackEntry
+    {
+        public string AnimationName;
+        public bool Loop;
+    }
+
+    public class AnimationState
+    {
+        public TrackEntry Current;
+
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        {
+            Current = new TrackEntry { AnimationName = animationName, Loop = loop };
+            return Current;
+        }
+    }
+
     public class Skeleton
     {
         readonly Dictionary<string, Slot> m_slots = new Dictionary<string, Slot>();
@@ -38,6 +55,12 @@ namespace Spine.Unity
         public string AnimationName;
         public bool loop;
         public Skeleton Skeleton { get; } = new Skeleton();
+    }
+
+    public class SkeletonGraphic : UnityEngine.UI.Graphic
+    {
+        public Skeleton Skeleton { get; } = new Skeleton();
+        public AnimationState AnimationState { get; } = new AnimationState();
     }
 
     public static class SkeletonExtensions

@@ -1,8 +1,16 @@
 // Stand-in for TextMesh Pro (TMPro): text components that hold their text.
 using UnityEngine;
 
+
 namespace TMPro
 {
+    public class TMP_Text : UnityEngine.UI.Graphic
+    {
+        public string text = "";
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+
     [RequireComponent(typeof(RectTransform))]
     public class TMP_InputField : Behaviour
     {

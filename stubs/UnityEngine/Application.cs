@@ -34,6 +34,19 @@ namespace UnityEngine
         /// <summary>The phone would open the link; here it is printed.</summary>
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 
+        /// <summary>The player's own files: the program's folder.</summary>
+        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/'); } }
+
+        public static string temporaryCachePath
+        {
+            get
+            {
+                string dir = Path.Combine(persistentDataPath, "cache");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
         internal static void Log(string message, string stackTrace, LogType type)
         {
             Console.WriteLine(message);

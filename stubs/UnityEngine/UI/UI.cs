@@ -7,6 +7,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Graphic : Behaviour
     {
+        public Color color = Color.white;
         public Material material = new Material();
     }
 

@@ -1,0 +1,5 @@
+public enum CompoundTextureQuality
+{
+    High,
+    Low
+}

@@ -1,0 +1,5 @@
+public enum BGMusic
+{
+    MenuLoop,
+    EditmapLoop
+}

@@ -1,0 +1,6 @@
+public enum GameState
+{
+    Loading,
+    Menu,
+    Game
+}

@@ -1,0 +1,15 @@
+public enum SoundFX
+{
+    Swipe,
+    Ding,
+    Rev,
+    Reveal,
+    TokenTick,
+    FireWorks,
+    OneStar,
+    TwoStar,
+    ThreeStar,
+    Defeated,
+    PlayButtonForward,
+    PlayButtonBackward
+}

@@ -1,0 +1,6 @@
+public enum SprintGameMode
+{
+    Standard_Play,
+    Special_Event,
+    PVP
+}

@@ -1,0 +1,7 @@
+public enum EarningDirectionStatus
+{
+    None,
+    Unconnected,
+    Possible,
+    Earning
+}

@@ -1,0 +1,4 @@
+public enum TokenReceiveLocations
+{
+    From_Bases
+}

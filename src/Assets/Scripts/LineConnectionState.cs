@@ -1,0 +1,8 @@
+public enum LineConnectionState
+{
+    Unconnected,
+    Connected,
+    Disconnected,
+    Earning,
+    Possible_Earning
+}

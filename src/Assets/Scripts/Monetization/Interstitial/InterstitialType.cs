@@ -1,0 +1,6 @@
+public enum InterstitialType
+{
+    CameraCrash,
+    PostRace,
+    ReturnMap
+}

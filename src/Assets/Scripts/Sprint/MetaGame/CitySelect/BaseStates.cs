@@ -1,0 +1,10 @@
+public enum BaseStates
+{
+    None,
+    NotConnected,
+    LockedCantUpgrade,
+    LockedCanUpgrade,
+    ConnectedNotMaxUpgrades,
+    ConnectedCanUpgrade,
+    ConnectedMaxUpgrades
+}

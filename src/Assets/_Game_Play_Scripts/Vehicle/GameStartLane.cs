@@ -1,0 +1,5 @@
+public enum GameStartLane
+{
+    Left,
+    Right
+}

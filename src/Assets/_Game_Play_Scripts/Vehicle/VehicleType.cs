@@ -1,0 +1,8 @@
+public enum VehicleType
+{
+    None,
+    Sprint_Car,
+    Sprint_Racer,
+    Sprint_Truck,
+    RC_Car
+}

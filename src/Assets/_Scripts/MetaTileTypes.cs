@@ -1,0 +1,7 @@
+public enum MetaTileTypes
+{
+    Clear,
+    Obstacles,
+    Wet,
+    Blocked
+}

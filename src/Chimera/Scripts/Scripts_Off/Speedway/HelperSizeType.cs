@@ -1,0 +1,5 @@
+public enum HelperSizeType
+{
+    Min,
+    Max
+}

@@ -1,0 +1,6 @@
+public enum DriftState
+{
+    Drifting,
+    Holding,
+    Righting
+}

@@ -1,0 +1,26 @@
+public enum StatTrackingActionType
+{
+    Time,
+    Attempts,
+    Distance,
+    Jump,
+    Turn_Left,
+    Turn_Right,
+    Crashed,
+    Rookie_Complete,
+    Pro_Complete,
+    Elite_Complete,
+    SpecialEvent1_Complete,
+    SpecialEvent2_Complete,
+    SpecialEvent3_Complete,
+    SpecialEvent4_Complete,
+    XP_Level,
+    Tiles_Earned,
+    City_Unlocked,
+    Base_Unlocked,
+    City_Base_Connection,
+    Achievements,
+    Sharing_GIF,
+    RV_DailyGacha,
+    RV_Unlock_SE
+}

@@ -1,0 +1,5 @@
+public enum ScreenShotTypes
+{
+    Victory,
+    Profile
+}

@@ -1,0 +1,11 @@
+public enum QuestType
+{
+    Beat,
+    Time,
+    XP,
+    Stars,
+    Crash,
+    Complete,
+    Share,
+    Collect
+}

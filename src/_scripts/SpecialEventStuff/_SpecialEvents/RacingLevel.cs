@@ -1,0 +1,8 @@
+public enum RacingLevel
+{
+    None,
+    Rookie,
+    Pro,
+    Elite,
+    Personal_Best
+}

@@ -1,0 +1,6 @@
+public enum SpecialEventCompletionMethod
+{
+    Expired,
+    Time_Out,
+    Stick_Challenge
+}

@@ -1,0 +1,6 @@
+public enum SpecialEventStatus
+{
+    None,
+    Unlocked,
+    Waiting
+}
