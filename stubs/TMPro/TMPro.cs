@@ -7,6 +7,8 @@ namespace TMPro
     public class TMP_Text : UnityEngine.UI.Graphic
     {
         public string text = "";
+
+        public void SetText(string sourceText) { text = sourceText; }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

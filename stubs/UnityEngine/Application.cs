@@ -7,6 +7,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Application
@@ -16,6 +18,11 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return true; } }
+        public static string version { get { return "1.0.0"; } }
+        public static string identifier { get { return "com.example.sprintgame"; } }
+        /// <summary>The phone is online: the outside services are the stand-ins, and the game's own servers answer from files.</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         /// <summary>$GAME_DATA_DIR when set, else a folder under the user's home.</summary>
@@ -64,6 +71,8 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Application.Log("Error: " + message, "", LogType.Error); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+
         public static void LogException(Exception exception)
         {
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);

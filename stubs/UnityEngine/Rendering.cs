@@ -6,16 +6,51 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>A perspective camera: the screen and world conversions are computed for real; it draws nothing.</summary>
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture;
+        public float fieldOfView = 60f;
+        public float depth;
+
+        public static Camera main
+        {
+            get { return (Camera)Object.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera")); }
+        }
+
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public void Render() { }
+
+        float HalfHeightAt(float distance) { return distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position);
+            float halfHeight = HalfHeightAt(local.z), halfWidth = halfHeight * aspect;
+            return new Vector3((local.x / halfWidth + 1f) * 0.5f * Screen.width, (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
+        }
+
+        /// <summary>The world point at the screen position, position.z units in front of the camera.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float halfHeight = HalfHeightAt(position.z), halfWidth = halfHeight * aspect;
+            var local = new Vector3((position.x / Screen.width * 2f - 1f) * halfWidth, (position.y / Screen.height * 2f - 1f) * halfHeight, position.z);
+            return transform.TransformPoint(local);
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
+        }
     }
 
     public class Material : Object
     {
         public Color color = Color.white;
+        readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
+
+        public void SetFloat(string name, float value) { m_floats[name] = value; }
     }
 
     public class Sprite : Object { }
@@ -94,6 +129,10 @@ namespace UnityEngine
         }
 
         public MainModule main { get { return new MainModule(); } }
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = true; }
+        public void Pause() { isPlaying = false; }
     }
 
     public static class Graphics
@@ -107,6 +146,14 @@ namespace UnityEngine
         public static int systemMemorySize { get { return 4096; } }
         public static int graphicsMemorySize { get { return 2048; } }
         public static int graphicsShaderLevel { get { return 50; } }
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                using (var md5 = System.Security.Cryptography.MD5.Create())
+                    return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).Replace("-", "").ToLowerInvariant();
+            }
+        }
         public static string operatingSystem { get { return "Android OS 10 / API-29 (QP1A.190711.020)"; } }
     }
 
@@ -133,4 +180,54 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum GraphicsTier { Tier1 = 0, Tier2 = 1, Tier3 = 2 }
+}
+
+namespace UnityEngine
+{
+    public class MeshFilter : Component
+    {
+        public Mesh mesh;
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float length { get { return 1f; } }
+    }
+
+    /// <summary>Holds the parameters and the state crossfaded to; plays no animation.</summary>
+    public class Animator : Behaviour
+    {
+        readonly System.Collections.Generic.Dictionary<string, object> m_parameters = new System.Collections.Generic.Dictionary<string, object>();
+        public string currentState { get; private set; }
+
+        public void SetFloat(string name, float value) { m_parameters[name] = value; }
+        public void SetInteger(string name, int value) { m_parameters[name] = value; }
+        public void SetTrigger(string name) { m_parameters[name] = true; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { currentState = stateName; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+    }
+
+    public class TextAsset : Object { }
+
+    public sealed class Canvas : Behaviour
+    {
+        public Camera worldCamera;
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+    }
+
+    public sealed class SelectionBaseAttribute : Attribute { }
+}
+
+namespace UnityEngine.Profiling
+{
+    public static class Profiler { }
+}
+
+namespace UnityEngine.UIElements
+{
+    public class VisualElement { }
 }

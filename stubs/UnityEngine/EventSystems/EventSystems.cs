@@ -19,4 +19,15 @@ namespace UnityEngine.EventSystems
         public Vector2 delta;
         public Vector2 pressPosition;
     }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+    }
+
+    public class EventSystem : Behaviour
+    {
+        public static EventSystem current { get; set; }
+        public GameObject currentSelectedGameObject { get; private set; }
+    }
 }

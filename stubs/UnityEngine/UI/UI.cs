@@ -14,6 +14,7 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
+        public float fillAmount = 1f;
     }
 
     public class Selectable : Behaviour
@@ -26,5 +27,56 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture;
+    }
+
+    public class Dropdown : Selectable
+    {
+        [System.Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        public readonly System.Collections.Generic.List<string> options = new System.Collections.Generic.List<string>();
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        int m_value;
+
+        public int value
+        {
+            get { return m_value; }
+            set
+            {
+                if (m_value == value) return;
+                m_value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void ClearOptions() { options.Clear(); }
+        public void AddOptions(System.Collections.Generic.List<string> newOptions) { options.AddRange(newOptions); }
+        public void RefreshShownValue() { }
+    }
+
+    public class InputField : Selectable
+    {
+        [System.Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+    }
+
+    public class ScrollRect : Behaviour
+    {
+        public void OnBeginDrag(EventSystems.PointerEventData eventData) { }
+        public void OnDrag(EventSystems.PointerEventData eventData) { }
+        public void OnEndDrag(EventSystems.PointerEventData eventData) { }
+        public void StopMovement() { }
+    }
+
+    public class GraphicRaycaster : Behaviour
+    {
+        public void Raycast(EventSystems.PointerEventData eventData, System.Collections.Generic.List<EventSystems.RaycastResult> resultAppendList) { }
     }
 }

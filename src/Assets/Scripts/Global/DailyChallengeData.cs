@@ -5,8 +5,8 @@ using UnityEngine;
 public class DailyChallengeData
 {
     
-    public SprintData dc_SprintData;
+    public ResourceSprintData dc_SprintData;
 
-    public TrackData dc_TrackData;
+    public ResourceTrackData dc_TrackData;
 
 }

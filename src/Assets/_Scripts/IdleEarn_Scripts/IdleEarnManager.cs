@@ -1,4 +1,3 @@
-using FENVETOR.Sprint.Hexa.Map;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System.Collections; 
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Stick.UI;
+using UI;
 
 public class MetaMapCameraController : MonoBehaviour
 {

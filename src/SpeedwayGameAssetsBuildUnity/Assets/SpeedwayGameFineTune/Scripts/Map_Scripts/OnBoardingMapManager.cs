@@ -1,5 +1,5 @@
 using NaughtyAttributes;
-using RemoteConfig;
+using static RemoteConfig;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Track
+{
+    public class StadiumDataManager : MonoBehaviour
+    {
+    }
+}

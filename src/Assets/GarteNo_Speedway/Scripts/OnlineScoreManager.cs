@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace GarteNo.Sprint.Rewards
+{
+    public class OnlineScoreManager : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ResourceVehicleArrangement
+{
+    public VehicleArrangement Get()
+    {
+        return null;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ResourceVehicleSkins
+{
+    public VehicleSkins Get()
+    {
+        return null;
+    }
+}

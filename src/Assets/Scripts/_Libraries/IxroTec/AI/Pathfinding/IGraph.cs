@@ -1,0 +1,7 @@
+namespace IxroTec.AI_Toolkit.Pathfinding
+{
+	public interface IGraph<T>
+	{
+		IGraphConnection<T>[] GetConnections(T zNode);
+	}
+}

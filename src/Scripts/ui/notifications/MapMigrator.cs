@@ -1,0 +1,4 @@
+public static class MapMigrator
+{
+    public static bool DidMakeChanges { get; private set; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace InventorySystem
+{
+    public class SkinPartItem : ScriptableObject
+    {
+    }
+}
