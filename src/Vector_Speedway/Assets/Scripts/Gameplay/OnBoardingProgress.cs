@@ -11,7 +11,7 @@ public enum OnBoardingProgress
     Open_Daily_Box,
     Second_Map_Appearance_ss5,
     Third_Map_Appearance_ss5,
-    First_Map_Appearance,
+    First_Map_Appearance = 23,
     Focused_On_Level_1a,
     Focused_On_Level_1b,
     Focused_On_Level_1c,
