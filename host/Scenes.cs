@@ -7,7 +7,7 @@ public static class Scenes
 {
     public static void Register()
     {
-        EngineLoop.RegisterScene(0, "Loading", () => Roots(typeof(SprintAndroidLauncher)));
+        EngineLoop.RegisterScene(0, "Loading", () => Roots(typeof(SprintAndroidLauncher), typeof(LoadingSceneStarter)));
         EngineLoop.RegisterScene(1, "MetaMap", () => Roots());
         EngineLoop.RegisterScene(2, "Race", () => Roots());
     }

@@ -24,6 +24,8 @@ namespace UnityEngine
         /// <summary>The phone is online: the outside services are the stand-ins, and the game's own servers answer from files.</summary>
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        /// <summary>The frame rate the player asks the device for; the host's frames keep their own pace.</summary>
+        public static int targetFrameRate = -1;
 
         /// <summary>$GAME_DATA_DIR when set, else a folder under the user's home.</summary>
         public static string persistentDataPath
@@ -79,10 +81,18 @@ namespace UnityEngine
         }
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
     public static class Screen
     {
         public static int width = 1080;
         public static int height = 1920;
+        /// <summary>How long the phone waits before dimming the screen (a SleepTimeout value or seconds).</summary>
+        public static int sleepTimeout = SleepTimeout.SystemSetting;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

@@ -2,4 +2,6 @@ using UnityEngine;
 
 public class GrabbableTile : MonoBehaviour
 {
+    public GrabTileRoadTypes thisTileType;
+    public GrabTileSurfaceTypes thisSurfaceType;
 }
