@@ -71,6 +71,13 @@ namespace UnityEngine
         /// <summary>A drag from the object over a few frames: touches for Input, and the pointer and drag events.</summary>
         public static void Drag(GameObject target, Vector2 delta)
         {
+            EventSystem.s_hostDeliversEvents = true;
+            try { DragEvents(target, delta); }
+            finally { EventSystem.s_hostDeliversEvents = false; }
+        }
+
+        static void DragEvents(GameObject target, Vector2 delta)
+        {
             Vector2 start = ScreenPosition(target), step = delta / DragSteps;
             var data = new PointerEventData { position = start, pressPosition = start };
             Touch(start, TouchPhase.Began, Vector2.zero);

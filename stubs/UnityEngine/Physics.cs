@@ -9,6 +9,72 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
+
+        /// <summary>World bounds: a plain collider is a unit cube at its transform, scaled by it.</summary>
+        public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+
+        /// <summary>Where the ray first meets the collider's bounds, within maxDistance.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            float distance;
+            if (!bounds.IntersectRay(ray, out distance) || distance > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = this };
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+
+        public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            this.size = size;
+        }
+
+        public Vector3 extents { get { return size * 0.5f; } }
+        public Vector3 min { get { return center - extents; } }
+        public Vector3 max { get { return center + extents; } }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        /// <summary>Slab test: the distance along the ray to where it enters the box (0 when it starts inside).</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
+            float tMin = 0f, tMax = float.MaxValue;
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, los = { lo.x, lo.y, lo.z }, his = { hi.x, hi.y, hi.z };
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(ds[i]) < 1E-06f)
+                {
+                    if (os[i] < los[i] || os[i] > his[i]) { distance = 0f; return false; }
+                    continue;
+                }
+                float t1 = (los[i] - os[i]) / ds[i], t2 = (his[i] - os[i]) / ds[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                tMin = Math.Max(tMin, t1);
+                tMax = Math.Min(tMax, t2);
+                if (tMin > tMax) { distance = 0f; return false; }
+            }
+            distance = tMin;
+            return true;
+        }
     }
 
     public struct ContactPoint

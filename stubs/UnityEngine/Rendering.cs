@@ -39,6 +39,13 @@ namespace UnityEngine
             return transform.TransformPoint(local);
         }
 
+        /// <summary>The ray from the camera through the screen position.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 through = ScreenToWorldPoint(new Vector3(position.x, position.y, 1f));
+            return new Ray(transform.position, through - transform.position);
+        }
+
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
@@ -118,6 +125,12 @@ namespace UnityEngine
     }
 
     public class Mesh : Object { }
+
+    /// <summary>Combines static meshes for rendering: the renderer stand-in draws nothing, so there is nothing to do.</summary>
+    public static class StaticBatchingUtility
+    {
+        public static void Combine(GameObject staticBatchRoot) { }
+    }
 
     public class AudioClip : Object { }
 

@@ -172,6 +172,8 @@ namespace UnityEngine
         static GameObject NewChild(GameObject owner, string name)
         {
             var child = new GameObject(name, owner.m_scene);
+            // As in Unity, the children of a UI object (one with a RectTransform) are UI objects too.
+            if (owner.transform is RectTransform) child.AddComponent(typeof(RectTransform));
             child.transform.SetParent(owner.transform, false);
             return child;
         }

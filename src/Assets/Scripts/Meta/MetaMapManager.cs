@@ -179,7 +179,7 @@ public class MetaMapManager : MonoBehaviour
         menuRoot.TurnOn();
         tileInventory.LoadInventory();
 
-        if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm < OnBoardingStepType.Speedway_Star)
+        if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm < OnBoardingProgress.Fifth_Map_Appearance)
         {
             SpeedwayGameManager.Instance.onBoardingMan.obMapMan.DoOnBoardingStepStuff(true);
             SpeedwayGameManager.Instance.eventsMan.ClearPassedData();

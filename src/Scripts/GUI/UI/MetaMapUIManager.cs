@@ -512,7 +512,7 @@ public class MetaMapUIManager : MonoBehaviour
                 OpenStorePage();
                 break;
             case "base":
-                metaMapMan.baseClickHandler.ActivateBase(metaMapMan.metaTileBuilder.GetCityWithID("b_1"));
+                metaMapMan.baseClickHandler.ActivateBase(metaMapMan.metaTileBuilder.GetCityWithID("b_1"), false);
                 break;
             case "achievement":
                 OpenAchievementsPanel();
@@ -522,19 +522,19 @@ public class MetaMapUIManager : MonoBehaviour
                 break;
             case "se1":
                 if(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Head_to_Head).CityRef != null)
-                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Head_to_Head).CityRef);
+                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Head_to_Head).CityRef, false);
                 break;
             case "se2":
                 if (SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Elimination_Race).CityRef != null)
-                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Elimination_Race).CityRef);
+                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Elimination_Race).CityRef, false);
                 break;
             case "se3":
                 if (SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race).CityRef != null)
-                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race).CityRef);
+                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race).CityRef, false);
                 break;
             case "se4":
                 if (SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Special_Event_4).CityRef != null)
-                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Special_Event_4).CityRef);
+                    metaMapMan.baseClickHandler.ActivateBase(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Special_Event_4).CityRef, false);
                 break;
             case "trader":
                 OpenEditUI();

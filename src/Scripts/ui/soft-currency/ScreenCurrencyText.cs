@@ -1,5 +1,8 @@
-using UnityEngine;
-
-public class ScreenCurrencyText : MonoBehaviour
+/// <summary>Which text of the gacha screen a currency fly-in counts up.</summary>
+public enum ScreenCurrencyText
 {
+    None,
+    Soft_Gacha,
+    Hard_Gacha,
+    Parts_Gacha
 }

@@ -1,4 +1,7 @@
-[System.Serializable]
-public class TokenSpawnArrangement
+/// <summary>Which animation a spawned currency token plays.</summary>
+public enum TokenSpawnArrangement
 {
+    Standard,
+    Currency_Rotate,
+    Sparkle
 }

@@ -1253,7 +1253,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
         }
 
         SoundManager.Instance.PlayBgMusic(BGMusic.MenuLoop);
-        MetaMapManager.Instance.mapUIMan.OpenMainMenu(true);
+        MetaMapManager.Instance.mapUIMan.OpenMainMenu(true, true);
         MetaMapManager.Instance.metaCam.MoveToVectorLocation(transform.position.x, transform.position.z, 0.75f);
 
         if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm)
