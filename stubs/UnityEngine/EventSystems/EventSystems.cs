@@ -26,7 +26,7 @@ namespace UnityEngine.EventSystems
         public float distance { get; set; }
     }
 
-    public abstract class BaseRaycaster : Behaviour
+    public abstract class BaseRaycaster : MonoBehaviour
     {
         public virtual Camera eventCamera { get { return null; } }
 
@@ -59,7 +59,7 @@ namespace UnityEngine.EventSystems
     /// <summary>Also the scene's input module: each frame it turns the first touch into pointer down, up and click
     /// events on the nearest object its raycasters find under the touch (taps that the host's click and drag commands
     /// deliver themselves are left to them).</summary>
-    public class EventSystem : Behaviour
+    public class EventSystem : MonoBehaviour
     {
         internal static bool s_hostDeliversEvents;
 
