@@ -207,6 +207,30 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
 
+    /// <summary>A renderer draws nothing here: it holds its material, and its bounds are its object's position.</summary>
+    public class Renderer : Component
+    {
+        public Material material;
+
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            this.size = size;
+        }
+
+        public Vector3 extents { get { return size * 0.5f; } }
+    }
+
     public class TextAsset : Object { }
 
     public sealed class Canvas : Behaviour

@@ -68,7 +68,7 @@ public class GrabTilePieceManager : MonoBehaviour
         
         for (int x = tileData.XMin; x < tileData.XMax; x++)
         {
-            for (int y = tileData.YMax; y < tileData.YMin; y++)
+            for (int y = tileData.YMin; y < tileData.YMax; y++)
             {
                 int placedTileID = TileDataManager.GetTileTypeID(x, y);
 

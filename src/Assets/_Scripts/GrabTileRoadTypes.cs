@@ -1,8 +1,10 @@
 public enum GrabTileRoadTypes
 {
     Straight_East = 1,
-    Corner_North,
-    Corner_South,
-    Corner_East,
-    Corner_West
+    Straight_North = 2,
+    Corner_North = 3,
+    Corner_East = 4,
+    Corner_South = 5,
+    Corner_West = 6,
+    Branch_East_Right = 13
 }

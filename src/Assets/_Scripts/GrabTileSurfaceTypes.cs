@@ -1,4 +1,5 @@
 public enum GrabTileSurfaceTypes
 {
-    Dirt
+    Dirt = 1,
+    Asphalt = 2
 }

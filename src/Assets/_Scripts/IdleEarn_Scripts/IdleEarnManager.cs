@@ -1,3 +1,4 @@
+using FENVETOR.Sprint.Hexa.Map;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
