@@ -5,5 +5,6 @@ public enum GrabTileRoadTypes
     Corner_North = 3,
     Corner_East = 4,
     Corner_South = 5,
-    Corner_West = 6
+    Corner_West = 6,
+    Branch_East_Right = 13
 }
