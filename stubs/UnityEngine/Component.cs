@@ -55,6 +55,8 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_enableSent, m_started;
 
+        public static void print(object message) { Debug.Log(message); }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy || !gameObject.IsLive)

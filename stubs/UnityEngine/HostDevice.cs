@@ -13,8 +13,12 @@ namespace UnityEngine
     {
         const int DragSteps = 4;
 
+        /// <summary>The object the finger went down on (a drag's object), if any: what a UI raycast finds under it.</summary>
+        public static GameObject PointerTarget { get; private set; }
+
         public static void Touch(Vector2 position, TouchPhase phase, Vector2 deltaPosition)
         {
+            if (phase == TouchPhase.Began) PointerTarget = null;
             Input.s_touches.Clear();
             Input.s_touches.Add(new Touch { position = position, phase = phase, deltaPosition = deltaPosition, deltaTime = EngineLoop.FrameTime });
             Input.s_mousePosition = position;
@@ -74,6 +78,7 @@ namespace UnityEngine
             Vector2 start = ScreenPosition(target), step = delta / DragSteps;
             var data = new PointerEventData { position = start, pressPosition = start };
             Touch(start, TouchPhase.Began, Vector2.zero);
+            PointerTarget = target;
             Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
             Handler<IBeginDragHandler>(target)?.OnBeginDrag(data);
             EngineLoop.RunFrame();

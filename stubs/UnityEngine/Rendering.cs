@@ -48,9 +48,22 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
+        public Texture mainTexture;
         readonly System.Collections.Generic.Dictionary<string, float> m_floats = new System.Collections.Generic.Dictionary<string, float>();
 
+        public Material() { }
+
+        /// <summary>A copy of the source material (its colour, texture and values), as Unity's new Material(source).</summary>
+        public Material(Material source)
+        {
+            name = source.name;
+            color = source.color;
+            mainTexture = source.mainTexture;
+            foreach (var pair in source.m_floats) m_floats[pair.Key] = pair.Value;
+        }
+
         public void SetFloat(string name, float value) { m_floats[name] = value; }
+        public float GetFloat(string name) { float value; return m_floats.TryGetValue(name, out value) ? value : 0f; }
     }
 
     public class Sprite : Object { }

@@ -114,6 +114,13 @@ namespace UnityEngine
                     {
                         ctx.pending.Enqueue(new Item { target = value, owner = item.owner, asset = item.asset, depth = item.depth + 1 });
                     }
+                    else if (item.asset && value is IList elements && item.depth < MaxDepth)
+                    {
+                        // A data asset's list of [Serializable] entries (read from its file): each entry is filled too.
+                        foreach (object element in elements)
+                            if (element != null && !element.GetType().IsValueType && !(element is Object) && !(element is string) && !(element is IEnumerable))
+                                ctx.pending.Enqueue(new Item { target = element, owner = item.owner, asset = true, depth = item.depth + 1 });
+                    }
                 }
             }
         }

@@ -14,6 +14,9 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
+        public PointerEventData() { }
+        public PointerEventData(EventSystem eventSystem) { }
+
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;

@@ -77,6 +77,25 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : Behaviour
     {
-        public void Raycast(EventSystems.PointerEventData eventData, System.Collections.Generic.List<EventSystems.RaycastResult> resultAppendList) { }
+        /// <summary>
+        /// The UI under the pointer: with no layout in the stand-in, that is the object the device's finger went down on
+        /// (a drag's object) and the graphics it lies in, when they are active and under this raycaster.
+        /// </summary>
+        public void Raycast(EventSystems.PointerEventData eventData, System.Collections.Generic.List<EventSystems.RaycastResult> resultAppendList)
+        {
+            GameObject target = HostDevice.PointerTarget;
+            if (target == null || !target.activeInHierarchy || !isActiveAndEnabled) return;
+            var hits = new System.Collections.Generic.List<EventSystems.RaycastResult>();
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                if (t == target.transform || t.GetComponent<Graphic>() != null)
+                    hits.Add(new EventSystems.RaycastResult { gameObject = t.gameObject });
+                if (t == transform)
+                {
+                    resultAppendList.AddRange(hits);
+                    return;
+                }
+            }
+        }
     }
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// The race scene's holder of the player's cosmetics, beside the garage manager.
+/// </summary>
 public class CosmeticManager : MonoBehaviour
 {
 }

@@ -107,7 +107,7 @@ public class GarageManager : MonoBehaviour
                 break;
         }
 
-        VehicleArrangement va = GetVehicleArrangement(currentVehicleClassID, true);
+        va = GetVehicleArrangement(currentVehicleClassID, true);
 
         VehicleSkins mySkins = garageVehicleData.GetVehicleSkin(SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
         VehicleSkin thisSkin = mySkins.GetSkin(va.currentVehicleType);
