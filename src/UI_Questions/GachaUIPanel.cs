@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// The race completion screen's reward box (gacha) panel.
+/// </summary>
 public class GachaUIPanel : MonoBehaviour
 {
 }

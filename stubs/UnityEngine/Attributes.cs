@@ -17,6 +17,8 @@ namespace UnityEngine
         public SpaceAttribute(float height) { }
     }
 
+    public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
+
     public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 
     public sealed class HideInInspector : Attribute { }

@@ -60,6 +60,7 @@ namespace UnityEngine
                 try
                 {
                     SendToRunning("FixedUpdate");
+                    Physics.Simulate(Time.fixedDeltaTime);
                 }
                 finally { Time.s_inFixedUpdate = false; }
             }

@@ -63,6 +63,12 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        public RenderTexture() { }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+
+        public int width { get; set; }
+        public int height { get; set; }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(); }
 
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -133,6 +139,7 @@ namespace UnityEngine
 
         public void Play() { isPlaying = true; }
         public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; }
     }
 
     public static class Graphics
@@ -203,6 +210,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_parameters[name] = value; }
         public void SetInteger(string name, int value) { m_parameters[name] = value; }
         public void SetTrigger(string name) { m_parameters[name] = true; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { currentState = stateName; }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { currentState = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
