@@ -111,9 +111,11 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
     }
 
-    /// <summary>A body of mass 1 moved by its velocity (and gravity) at each physics step.</summary>
+    /// <summary>A body moved by its velocity (and gravity) at each physics step; forces and impulses change its
+    /// velocity by their size over its mass.</summary>
     public class Rigidbody : Component
     {
+        public float mass = 1f;
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float angularDrag = 0.05f;
@@ -134,9 +136,15 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode) { velocity += Change(force, mode); }
         public void AddTorque(Vector3 torque, ForceMode mode) { angularVelocity += Change(torque, mode); }
 
-        static Vector3 Change(Vector3 amount, ForceMode mode)
+        Vector3 Change(Vector3 amount, ForceMode mode)
         {
-            return mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? amount : amount * Time.fixedDeltaTime;
+            switch (mode)
+            {
+                case ForceMode.VelocityChange: return amount;
+                case ForceMode.Acceleration: return amount * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return amount / mass;
+                default: return amount * Time.fixedDeltaTime / mass;
+            }
         }
 
         public void MovePosition(Vector3 position) { transform.position = position; }
@@ -333,8 +341,8 @@ namespace UnityEngine
                     touching.Add(pair);
                     if (!a.isTrigger && !b.isTrigger)
                     {
-                        if (rb == null) PushOut(ra, ba, bb);
-                        else if (ra == null) PushOut(rb, bb, ba);
+                        if (rb == null) PushOut(ra, ba, bb, dt);
+                        else if (ra == null) PushOut(rb, bb, ba, dt);
                     }
                     if (!s_touching.Contains(pair)) began.Add(pair);
                 }
@@ -365,8 +373,9 @@ namespace UnityEngine
             s_touching.UnionWith(touching);
         }
 
-        /// <summary>Moves the body out of the solid box along the axis of least overlap, and stops its motion into it.</summary>
-        static void PushOut(Rigidbody body, Bounds moving, Bounds solid)
+        /// <summary>Moves the body out of the solid box along the axis of least overlap, stops its motion into it, and
+        /// slows its sliding along it (friction).</summary>
+        static void PushOut(Rigidbody body, Bounds moving, Bounds solid, float dt)
         {
             if (body.isKinematic) return;
             Vector3 normal;
@@ -374,7 +383,12 @@ namespace UnityEngine
             body.transform.position += normal * depth;
             float into = Vector3.Dot(body.velocity, normal);
             if (into < 0f) body.velocity -= normal * into;
+            Vector3 sliding = body.velocity - normal * Vector3.Dot(body.velocity, normal);
+            float slowing = Friction * gravity.magnitude * dt;
+            body.velocity -= sliding.magnitude <= slowing ? sliding : sliding.normalized * slowing;
         }
+
+        const float Friction = 0.6f;
 
         /// <summary>How deep box a is in box b, and the direction that takes a out of b.</summary>
         static float Penetration(Bounds a, Bounds b, out Vector3 normal)

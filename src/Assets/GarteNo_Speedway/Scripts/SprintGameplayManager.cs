@@ -103,7 +103,8 @@ public class SprintGameplayManager : MonoBehaviour
         CrashCamMan.StopCrashCamera();
         TrackManager.VehicleMovement.GetComponent<VehicleCollision>().ResetCollisionStuff();
 
-        //spawns the player's vehicle, places it at the start and sets the ghosts up
+        //spawns the player's vehicle (a frame later), places it at the start and sets the ghosts up
+        TrackManager.VehicleMovement.vehicleArrangement = null;
         TrackManager.GarageMan.SpawnVehicle();
 
         if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm)
@@ -112,17 +113,18 @@ public class SprintGameplayManager : MonoBehaviour
             SpeedwayGameManager.Instance.onBoardingMan.obGameMan.SetupGameOnBoarding();
         }
 
-        RaceStateManager.InReadyToRace();
+        //the pre race camera waits for the intro
+        IntroCamMan.nextPreRaceCamera.gameObject.SetActive(false);
 
         StartCoroutine(ShowRaceIntro());
     }
 
     IEnumerator ShowRaceIntro()
     {
-        //the garage spawns the vehicle a frame later
-        while (TrackManager.GarageMan.va == null || TrackManager.VehicleMovement.vehicleArrangement == null)
+        while (TrackManager.VehicleMovement.vehicleArrangement == null)
             yield return null;
 
+        RaceStateManager.InReadyToRace();
         SpeedwayGameManager.Instance.sceneMan.loadSceneScript.HideLoader();
 
         if (SpeedwayGameManager.Instance.sceneMan.showIntroCameras && isFirstRun)

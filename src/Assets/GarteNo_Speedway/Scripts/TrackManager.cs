@@ -67,6 +67,13 @@ public class TrackManager : MonoBehaviour
             maxV = Mathf.Max(maxV, route[i].vAxis);
         }
 
+        //past the finish line the vehicles run out onto a tile closed on its other sides
+        TrackRouteData finishTile = route[route.Count - 1];
+        Vector3 runOffStep = TrackRouteData.GetUnityDirection(finishTile.Direction);
+        TrackPieceBase runOff = new GameObject("RunOff").AddComponent<TrackPieceBase>();
+        runOff.transform.SetParent(trackRoot, false);
+        runOff.BuildPiece(finishTile.hAxis + (int)runOffStep.x, finishTile.vAxis + (int)runOffStep.z, tileSize, Opposite(finishTile.Direction));
+
         currentTrackData.raceStartPosition = TileCenter(route[0]) - TrackRouteData.GetUnityDirection(route[0].Direction) * (tileSize * 0.5f - startInset);
 
         SprintGameplayManager.Instance.CrashCamMan.TrackLimit = new Vector3((maxH + 1) * tileSize, SprintGameplayManager.Instance.CrashCamMan.maxCameraHeight, (maxV + 1) * tileSize);

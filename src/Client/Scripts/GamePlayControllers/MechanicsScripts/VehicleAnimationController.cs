@@ -12,7 +12,7 @@ public class VehicleAnimationController : MonoBehaviour
     private float lastTurnAmount;
     private float targetTurnAmount;
 
-    private float turnDelay;
+    private float turnDelay = -1;
     private int turnDirection;
 
     public void Setup(VehicleArrangement va)
