@@ -2,12 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// The player's touches in the race: a tap or an up swipe shifts up, a down swipe shifts down, a left or right
-/// swipe turns. Before the race a tap ends the intro cameras; after a crash a swipe tumbles the wreck.
+/// swipe turns (and drifts the body). Before the race a tap ends the intro cameras; after a crash a swipe tumbles the wreck.
 /// </summary>
 public class PlayerInput : MonoBehaviour
 {
     public VehicleMovement vehicleMoveScript;
     public VehicleCollision vehicleCollisionScript;
+    public VehicleFakeDrift vehicleFakeDrift;
 
     [Tooltip("Length of a swipe, as a part of the screen's height")]
     public float minSwipeDistance = 0.05f;
@@ -132,6 +133,8 @@ public class PlayerInput : MonoBehaviour
             if (leftControlEnabled)
             {
                 vehicleMoveScript.DoLeftTurn();
+                if (vehicleMoveScript.IsLeftTurn)
+                    vehicleFakeDrift.DriftLeft(90f, 90f / vehicleMoveScript.currentTurnSpeed);
                 if (InOnBoarding())
                     SpeedwayGameManager.Instance.onBoardingMan.obGameMan.CheckLeftInput();
             }
@@ -139,6 +142,8 @@ public class PlayerInput : MonoBehaviour
         else if (rightControlEnabled)
         {
             vehicleMoveScript.DoRightTurn();
+            if (vehicleMoveScript.IsRightTurn)
+                vehicleFakeDrift.DriftRight(90f, 90f / vehicleMoveScript.currentTurnSpeed);
             if (InOnBoarding())
                 SpeedwayGameManager.Instance.onBoardingMan.obGameMan.CheckRightInput();
         }
