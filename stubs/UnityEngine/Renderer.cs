@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] Material m_sharedMaterial;
+        [SerializeField] Material m_sharedMaterial = new Material();
         bool m_instanced;
 
         public Material sharedMaterial
@@ -27,6 +27,9 @@ namespace UnityEngine
             }
             set { m_sharedMaterial = value; m_instanced = value != null; }
         }
+
+        /// <summary>Draws nothing, so its bounds are a point at its object's position.</summary>
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class MeshRenderer : Renderer { }

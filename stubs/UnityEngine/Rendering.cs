@@ -83,6 +83,12 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        public RenderTexture() { }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+
+        public int width { get; set; }
+        public int height { get; set; }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(); }
 
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -159,6 +165,7 @@ namespace UnityEngine
 
         public void Play() { isPlaying = true; }
         public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; }
     }
 
     public static class Graphics
@@ -229,32 +236,9 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_parameters[name] = value; }
         public void SetInteger(string name, int value) { m_parameters[name] = value; }
         public void SetTrigger(string name) { m_parameters[name] = true; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { currentState = stateName; }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { currentState = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-    }
-
-    /// <summary>A renderer draws nothing here: it holds its material, and its bounds are its object's position.</summary>
-    public class Renderer : Component
-    {
-        public Material material;
-
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-    }
-
-    public class MeshRenderer : Renderer { }
-
-    public struct Bounds
-    {
-        public Vector3 center;
-        public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            this.center = center;
-            this.size = size;
-        }
-
-        public Vector3 extents { get { return size * 0.5f; } }
     }
 
     public class TextAsset : Object { }
