@@ -336,7 +336,7 @@ public class MetaRewardsUIHandler : MonoBehaviour
     /// <summary>Opens a box: its contents are given and the gacha screen shows.</summary>
     public void HandleGachaRewarding(string boxID)
     {
-        SpeedwayGameManager.Instance.roadTileMan.gachaAlgorithm.RewardBoxContents(boxID, false);
+        gachaUI.ShowGacha(SpeedwayGameManager.Instance.roadTileMan.gachaAlgorithm.RewardBoxContents(boxID, false));
 
         MetaMapManager.Instance.mapUIMan.OpenGacha();
         MetaMapManager.Instance.mapUIMan.gachaPanel.EnableUIScreen();

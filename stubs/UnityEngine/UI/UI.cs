@@ -98,4 +98,17 @@ namespace UnityEngine.UI
             }
         }
     }
+
+}
+
+namespace UnityEngine
+{
+    public static class RectTransformUtility
+    {
+        /// <summary>Whole pixels: the point rounded.</summary>
+        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas)
+        {
+            return new Vector2(Mathf.Round(point.x), Mathf.Round(point.y));
+        }
+    }
 }

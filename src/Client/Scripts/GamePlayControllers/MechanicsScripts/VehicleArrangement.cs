@@ -56,7 +56,7 @@ public class VehicleArrangement : MonoBehaviour
             bodyCollider.gameObject.tag = "PlayerBody";
     }
 
-    public void SetupDriver(VehicleSkin driverSkin)
+    public void SetupDriver(Material driverSkin)
     {
         DriverCharacter.Paint(driverSkin);
     }

@@ -42,7 +42,6 @@ public class MetaRoadTileManager : MonoBehaviour
 
             GrabTilePieceItem item = new GrabTilePieceItem();
             item.stringID = roadData.name;
-            item.RoadData = roadData;
             item.thisSurfType = roadData.SurfaceType;
             item.thisRoadType = roadData.RoadType;
             item.associatedObj = tileObj.gameObject;

@@ -121,7 +121,7 @@ public class VictoryPanelUI : MonoBehaviour
             //color to player one
             ColorSticky(true);
             victoryBoxObj.SetActive(true);
-            if (SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm <= ObProgress.TutorialRaceIntro)//33
+            if (SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm <= OnBoardingProgress.Third_Map_Appearance)//33
             {
                 tutorialCirclePulse.SetActive(true);
             }
@@ -272,7 +272,7 @@ public class VictoryPanelUI : MonoBehaviour
 
             victoryBoxTimeDiffText.text = string.Format("{0} SECONDS", SpeedwayTime.FloatToTimeString(oppTime - sprintTime));
 
-            if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm < ObProgress.TutorialRaceEnd)
+            if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.progressOB_perm < OnBoardingProgress.Finished_Level_2_rookie)
             {
                 boxDriverUI.gameObject.SetActive(false);
                 driverDefeatedObj.gameObject.SetActive(false);
