@@ -77,7 +77,7 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+            Application.Log(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, exception.StackTrace ?? "", LogType.Exception);
         }
     }
 

@@ -55,6 +55,7 @@ namespace UnityEngine
         {
             internal SceneData scene;
             internal GameObject prefabRoot;
+            internal GameObject instanceRoot;
             internal readonly Queue<Item> pending = new Queue<Item>();
         }
 
@@ -77,6 +78,17 @@ namespace UnityEngine
         {
             var ctx = new Context();
             ctx.pending.Enqueue(new Item { target = asset, asset = true, depth = depth });
+            Run(ctx);
+        }
+
+        /// <summary>
+        /// A copy of a prefab: its references to scripts that the prefab does not hold are filled now, from the copy
+        /// and the loaded scenes, as a scene object's are.
+        /// </summary>
+        internal static void FillInstance(GameObject root)
+        {
+            var ctx = new Context { instanceRoot = root };
+            foreach (GameObject go in Descendants(root).ToArray()) QueueComponents(ctx, go);
             Run(ctx);
         }
 
@@ -146,7 +158,8 @@ namespace UnityEngine
                 if (!UnitySerialization.IsEngineType(type))
                 {
                     Component existing = Find(ctx, type);
-                    if (existing != null) return existing;
+                    // A prefab cannot point outside itself: what it does not hold is filled when it is instantiated.
+                    if (existing != null || ctx.prefabRoot != null) return existing;
                 }
                 GameObject child = NewChild(from.owner, fieldName);
                 Component added = child.AddComponent(type);
@@ -187,8 +200,8 @@ namespace UnityEngine
 
         static Component Find(Context ctx, Type type)
         {
-            IEnumerable<GameObject> objects = ctx.prefabRoot != null
-                ? Descendants(ctx.prefabRoot)
+            IEnumerable<GameObject> objects = ctx.prefabRoot != null ? Descendants(ctx.prefabRoot)
+                : ctx.instanceRoot != null ? Descendants(ctx.instanceRoot).Concat(SceneManager.AllSceneObjects())
                 : ctx.scene.AllObjects().Concat(SceneManager.AllSceneObjects());
             foreach (GameObject go in objects.ToArray())
             {
@@ -227,6 +240,7 @@ namespace UnityEngine
                 if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
             }
             clone.name = source.name + "(Clone)";
+            if (source.m_scene == null) SceneReferences.FillInstance(clone);
             if (parent != null)
             {
                 clone.transform.SetParent(parent, worldPositionStays);

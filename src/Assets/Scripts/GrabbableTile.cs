@@ -7,6 +7,7 @@ using UnityEngine;
 /// the tiles and cities beside it through the sides its road opens to, and carries the lines that show whether it
 /// joins a city to a base that earns through it.
 /// </summary>
+[RequireComponent(typeof(GrabTileAnimation), typeof(GrabTilePointerHandler), typeof(BoxCollider))]
 public class GrabbableTile : MonoBehaviour
 {
     public const int NotOnMap = -99;
@@ -72,6 +73,17 @@ public class GrabbableTile : MonoBehaviour
         if (allConnectionDirections.Count == 0)
         {
             allConnectionDirections.AddRange(ConnectionDirectionsForRoadType(thisTileType));
+        }
+        if (mesh_editMode.transform.childCount == 0)
+        {
+            new GameObject("editMesh", typeof(MeshRenderer)).transform.SetParent(mesh_editMode.transform, false);
+        }
+        if (idleEarnIndicators.Count == 0)
+        {
+            foreach (TileConnectionDirection direction in allConnectionDirections)
+            {
+                idleEarnIndicators.Add(IdleEarnIndicator.ForDirection(direction, transform));
+            }
         }
 
         grabTileAnimation.Setup(this);

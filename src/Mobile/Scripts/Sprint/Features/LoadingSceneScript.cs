@@ -225,7 +225,7 @@ public class LoadingSceneScript : MonoBehaviour
     public void UpdateLoadPercent()
     {
         currentItems++;
-        int loadValue = Mathf.Clamp((currentItems * (int)(100f / totalItems)), 0, 100);
+        int loadValue = Mathf.Clamp((int)(currentItems * 100f / totalItems), 0, 100);
         loadingPercentText.text = loadValue.ToString() + "%";
         loadingFillBar.fillAmount = loadValue / 100f;
     }
