@@ -21,8 +21,10 @@ public static class Host
         return 0;
     }
 
+    /// <summary>Launches the game: as a fresh start of the player, whatever ran before in this process ends.</summary>
     public static void Start()
     {
+        EngineLoop.Shutdown();
         Scenes.Register();
         SceneManager.LoadScene(0);
         EngineLoop.RunFrame();

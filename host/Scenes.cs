@@ -1,28 +1,27 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>The scenes of the build, as the Unity player has them: each builder creates the scene's root objects
-/// with their components; the engine stand-in fills their serialized references.</summary>
-public static class Scenes
+/// with their components (and sets the inspector values and lists that a Unity scene holds and no code fills);
+/// the engine stand-in fills their serialized references.</summary>
+public static partial class Scenes
 {
     public static void Register()
     {
         EngineLoop.RegisterScene(0, "Loading", () => Roots(typeof(SprintAndroidLauncher), typeof(LoadingSceneStarter)));
         EngineLoop.RegisterScene(1, "MetaMap", BuildMetaMap);
-        EngineLoop.RegisterScene(2, "Race", () => Roots());
-    }
-
-    static void BuildMetaMap()
-    {
-        Roots(typeof(MetaMapManager), typeof(UnityEngine.EventSystems.EventSystem));
-        var camera = new GameObject("MapCamera", typeof(Camera), typeof(UnityEngine.EventSystems.PhysicsRaycaster)) { tag = "MainCamera" };
-        camera.AddComponent<MetaMapCameraController>().cam = camera.GetComponent<Camera>();
-        new GameObject("MapUI", typeof(RectTransform), typeof(UnityEngine.UI.GraphicRaycaster), typeof(MetaMapUIManager));
-        new GameObject("MenuGarageCamera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion), typeof(MenuGarageCamera));
+        EngineLoop.RegisterScene(2, "Race", BuildRace);
     }
 
     static void Roots(params Type[] components)
     {
         foreach (Type type in components) new GameObject(type.Name).AddComponent(type);
+    }
+
+    /// <summary>An inspector value of a serialized private field.</summary>
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

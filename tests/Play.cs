@@ -23,6 +23,24 @@ static class Play
         return dir;
     }
 
+    /// <summary>A fresh install of the game, launched in this process: a new saved-data folder, then the host's start.</summary>
+    public static void Launch()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", NewDataDir());
+        Host.Start();
+    }
+
+    /// <summary>Runs frames until the condition holds, at most the given seconds of game time; true if it held.</summary>
+    public static bool Until(Func<bool> condition, float maxSeconds = 60f)
+    {
+        for (float t = 0f; t < maxSeconds; t += EngineLoop.FrameTime)
+        {
+            if (condition()) return true;
+            EngineLoop.RunFrame();
+        }
+        return condition();
+    }
+
     /// <summary>Starts the host in this process and runs the commands; returns what was printed.</summary>
     public static string Commands(params string[] lines)
     {

@@ -87,6 +87,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Stand-in only: the player process ends - every object of every scene, DontDestroyOnLoad included,
+        /// is destroyed and nothing is left running, so the next load starts as a fresh launch.</summary>
+        public static void Shutdown()
+        {
+            s_pendingOperations.Clear();
+            s_destroyQueue.Clear();
+            SceneManager.UnloadAll();
+            s_coroutines.Clear();
+            s_behaviours.Clear();
+        }
+
         /// <summary>The player quits: OnApplicationQuit goes to every awake script.</summary>
         public static void Quit()
         {

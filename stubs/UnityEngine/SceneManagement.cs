@@ -123,6 +123,13 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
+        internal static void UnloadAll()
+        {
+            foreach (SceneData loaded in s_loaded.ToArray()) Unload(loaded);
+            foreach (GameObject root in s_dontDestroyOnLoad.roots.ToArray()) EngineLoop.DestroyNow(root);
+            s_active = null;
+        }
+
         static void Unload(SceneData scene)
         {
             if (scene == null || !scene.isLoaded) return;
