@@ -4,7 +4,7 @@ public static partial class Scenes
 {
     static void BuildRace()
     {
-        new GameObject("SprintGameplayManager").AddComponent<SprintGameplayManager>();
+        SprintGameplayManager playMan = new GameObject("SprintGameplayManager").AddComponent<SprintGameplayManager>();
 
         GameObject player = new GameObject("PlayerVehicle") { tag = "Player" };
         Rigidbody rb = player.AddComponent<Rigidbody>();
@@ -27,8 +27,7 @@ public static partial class Scenes
         vm.orderedDecelTimes = new[] { 0.3f, 0.3f, 0.3f, 0.3f, 0.3f, 0.3f };
         Set(vm, "downMask", new LayerMask { value = 1 });
 
-        new GameObject("GameHUD").AddComponent<GameHUDDisplay>();
-        new GameObject("RaceCamera").AddComponent<BetterCameraFollow>();
+        BuildRaceStage(playMan, vm);
         new GameObject("ReplayRecorder").AddComponent<ReplayRecorder>();
         GarageManager garage = new GameObject("GarageManager").AddComponent<GarageManager>();
         Set(garage, "vehicleParentObj", body);

@@ -361,6 +361,8 @@ namespace UnityEngine
 
             var touching = new HashSet<KeyValuePair<Collider, Collider>>();
             var began = new List<KeyValuePair<Collider, Collider>>();
+            var boundsOf = new Dictionary<Collider, Bounds>();
+            foreach (Collider col in colliders) boundsOf[col] = col.bounds;
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
@@ -368,7 +370,10 @@ namespace UnityEngine
                     Collider a = colliders[i], b = colliders[j];
                     Rigidbody ra = bodyOf[a], rb = bodyOf[b];
                     if ((ra == null && rb == null) || ra == rb) continue;
-                    Bounds ba = a.bounds, bb = b.bounds;
+                    Bounds ba = boundsOf[a], bb = boundsOf[b];
+                    if (!ba.Intersects(bb)) continue;
+                    if (ra != null && !ra.isKinematic) ba = a.bounds;
+                    if (rb != null && !rb.isKinematic) bb = b.bounds;
                     if (!ba.Intersects(bb)) continue;
                     var pair = new KeyValuePair<Collider, Collider>(a, b);
                     touching.Add(pair);

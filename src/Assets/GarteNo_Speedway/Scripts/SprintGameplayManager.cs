@@ -23,6 +23,8 @@ public class SprintGameplayManager : MonoBehaviour
     public Camera GameCamera;
     public CrashCameraManager CrashCamMan;
     public IntroCameraManager IntroCamMan;
+    [Tooltip("The camera that orbits the vehicle once the results are in")]
+    public SprintVictoryScreenshotCamera victoryScreenshotCam;
 
     [Header("UI")]
     public GameObject gameHudObj;
@@ -47,6 +49,7 @@ public class SprintGameplayManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        DevParentOBJ.SetActive(SpeedwayGameManager.Instance.doDevBuild);
     }
 
     private void OnEnable()
@@ -196,6 +199,7 @@ public class SprintGameplayManager : MonoBehaviour
         gameOverUI.ShowRaceResults();
         ScoreMan.EndScoring();
         ScoreMan.victoryJuice.Celebrate(ScoreMan.currentBestPlacing == 1);
+        victoryScreenshotCam.ActivateVictoryCamera(ScoreMan.currentBestPlacing == 1);
 
         if (ScoreMan.currentBestPlacing != 1)
             ResolveSprintResults(false);

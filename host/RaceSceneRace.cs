@@ -1,0 +1,234 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The race scene's cameras and UI, as the Unity scene holds them: the race, intro, crash, victory and dev
+/// cameras, the HUD, the results and crash panels with their buttons, and the victory screenshot.</summary>
+public static partial class Scenes
+{
+    static void BuildRaceStage(SprintGameplayManager playMan, VehicleMovement vm)
+    {
+        IntroCameraManager intro;
+        TopDownCamera topDown;
+        FirstPersonCamera firstPerson;
+        BuildRaceCameras(playMan, vm, out intro, out topDown, out firstPerson);
+        BuildRaceUI(playMan, intro, topDown, firstPerson);
+    }
+
+    /// <summary>A camera rig: the camera and the CameraSetup that makes it the one the race is seen through.</summary>
+    static CameraSetup CameraRig(string name, Transform parent = null)
+    {
+        var go = new GameObject(name, typeof(Camera));
+        if (parent != null) go.transform.SetParent(parent, false);
+        CameraSetup setup = go.AddComponent<CameraSetup>();
+        setup.thisCamera = go.GetComponent<Camera>();
+        return setup;
+    }
+
+    static void BuildRaceCameras(SprintGameplayManager playMan, VehicleMovement vm, out IntroCameraManager intro, out TopDownCamera topDown, out FirstPersonCamera firstPerson)
+    {
+        // the race camera, behind the player's vehicle
+        CameraSetup gameCam = CameraRig("GameCamera");
+        gameCam.gameObject.tag = "MainCamera";
+        BetterCameraFollow follow = gameCam.gameObject.AddComponent<BetterCameraFollow>();
+        follow.thisCamera = gameCam;
+        follow.target = vm;
+        playMan.GameCamera = gameCam.thisCamera;
+
+        // the intro: cameras around the start line until the player taps to play, then the pre race fly-by
+        intro = new GameObject("IntroCameras").AddComponent<IntroCameraManager>();
+        intro.mainCam = gameCam.thisCamera;
+        Vector3[] introSpots = { new Vector3(-30f, 12f, -30f), new Vector3(60f, 18f, 20f), new Vector3(-20f, 25f, 90f) };
+        for (int i = 0; i < introSpots.Length; i++)
+        {
+            CameraSetup rig = CameraRig("IntroCamera_" + (i + 1), intro.transform);
+            rig.transform.position = introSpots[i];
+            rig.transform.eulerAngles = new Vector3(20f, 45f + 120f * i, 0f);
+            rig.gameObject.AddComponent<IntroCamera>().thisCam = rig.thisCamera;
+        }
+        CameraSetup drama = CameraRig("PreRaceDramaCamera", intro.transform);
+        PreRaceDramaCamera dramaCam = drama.gameObject.AddComponent<PreRaceDramaCamera>();
+        dramaCam.thisCamSetup = drama;
+        dramaCam.playerObj = vm;
+        dramaCam.betterCam = follow;
+        dramaCam.startPos1 = new Vector3(-6f, 2f, 10f);
+        dramaCam.startEul1 = new Vector3(5f, 150f, 0f);
+        dramaCam.endPos1 = new Vector3(6f, 2f, 10f);
+        dramaCam.endEul1 = new Vector3(5f, 210f, 0f);
+        dramaCam.startPos2 = new Vector3(4f, 3f, -8f);
+        dramaCam.startEul2 = new Vector3(10f, -20f, 0f);
+        dramaCam.endPos2 = new Vector3(0f, 8f, -10f);
+        dramaCam.endEul2 = new Vector3(25f, 0f, 0f);
+        intro.nextPreRaceCamera = dramaCam;
+
+        // the crash camera
+        CrashCameraManager crashCams = new GameObject("CrashCameras").AddComponent<CrashCameraManager>();
+        CameraSetup crashRig = CameraRig("CrashFollowCamera", crashCams.transform);
+        CrashFollowCamera crashFollow = crashRig.gameObject.AddComponent<CrashFollowCamera>();
+        crashFollow.thisCamera = crashRig;
+        crashCams.currentCamera = crashFollow;
+        crashCams.CameraRaycastMask = new LayerMask { value = 1 };
+
+        // the victory camera, orbiting the vehicle after the race, and the screenshot of it
+        VictoryCamera victory = new GameObject("VictoryCamera").AddComponent<VictoryCamera>();
+        CameraSetup victoryRig = CameraRig("VictoryChildCamera", victory.transform);
+        victoryRig.transform.localPosition = new Vector3(0f, 3f, -9f);
+        victory.vMover = vm;
+        victory.extraOffset = new Vector3(0f, 1f, 0f);
+        Set(victory, "childCamera", victoryRig);
+        Set(victory, "rotationPerSecond", new Vector3(0f, 20f, 0f));
+        SprintVictoryScreenshotCamera screenshotCam = victory.gameObject.AddComponent<SprintVictoryScreenshotCamera>();
+        screenshotCam.thisCamera = victoryRig.thisCamera;
+        screenshotCam.vicCamera = victory;
+        playMan.victoryScreenshotCam = screenshotCam;
+
+        // the dev cameras: from above and from the driver's seat
+        topDown = new GameObject("TopDownCamera").AddComponent<TopDownCamera>();
+        topDown.thisCamera = CameraRig("TopDownChildCamera", topDown.transform);
+        topDown.playerFollowObj = vm.gameObject;
+        topDown.topDownCameraOffset = new Vector3(0f, 0f, -60f);
+        topDown.gameObject.SetActive(false);
+        firstPerson = new GameObject("FirstPersonCamera").AddComponent<FirstPersonCamera>();
+        firstPerson.thisCamera = CameraRig("FirstPersonChildCamera", firstPerson.transform);
+        firstPerson.playerObj = vm;
+        firstPerson.offset = new Vector3(0f, 1.2f, 0.2f);
+        firstPerson.gameObject.SetActive(false);
+    }
+
+    static GameObject UI(string name, Transform parent, params System.Type[] components)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        foreach (System.Type type in components) go.AddComponent(type);
+        return go;
+    }
+
+    static Button UIButton(string name, Transform parent, string label)
+    {
+        Button button = UI(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>().text = label;
+        return button;
+    }
+
+    static TextMeshProUGUI UIText(string name, Transform parent, string text)
+    {
+        TextMeshProUGUI label = UI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        label.text = text;
+        return label;
+    }
+
+    static Image[] UIImages(string name, Transform parent, int count)
+    {
+        var images = new Image[count];
+        for (int i = 0; i < count; i++) images[i] = UI(name + "_" + (i + 1), parent, typeof(Image)).GetComponent<Image>();
+        return images;
+    }
+
+    static void BuildRaceUI(SprintGameplayManager playMan, IntroCameraManager intro, TopDownCamera topDown, FirstPersonCamera firstPerson)
+    {
+        Transform canvas = new GameObject("RaceCanvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
+
+        GameHUDDisplay hud = UI("GameHUD", canvas, typeof(GameHUDDisplay)).GetComponent<GameHUDDisplay>();
+        playMan.gameHudObj = hud.gameObject;
+
+        GameObject tapToPlay = UI("TapToPlay", canvas);
+        UIText("Text", tapToPlay.transform, "TAP TO PLAY");
+        tapToPlay.SetActive(false);
+        Set(intro, "tapToPlayObject", tapToPlay);
+        intro.crossFadeImage = UI("CrossFadeImage", canvas, typeof(RawImage)).GetComponent<RawImage>();
+        intro.crossFadeImage.gameObject.SetActive(false);
+
+        // the dev panel: the dev cameras
+        GameObject dev = UI("DevPanel", canvas);
+        UIButton("TopDownCameraButton", dev.transform, "TOP DOWN").onClick.AddListener(topDown.ActivateCamera);
+        UIButton("FirstPersonCameraButton", dev.transform, "FIRST PERSON").onClick.AddListener(firstPerson.ActivateCamera);
+        playMan.DevParentOBJ = dev;
+
+        GameOverUI gameOver = UI("GameOverUI", canvas, typeof(GameOverUI)).GetComponent<GameOverUI>();
+        playMan.gameOverUI = gameOver;
+        Set(gameOver, "objectsToHideOnGameOver", new System.Collections.Generic.List<GameObject> { hud.gameObject });
+
+        // the crash: "crashed", then the restart panel
+        GameObject crashPanels = UI("CrashPanels", gameOver.transform);
+        GameObject crashPanel = UI("CrashPanel", crashPanels.transform);
+        UIText("Text", crashPanel.transform, "CRASHED!");
+        gameOver.crashRestartPanel = UI("CrashRestartPanel", crashPanel.transform);
+        Button crashRestart = UIButton("RestartButton", gameOver.crashRestartPanel.transform, "RESTART");
+        Button crashMenu = UIButton("MenuButton", gameOver.crashRestartPanel.transform, "MAP");
+        UIButton("HeadstartButton", gameOver.crashRestartPanel.transform, "HEAD START").onClick.AddListener(gameOver.HeadstartVideo);
+        gameOver.crashRestartTimerPanel = UI("CrashRestartTimerPanel", crashPanel.transform);
+        gameOver.crashTryAgainPanel = UI("CrashTryAgainPanel", crashPanel.transform);
+        Set(gameOver, "crashPanelsParentObj", crashPanels);
+        Set(gameOver, "crashPanel", crashPanel);
+
+        // after the crash: share the crash, or restart
+        GameObject sharing = UI("SharingPanel", gameOver.transform);
+        Button sharingRestart = UIButton("RestartButton", sharing.transform, "RESTART");
+        Button sharingMenu = UIButton("MenuButton", sharing.transform, "MAP");
+        Set(gameOver, "sharingPanel", sharing);
+
+        // the results
+        VictoryPanelUI victory = BuildVictoryPanel(gameOver.transform);
+        Set(gameOver, "victoryPanel", victory.gameObject);
+        GameObject defeat = (GameObject)Get(victory, "trackDefeatObject");
+        Button defeatRestart = UIButton("RestartButton", defeat.transform, "RESTART");
+        Button defeatMenu = UIButton("MenuButton", defeat.transform, "MAP");
+        Button collect = (Button)Get(victory, "_collectButton");
+        SprintUIAnimationScript collectAni = collect.gameObject.AddComponent<SprintUIAnimationScript>();
+        collectAni.thisRectTransform = (RectTransform)collect.transform;
+        collectAni.doScale = true;
+        collectAni.fromScale = Vector3.one;
+        collectAni.toScale = Vector3.one * 0.8f;
+        collectAni.animationTimer = 0.5f;
+        collectAni.ignoreTimeScale = true;
+        gameOver.gachaCollectButtonAni = collectAni;
+
+        gameOver.allRestartButtons = new[] { crashRestart, sharingRestart, defeatRestart };
+        gameOver.allMenuButtons = new[] { crashMenu, sharingMenu, defeatMenu };
+        gameOver.allContinueButtons = new[] { collect };
+        gameOver.allRestartPanels = new[] { gameOver.crashRestartPanel, defeat };
+
+        // the victory screenshot: framed, taken, shared
+        VictorySSPreview preview = UI("VictorySSPreview", canvas, typeof(VictorySSPreview)).GetComponent<VictorySSPreview>();
+        SprintVictoryScreenshotCamera screenshotCam = playMan.victoryScreenshotCam;
+        preview.victorySSCam = screenshotCam;
+        screenshotCam.previewScreenshotUI = preview;
+        preview.takeSSObj = UI("TakeScreenshot", preview.transform);
+        UIButton("TakeScreenshotButton", preview.takeSSObj.transform, "SNAP").onClick.AddListener(preview.TakeScreenshot);
+        preview.ssPreviewObj = UI("ScreenshotPreview", preview.transform);
+        preview.screenshotPreviewImage = UI("ScreenshotImage", preview.ssPreviewObj.transform, typeof(RawImage)).GetComponent<RawImage>();
+        UIButton("ShareButton", preview.ssPreviewObj.transform, "SHARE").onClick.AddListener(preview.ShareScreenshot);
+        UIButton("DoubleRewardButton", preview.ssPreviewObj.transform, "DOUBLE").onClick.AddListener(preview.OfferDoubleRewardPanel);
+        ((Button)Get(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
+        preview.gameObject.SetActive(false);
+    }
+
+    static VictoryPanelUI BuildVictoryPanel(Transform parent)
+    {
+        VictoryPanelUI victory = UI("VictoryPanel", parent, typeof(VictoryPanelUI)).GetComponent<VictoryPanelUI>();
+        victory.gameObject.SetActive(false);
+        GameObject won = UI("TrackVictory", victory.transform);
+        Set(victory, "trackVictoryObj", won);
+        Set(victory, "victorySticky", UIImages("VictorySticky", won.transform, 3));
+        Set(victory, "_collectButton", UIButton("CollectButton", won.transform, "COLLECT"));
+        Set(victory, "_shareButton", UIButton("ShareButton", won.transform, "SHARE"));
+        victory.victoryBoxObj = UI("VictoryBox", won.transform);
+        victory.boxDriverUI = UI("OpponentDriver", victory.victoryBoxObj.transform, typeof(DriverUIElement)).GetComponent<DriverUIElement>();
+
+        GameObject lost = UI("TrackDefeat", victory.transform);
+        Set(victory, "trackDefeatObject", lost);
+        Set(victory, "failedSticky", UIImages("FailedSticky", lost.transform, 3));
+        victory.failureOppObj = UI("FailureOpponent", lost.transform);
+        victory.failureOppTimeDiffText = UIText("TimeDiffText", victory.failureOppObj.transform, "");
+
+        victory.singlePrizeXValue = 0f;
+        victory.doublePrizeXValues = new[] { -120f, 120f };
+        victory.triplePrizeXValues = new[] { -240f, 0f, 240f };
+        return victory;
+    }
+
+    static object Get(object target, string field)
+    {
+        return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+}
