@@ -288,6 +288,22 @@ namespace UnityEngine
             return found;
         }
 
+        static List<Collider> s_castColliders;
+        static int s_castFrame = -1;
+        static float s_castFixedTime = -1f;
+
+        /// <summary>The colliders rays are tested against, gathered once per frame and physics step.</summary>
+        static List<Collider> CastColliders()
+        {
+            if (s_castColliders == null || s_castFrame != Time.frameCount || s_castFixedTime != Time.s_fixedTime)
+            {
+                s_castColliders = Colliders();
+                s_castFrame = Time.frameCount;
+                s_castFixedTime = Time.s_fixedTime;
+            }
+            return s_castColliders;
+        }
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             return SphereCast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
@@ -300,8 +316,9 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             Vector3 dir = direction.normalized;
             bool found = false;
-            foreach (Collider col in Colliders())
+            foreach (Collider col in CastColliders())
             {
+                if (col.m_destroyed || !col.enabled || !col.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << col.gameObject.layer)) == 0) continue;
                 Bounds b = col.bounds;
                 b.size += Vector3.one * radius * 2f;
@@ -363,11 +380,16 @@ namespace UnityEngine
             var began = new List<KeyValuePair<Collider, Collider>>();
             var boundsOf = new Dictionary<Collider, Bounds>();
             foreach (Collider col in colliders) boundsOf[col] = col.bounds;
+            // each pair with at least one collider moving with a body, once
+            var moving = new List<int>();
             for (int i = 0; i < colliders.Count; i++)
+                if (bodyOf[colliders[i]] != null) moving.Add(i);
+            foreach (int m in moving)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                for (int k = 0; k < colliders.Count; k++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
+                    if (k == m || (k < m && bodyOf[colliders[k]] != null)) continue;
+                    Collider a = colliders[Math.Min(m, k)], b = colliders[Math.Max(m, k)];
                     Rigidbody ra = bodyOf[a], rb = bodyOf[b];
                     if ((ra == null && rb == null) || ra == rb) continue;
                     Bounds ba = boundsOf[a], bb = boundsOf[b];
