@@ -12,7 +12,38 @@ public static partial class Scenes
         TopDownCamera topDown;
         FirstPersonCamera firstPerson;
         BuildRaceCameras(playMan, vm, out intro, out topDown, out firstPerson);
+        BuildVehicleFeel(vm);
         BuildRaceUI(playMan, intro, topDown, firstPerson);
+    }
+
+    /// <summary>The vehicle's handling on each track surface (gear speeds, turn rates, shift times), and the curves of its
+    /// fake drift: the body swings out into the drift, holds it and rights itself.</summary>
+    static void BuildVehicleFeel(VehicleMovement vm)
+    {
+        VehicleMovementSchemes schemes = vm.GetComponent<VehicleMovementSchemes>();
+        schemes.vMover = vm;
+        schemes.allMovementSurfaces = new[]
+        {
+            new MovementDetailsForSurface
+            {
+                thisSurfType = TrackSurfaceTypes.Default,
+                orderedGearSpeeds = vm.orderedGearSpeeds, orderedTurningAngles = vm.orderedTurningAngles,
+                orderedAccelTimes = vm.orderedAccelTimes, orderedDecelTimes = vm.orderedDecelTimes,
+            },
+            new MovementDetailsForSurface
+            {
+                thisSurfType = TrackSurfaceTypes.Asphalt,
+                orderedGearSpeeds = new[] { 24f, 31f, 38f, 45f, 52f, 60f },
+                orderedTurningAngles = new[] { 180f, 170f, 160f, 150f, 140f, 130f },
+                orderedAccelTimes = new[] { 0.4f, 0.4f, 0.4f, 0.4f, 0.4f, 0.4f },
+                orderedDecelTimes = new[] { 0.3f, 0.3f, 0.3f, 0.3f, 0.3f, 0.3f },
+            },
+        };
+
+        VehicleFakeDrift drift = vm.vehicleAnimatorController.GetComponent<VehicleFakeDrift>();
+        drift.drift90Curve = drift.drift180Curve = drift.drift270Curve = drift.drift360Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        drift.holdDriftCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+        drift.rightDriftCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
     }
 
     /// <summary>A camera rig: the camera and the CameraSetup that makes it the one the race is seen through.</summary>
@@ -69,8 +100,10 @@ public static partial class Scenes
         crashCams.currentCamera = crashFollow;
         crashCams.CameraRaycastMask = new LayerMask { value = 1 };
 
-        // the victory camera, orbiting the vehicle after the race, and the screenshot of it
+        // the victory camera on the player's vehicle (the ghosts' copies lose it), orbiting it after the race, and the
+        // screenshot of it
         VictoryCamera victory = new GameObject("VictoryCamera").AddComponent<VictoryCamera>();
+        victory.transform.SetParent(vm.transform, false);
         CameraSetup victoryRig = CameraRig("VictoryChildCamera", victory.transform);
         victoryRig.transform.localPosition = new Vector3(0f, 3f, -9f);
         victory.vMover = vm;

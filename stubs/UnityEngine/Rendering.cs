@@ -236,6 +236,9 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_parameters[name] = value; }
         public void SetInteger(string name, int value) { m_parameters[name] = value; }
         public void SetTrigger(string name) { m_parameters[name] = true; }
+        public float GetFloat(string name) { object v; return m_parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
+        public int GetInteger(string name) { object v; return m_parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
+        public bool GetBool(string name) { object v; return m_parameters.TryGetValue(name, out v) && v is bool b && b; }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { currentState = stateName; }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { currentState = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }

@@ -1,4 +1,5 @@
 public enum TrackSurfaceTypes
 {
-    Default
+    Default,
+    Asphalt
 }
