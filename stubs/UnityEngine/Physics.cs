@@ -279,12 +279,9 @@ namespace UnityEngine
         static List<Collider> Colliders()
         {
             var found = new List<Collider>();
-            foreach (GameObject go in SceneManager.AllSceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
+            foreach (GameObject go in SceneManager.ActiveSceneObjects())
                 foreach (Component c in go.m_components)
                     if (c is Collider col && col.enabled && !col.m_destroyed) found.Add(col);
-            }
             return found;
         }
 
@@ -367,10 +364,9 @@ namespace UnityEngine
         {
             List<Collider> colliders = Colliders();
             var bodies = new List<Rigidbody>();
-            foreach (GameObject go in SceneManager.AllSceneObjects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.m_components)
-                        if (c is Rigidbody rb && !rb.m_destroyed) bodies.Add(rb);
+            foreach (GameObject go in SceneManager.ActiveSceneObjects())
+                foreach (Component c in go.m_components)
+                    if (c is Rigidbody rb && !rb.m_destroyed) bodies.Add(rb);
             foreach (Rigidbody rb in bodies) rb.Step(dt);
 
             var bodyOf = new Dictionary<Collider, Rigidbody>();

@@ -71,6 +71,22 @@ namespace UnityEngine.SceneManagement
             return s_loaded.Concat(new[] { s_dontDestroyOnLoad }).ToArray().SelectMany(s => s.AllObjects());
         }
 
+        /// <summary>The active objects of the loaded scenes, DontDestroyOnLoad included: an inactive object's subtree is
+        /// skipped.</summary>
+        internal static IEnumerable<GameObject> ActiveSceneObjects()
+        {
+            var stack = new Stack<Transform>();
+            foreach (SceneData scene in s_loaded.Concat(new[] { s_dontDestroyOnLoad }).Reverse().ToArray())
+                for (int i = scene.roots.Count - 1; i >= 0; i--) stack.Push(scene.roots[i].transform);
+            while (stack.Count > 0)
+            {
+                Transform t = stack.Pop();
+                if (!t.gameObject.m_activeSelf || t.gameObject.m_destroyed) continue;
+                yield return t.gameObject;
+                for (int i = t.m_children.Count - 1; i >= 0; i--) stack.Push(t.m_children[i]);
+            }
+        }
+
         internal static void MoveToDontDestroyOnLoad(GameObject root)
         {
             if (root.m_scene == null || root.m_scene == s_dontDestroyOnLoad) return;
