@@ -93,6 +93,9 @@ public class RaceTests : IDisposable
         }
     }
 
+    /// <summary>How far the second transform is turned from the first about the vertical, -180 to 180 degrees.</summary>
+    static float Turned(Transform from, Transform to) { return (to.eulerAngles.y - from.eulerAngles.y + 540f) % 360f - 180f; }
+
     internal static void Click(string path) { Host.Execute("click " + path); }
 
     internal const string GameOver = "RaceCanvas/GameOverUI/";
@@ -130,6 +133,135 @@ public class RaceTests : IDisposable
         Assert.Equal(90f, Car.currentHeading.y);
         Assert.InRange(Car.transform.eulerAngles.y, 85f, 95f);
         Assert.Equal(1f, StickPlayerPrefs.GetFloat("TrackedStat_Turn_Right"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void FinishLineStopsTheCarAndTheClock()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive();
+
+        Assert.Equal(RaceStates.Race_Complete, State);
+        Assert.False(Car.canMove);
+        float finish = PlayMan.ScoreMan.FinishTime;
+        Vector3 stoppedAt = Car.transform.position;
+        EngineLoop.RunFor(1f);
+        Assert.Equal(finish, PlayMan.ScoreMan.CurrentTime);
+        Assert.True(Vector3.Distance(stoppedAt, Car.transform.position) < 1f);
+        Assert.Equal(finish.ToString("F2"), PlayMan.gameHudObj.GetComponent<GameHUDDisplay>().timeText.text);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ASurfaceChangesTheCarsGearSpeedsWhenItDrivesOntoIt()
+    {
+        LaunchOnMap();
+        OpenRace(28);
+        StartRace();
+        float defaultTop = Car.orderedGearSpeeds[5];
+
+        Drive(until: () => PlayMan.TrackManager.RouteMan.currentPlayerPosIndex == 1);
+        Assert.Equal(TrackSurfaceTypes.Asphalt, PlayMan.TrackManager.PlayerCurrentPiece.surfaceType);
+        Assert.True(Car.orderedGearSpeeds[5] > defaultTop);
+        Drive(until: () => PlayMan.TrackManager.RouteMan.currentPlayerPosIndex == 3);
+        Assert.Equal(defaultTop, Car.orderedGearSpeeds[5]);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void HittingTheBarrierCrashesTheCarAndEndsTheRunAfterTheWreckSettles()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+
+        Assert.Equal(RaceStates.Crashed, State);
+        Assert.False(Car.canMove);
+        Assert.True(Car.GetComponent<VehicleCollision>().hasCrashed);
+        Assert.Equal(1f, StickPlayerPrefs.GetFloat("TrackedStat_Crashed"));
+        Assert.True(Play.Until(() => State == RaceStates.Crash_Complete, 6f));
+        Assert.Equal(1f, Time.timeScale);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ASwipeAfterTheCrashTumblesTheWreck()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+        Rigidbody wreck = Car.vehicleRB;
+
+        Swipe(300, 0);
+        Assert.Equal(RigidbodyConstraints.FreezeRotationY, wreck.constraints);
+        Assert.True(wreck.angularVelocity.magnitude > 1f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TurningAnimatesTheBodyAndDriftsItOutThenBack()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Animator animator = Car.vehicleArrangement.vehicleAnimator;
+        Transform body = Car.vehicleAnimatorController.transform;
+        Tap();
+        Assert.True(animator.GetBool("KickStart"));
+        Assert.True(animator.GetBool("GearUp"));
+
+        Drive(until: () => Car.isTurning);
+        Assert.Equal(1, animator.GetInteger("Turn"));
+        EngineLoop.RunFrames(5);
+        Assert.Equal("Turn Right", animator.currentState);
+        float drift = Turned(Car.transform, body);
+        Assert.True(drift > 5f, "drift " + drift);
+
+        Drive(until: () => PlayMan.TrackManager.RouteMan.currentPlayerPosIndex == 6);
+        Assert.Equal("Idle", animator.currentState);
+        Assert.InRange(Turned(Car.transform, body), -1f, 1f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheRecorderKeepsTheRunUntilTheCrashEnds()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        ReplayRecorder recorder = PlayMan.GhostCarMan.replayRecorder;
+        Assert.Equal(VehicleState.Accelerating, recorder.allSimpleReplayPoints[0].changedVehicleState);
+        Assert.True(recorder.wasLeftStart);
+
+        Drive(turn: false);
+        Assert.True(Play.Until(() => State == RaceStates.Crash_Complete, 6f));
+        SimpleReplayDataPoint last = recorder.allSimpleReplayPoints.Last();
+        Assert.Equal(VehicleState.Finished, last.changedVehicleState);
+        Assert.Equal(PlayMan.ScoreMan.CurrentTime, last.timePoint);
+        Assert.Contains(recorder.allSimpleReplayPoints, p => p.changedVehicleState == VehicleState.Crashing);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheOpponentsGhostDrivesItsRecordedRunFromTheStart()
+    {
+        LaunchOnMap();
+        OpenRace();
+        VehicleMovement ghost = PlayMan.TrackManager.GarageMan.GhostVehicleController_1;
+        Vector3 start = ghost.transform.position;
+        Assert.Equal(Car.transform.position.z, start.z, 1);
+        Assert.NotEqual(Car.transform.position.x, start.x);
+        StartRace();
+
+        EngineLoop.RunFor(2f);
+        Assert.True(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
+        Assert.True(ghost.transform.position.z > start.z + 30f);
+        Assert.Equal(PlayMan.gameHudObj.GetComponent<GameHUDDisplay>().racePositionText.text, Car.transform.position.z > ghost.transform.position.z ? "1st" : "2nd");
         AssertNoErrors();
     }
 }
