@@ -98,6 +98,24 @@ public class RaceTests : IDisposable
 
     internal static void Click(string path) { Host.Execute("click " + path); }
 
+    internal static GameObject Find(string path) { return HostDevice.AllObjects().FirstOrDefault(go => HostDevice.PathOf(go) == path); }
+
+    internal static bool Shown(string path) { return Find(path) != null && Find(path).activeInHierarchy; }
+
+    /// <summary>The race is won on the finish line at this time: the clock runs while the car waits on the grid, then the
+    /// finish is crossed as the track does it.</summary>
+    internal static void FinishIn(float seconds)
+    {
+        PlayMan.ScoreMan.BeginScoring();
+        Time.timeScale = 10f;
+        Play.Until(() => PlayMan.ScoreMan.CurrentTime >= seconds - 0.2f, seconds);
+        Time.timeScale = 1f;
+        Play.Until(() => PlayMan.ScoreMan.CurrentTime >= seconds, 1f);
+        PlayMan.ScoreMan.EndPlayerScoring();
+        PlayMan.RaceStateManager.InRaceComplete();
+        EngineLoop.RunFrames(2);
+    }
+
     internal const string GameOver = "RaceCanvas/GameOverUI/";
 
     [Fact]
@@ -262,6 +280,83 @@ public class RaceTests : IDisposable
         Assert.True(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
         Assert.True(ghost.transform.position.z > start.z + 30f);
         Assert.Equal(PlayMan.gameHudObj.GetComponent<GameHUDDisplay>().racePositionText.text, Car.transform.position.z > ghost.transform.position.z ? "1st" : "2nd");
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void CrashPanelsOfferARestartThatRunsTheRaceAgain()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+        Assert.True(Shown(GameOver + "CrashPanels/CrashPanel/CrashRestartPanel"));
+        Assert.False(PlayMan.gameHudObj.activeSelf);
+        Assert.True(Play.Until(() => State == RaceStates.Crash_Complete, 6f));
+        Assert.False(Shown(GameOver + "CrashPanels/CrashPanel"));
+        Assert.True(Shown(GameOver + "SharingPanel"));
+
+        Click(GameOver + "SharingPanel/RestartButton");
+        Assert.True(Play.Until(() => State == RaceStates.Racing, 8f));
+        Assert.False(Shown(GameOver + "SharingPanel"));
+        Assert.True(PlayMan.gameHudObj.activeSelf);
+        Assert.Equal(0, PlayMan.TrackManager.RouteMan.currentPlayerPosIndex);
+        Assert.Equal(2f, StickPlayerPrefs.GetFloat("TrackedStat_Attempts"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheMapButtonLeavesTheRaceForTheMap()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+        Click(GameOver + "CrashPanels/CrashPanel/CrashRestartPanel/MenuButton");
+
+        Assert.True(Play.Until(OnMap, 10f));
+        Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(2).isLoaded);
+        AssertNoErrors();
+        Assert.Equal(0, Events.currentSprintID);
+        OpenRace();
+        Assert.Equal(1, Events.activeSprintData.SprintID);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void CollectingAWinReturnsToTheMapWithTheRewards()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        Assert.True(Shown(GameOver + "VictoryPanel/TrackVictory"));
+        Assert.Equal(1, StickPlayerPrefs.GetInt("BestSprintPlacing_1"));
+        Assert.Equal(1, StickPlayerPrefs.GetInt("SprintUnlocked_2"));
+        Assert.Equal("box_rookie_01", StickPlayerPrefs.GetString("BoxSlot_BoxID_0"));
+
+        Click(GameOver + "VictoryPanel/TrackVictory/CollectButton");
+        Assert.True(Play.Until(OnMap, 10f));
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].newestBox);
+        Assert.True(Play.Until(() => Events.activeSprintData == null, 10f));
+        Assert.False(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].newestBox);
+        Assert.Equal(20, StickPlayerPrefs.GetInt("PlayerExperience"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AHeadStartVideoRestartsTheRaceWithTheOpponentsLeavingLater()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+        Click(GameOver + "CrashPanels/CrashPanel/CrashRestartPanel/HeadstartButton");
+
+        Assert.True(Play.Until(() => State == RaceStates.Racing, 8f));
+        Assert.True(Events.doHeadStart);
+        Assert.False(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
+        EngineLoop.RunFor(Events.activeSprintData.HeadStartDelay + 0.1f);
+        Assert.True(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
         AssertNoErrors();
     }
 }
