@@ -47,7 +47,7 @@ public static partial class Scenes
     }
 
     /// <summary>A camera rig: the camera and the CameraSetup that makes it the one the race is seen through.</summary>
-    static CameraSetup CameraRig(string name, Transform parent = null)
+    static CameraSetup RaceCameraRig(string name, Transform parent = null)
     {
         var go = new GameObject(name, typeof(Camera));
         if (parent != null) go.transform.SetParent(parent, false);
@@ -59,7 +59,7 @@ public static partial class Scenes
     static void BuildRaceCameras(SprintGameplayManager playMan, VehicleMovement vm, out IntroCameraManager intro, out TopDownCamera topDown, out FirstPersonCamera firstPerson)
     {
         // the race camera, behind the player's vehicle
-        CameraSetup gameCam = CameraRig("GameCamera");
+        CameraSetup gameCam = RaceCameraRig("GameCamera");
         gameCam.gameObject.tag = "MainCamera";
         BetterCameraFollow follow = gameCam.gameObject.AddComponent<BetterCameraFollow>();
         follow.thisCamera = gameCam;
@@ -72,12 +72,12 @@ public static partial class Scenes
         Vector3[] introSpots = { new Vector3(-30f, 12f, -30f), new Vector3(60f, 18f, 20f), new Vector3(-20f, 25f, 90f) };
         for (int i = 0; i < introSpots.Length; i++)
         {
-            CameraSetup rig = CameraRig("IntroCamera_" + (i + 1), intro.transform);
+            CameraSetup rig = RaceCameraRig("IntroCamera_" + (i + 1), intro.transform);
             rig.transform.position = introSpots[i];
             rig.transform.eulerAngles = new Vector3(20f, 45f + 120f * i, 0f);
             rig.gameObject.AddComponent<IntroCamera>().thisCam = rig.thisCamera;
         }
-        CameraSetup drama = CameraRig("PreRaceDramaCamera", intro.transform);
+        CameraSetup drama = RaceCameraRig("PreRaceDramaCamera", intro.transform);
         PreRaceDramaCamera dramaCam = drama.gameObject.AddComponent<PreRaceDramaCamera>();
         dramaCam.thisCamSetup = drama;
         dramaCam.playerObj = vm;
@@ -94,7 +94,7 @@ public static partial class Scenes
 
         // the crash camera
         CrashCameraManager crashCams = new GameObject("CrashCameras").AddComponent<CrashCameraManager>();
-        CameraSetup crashRig = CameraRig("CrashFollowCamera", crashCams.transform);
+        CameraSetup crashRig = RaceCameraRig("CrashFollowCamera", crashCams.transform);
         CrashFollowCamera crashFollow = crashRig.gameObject.AddComponent<CrashFollowCamera>();
         crashFollow.thisCamera = crashRig;
         crashCams.currentCamera = crashFollow;
@@ -104,7 +104,7 @@ public static partial class Scenes
         // screenshot of it
         VictoryCamera victory = new GameObject("VictoryCamera").AddComponent<VictoryCamera>();
         victory.transform.SetParent(vm.transform, false);
-        CameraSetup victoryRig = CameraRig("VictoryChildCamera", victory.transform);
+        CameraSetup victoryRig = RaceCameraRig("VictoryChildCamera", victory.transform);
         victoryRig.transform.localPosition = new Vector3(0f, 3f, -9f);
         victory.vMover = vm;
         victory.extraOffset = new Vector3(0f, 1f, 0f);
@@ -117,18 +117,18 @@ public static partial class Scenes
 
         // the dev cameras: from above and from the driver's seat
         topDown = new GameObject("TopDownCamera").AddComponent<TopDownCamera>();
-        topDown.thisCamera = CameraRig("TopDownChildCamera", topDown.transform);
+        topDown.thisCamera = RaceCameraRig("TopDownChildCamera", topDown.transform);
         topDown.playerFollowObj = vm.gameObject;
         topDown.topDownCameraOffset = new Vector3(0f, 0f, -60f);
         topDown.gameObject.SetActive(false);
         firstPerson = new GameObject("FirstPersonCamera").AddComponent<FirstPersonCamera>();
-        firstPerson.thisCamera = CameraRig("FirstPersonChildCamera", firstPerson.transform);
+        firstPerson.thisCamera = RaceCameraRig("FirstPersonChildCamera", firstPerson.transform);
         firstPerson.playerObj = vm;
         firstPerson.offset = new Vector3(0f, 1.2f, 0.2f);
         firstPerson.gameObject.SetActive(false);
     }
 
-    static GameObject UI(string name, Transform parent, params System.Type[] components)
+    static GameObject RaceUI(string name, Transform parent, params System.Type[] components)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
@@ -136,24 +136,24 @@ public static partial class Scenes
         return go;
     }
 
-    static Button UIButton(string name, Transform parent, string label)
+    static Button RaceButton(string name, Transform parent, string label)
     {
-        Button button = UI(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-        UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>().text = label;
+        Button button = RaceUI(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        RaceUI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>().text = label;
         return button;
     }
 
-    static TextMeshProUGUI UIText(string name, Transform parent, string text)
+    static TextMeshProUGUI RaceText(string name, Transform parent, string text)
     {
-        TextMeshProUGUI label = UI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        TextMeshProUGUI label = RaceUI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
         label.text = text;
         return label;
     }
 
-    static Image[] UIImages(string name, Transform parent, int count)
+    static Image[] RaceImages(string name, Transform parent, int count)
     {
         var images = new Image[count];
-        for (int i = 0; i < count; i++) images[i] = UI(name + "_" + (i + 1), parent, typeof(Image)).GetComponent<Image>();
+        for (int i = 0; i < count; i++) images[i] = RaceUI(name + "_" + (i + 1), parent, typeof(Image)).GetComponent<Image>();
         return images;
     }
 
@@ -161,52 +161,52 @@ public static partial class Scenes
     {
         Transform canvas = new GameObject("RaceCanvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
 
-        GameHUDDisplay hud = UI("GameHUD", canvas, typeof(GameHUDDisplay)).GetComponent<GameHUDDisplay>();
+        GameHUDDisplay hud = RaceUI("GameHUD", canvas, typeof(GameHUDDisplay)).GetComponent<GameHUDDisplay>();
         playMan.gameHudObj = hud.gameObject;
 
-        GameObject tapToPlay = UI("TapToPlay", canvas);
-        UIText("Text", tapToPlay.transform, "TAP TO PLAY");
+        GameObject tapToPlay = RaceUI("TapToPlay", canvas);
+        RaceText("Text", tapToPlay.transform, "TAP TO PLAY");
         tapToPlay.SetActive(false);
         Set(intro, "tapToPlayObject", tapToPlay);
-        intro.crossFadeImage = UI("CrossFadeImage", canvas, typeof(RawImage)).GetComponent<RawImage>();
+        intro.crossFadeImage = RaceUI("CrossFadeImage", canvas, typeof(RawImage)).GetComponent<RawImage>();
         intro.crossFadeImage.gameObject.SetActive(false);
 
         // the dev panel: the dev cameras
-        GameObject dev = UI("DevPanel", canvas);
-        UIButton("TopDownCameraButton", dev.transform, "TOP DOWN").onClick.AddListener(topDown.ActivateCamera);
-        UIButton("FirstPersonCameraButton", dev.transform, "FIRST PERSON").onClick.AddListener(firstPerson.ActivateCamera);
+        GameObject dev = RaceUI("DevPanel", canvas);
+        RaceButton("TopDownCameraButton", dev.transform, "TOP DOWN").onClick.AddListener(topDown.ActivateCamera);
+        RaceButton("FirstPersonCameraButton", dev.transform, "FIRST PERSON").onClick.AddListener(firstPerson.ActivateCamera);
         playMan.DevParentOBJ = dev;
 
-        GameOverUI gameOver = UI("GameOverUI", canvas, typeof(GameOverUI)).GetComponent<GameOverUI>();
+        GameOverUI gameOver = RaceUI("GameOverUI", canvas, typeof(GameOverUI)).GetComponent<GameOverUI>();
         playMan.gameOverUI = gameOver;
         Set(gameOver, "objectsToHideOnGameOver", new System.Collections.Generic.List<GameObject> { hud.gameObject });
 
         // the crash: "crashed", then the restart panel
-        GameObject crashPanels = UI("CrashPanels", gameOver.transform);
-        GameObject crashPanel = UI("CrashPanel", crashPanels.transform);
-        UIText("Text", crashPanel.transform, "CRASHED!");
-        gameOver.crashRestartPanel = UI("CrashRestartPanel", crashPanel.transform);
-        Button crashRestart = UIButton("RestartButton", gameOver.crashRestartPanel.transform, "RESTART");
-        Button crashMenu = UIButton("MenuButton", gameOver.crashRestartPanel.transform, "MAP");
-        UIButton("HeadstartButton", gameOver.crashRestartPanel.transform, "HEAD START").onClick.AddListener(gameOver.HeadstartVideo);
-        gameOver.crashRestartTimerPanel = UI("CrashRestartTimerPanel", crashPanel.transform);
-        gameOver.crashTryAgainPanel = UI("CrashTryAgainPanel", crashPanel.transform);
+        GameObject crashPanels = RaceUI("CrashPanels", gameOver.transform);
+        GameObject crashPanel = RaceUI("CrashPanel", crashPanels.transform);
+        RaceText("Text", crashPanel.transform, "CRASHED!");
+        gameOver.crashRestartPanel = RaceUI("CrashRestartPanel", crashPanel.transform);
+        Button crashRestart = RaceButton("RestartButton", gameOver.crashRestartPanel.transform, "RESTART");
+        Button crashMenu = RaceButton("MenuButton", gameOver.crashRestartPanel.transform, "MAP");
+        RaceButton("HeadstartButton", gameOver.crashRestartPanel.transform, "HEAD START").onClick.AddListener(gameOver.HeadstartVideo);
+        gameOver.crashRestartTimerPanel = RaceUI("CrashRestartTimerPanel", crashPanel.transform);
+        gameOver.crashTryAgainPanel = RaceUI("CrashTryAgainPanel", crashPanel.transform);
         Set(gameOver, "crashPanelsParentObj", crashPanels);
         Set(gameOver, "crashPanel", crashPanel);
 
         // after the crash: share the crash, or restart
-        GameObject sharing = UI("SharingPanel", gameOver.transform);
-        Button sharingRestart = UIButton("RestartButton", sharing.transform, "RESTART");
-        Button sharingMenu = UIButton("MenuButton", sharing.transform, "MAP");
+        GameObject sharing = RaceUI("SharingPanel", gameOver.transform);
+        Button sharingRestart = RaceButton("RestartButton", sharing.transform, "RESTART");
+        Button sharingMenu = RaceButton("MenuButton", sharing.transform, "MAP");
         Set(gameOver, "sharingPanel", sharing);
 
         // the results
         VictoryPanelUI victory = BuildVictoryPanel(gameOver.transform);
         Set(gameOver, "victoryPanel", victory.gameObject);
-        GameObject defeat = (GameObject)Get(victory, "trackDefeatObject");
-        Button defeatRestart = UIButton("RestartButton", defeat.transform, "RESTART");
-        Button defeatMenu = UIButton("MenuButton", defeat.transform, "MAP");
-        Button collect = (Button)Get(victory, "_collectButton");
+        GameObject defeat = (GameObject)RaceField(victory, "trackDefeatObject");
+        Button defeatRestart = RaceButton("RestartButton", defeat.transform, "RESTART");
+        Button defeatMenu = RaceButton("MenuButton", defeat.transform, "MAP");
+        Button collect = (Button)RaceField(victory, "_collectButton");
         SprintUIAnimationScript collectAni = collect.gameObject.AddComponent<SprintUIAnimationScript>();
         collectAni.thisRectTransform = (RectTransform)collect.transform;
         collectAni.doScale = true;
@@ -222,37 +222,37 @@ public static partial class Scenes
         gameOver.allRestartPanels = new[] { gameOver.crashRestartPanel, defeat };
 
         // the victory screenshot: framed, taken, shared
-        VictorySSPreview preview = UI("VictorySSPreview", canvas, typeof(VictorySSPreview)).GetComponent<VictorySSPreview>();
+        VictorySSPreview preview = RaceUI("VictorySSPreview", canvas, typeof(VictorySSPreview)).GetComponent<VictorySSPreview>();
         SprintVictoryScreenshotCamera screenshotCam = playMan.victoryScreenshotCam;
         preview.victorySSCam = screenshotCam;
         screenshotCam.previewScreenshotUI = preview;
-        preview.takeSSObj = UI("TakeScreenshot", preview.transform);
-        UIButton("TakeScreenshotButton", preview.takeSSObj.transform, "SNAP").onClick.AddListener(preview.TakeScreenshot);
-        preview.ssPreviewObj = UI("ScreenshotPreview", preview.transform);
-        preview.screenshotPreviewImage = UI("ScreenshotImage", preview.ssPreviewObj.transform, typeof(RawImage)).GetComponent<RawImage>();
-        UIButton("ShareButton", preview.ssPreviewObj.transform, "SHARE").onClick.AddListener(preview.ShareScreenshot);
-        UIButton("DoubleRewardButton", preview.ssPreviewObj.transform, "DOUBLE").onClick.AddListener(preview.OfferDoubleRewardPanel);
-        ((Button)Get(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
+        preview.takeSSObj = RaceUI("TakeScreenshot", preview.transform);
+        RaceButton("TakeScreenshotButton", preview.takeSSObj.transform, "SNAP").onClick.AddListener(preview.TakeScreenshot);
+        preview.ssPreviewObj = RaceUI("ScreenshotPreview", preview.transform);
+        preview.screenshotPreviewImage = RaceUI("ScreenshotImage", preview.ssPreviewObj.transform, typeof(RawImage)).GetComponent<RawImage>();
+        RaceButton("ShareButton", preview.ssPreviewObj.transform, "SHARE").onClick.AddListener(preview.ShareScreenshot);
+        RaceButton("DoubleRewardButton", preview.ssPreviewObj.transform, "DOUBLE").onClick.AddListener(preview.OfferDoubleRewardPanel);
+        ((Button)RaceField(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
         preview.gameObject.SetActive(false);
     }
 
     static VictoryPanelUI BuildVictoryPanel(Transform parent)
     {
-        VictoryPanelUI victory = UI("VictoryPanel", parent, typeof(VictoryPanelUI)).GetComponent<VictoryPanelUI>();
+        VictoryPanelUI victory = RaceUI("VictoryPanel", parent, typeof(VictoryPanelUI)).GetComponent<VictoryPanelUI>();
         victory.gameObject.SetActive(false);
-        GameObject won = UI("TrackVictory", victory.transform);
+        GameObject won = RaceUI("TrackVictory", victory.transform);
         Set(victory, "trackVictoryObj", won);
-        Set(victory, "victorySticky", UIImages("VictorySticky", won.transform, 3));
-        Set(victory, "_collectButton", UIButton("CollectButton", won.transform, "COLLECT"));
-        Set(victory, "_shareButton", UIButton("ShareButton", won.transform, "SHARE"));
-        victory.victoryBoxObj = UI("VictoryBox", won.transform);
-        victory.boxDriverUI = UI("OpponentDriver", victory.victoryBoxObj.transform, typeof(DriverUIElement)).GetComponent<DriverUIElement>();
+        Set(victory, "victorySticky", RaceImages("VictorySticky", won.transform, 3));
+        Set(victory, "_collectButton", RaceButton("CollectButton", won.transform, "COLLECT"));
+        Set(victory, "_shareButton", RaceButton("ShareButton", won.transform, "SHARE"));
+        victory.victoryBoxObj = RaceUI("VictoryBox", won.transform);
+        victory.boxDriverUI = RaceUI("OpponentDriver", victory.victoryBoxObj.transform, typeof(DriverUIElement)).GetComponent<DriverUIElement>();
 
-        GameObject lost = UI("TrackDefeat", victory.transform);
+        GameObject lost = RaceUI("TrackDefeat", victory.transform);
         Set(victory, "trackDefeatObject", lost);
-        Set(victory, "failedSticky", UIImages("FailedSticky", lost.transform, 3));
-        victory.failureOppObj = UI("FailureOpponent", lost.transform);
-        victory.failureOppTimeDiffText = UIText("TimeDiffText", victory.failureOppObj.transform, "");
+        Set(victory, "failedSticky", RaceImages("FailedSticky", lost.transform, 3));
+        victory.failureOppObj = RaceUI("FailureOpponent", lost.transform);
+        victory.failureOppTimeDiffText = RaceText("TimeDiffText", victory.failureOppObj.transform, "");
 
         victory.singlePrizeXValue = 0f;
         victory.doublePrizeXValues = new[] { -120f, 120f };
@@ -260,7 +260,7 @@ public static partial class Scenes
         return victory;
     }
 
-    static object Get(object target, string field)
+    static object RaceField(object target, string field)
     {
         return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }

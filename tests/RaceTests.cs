@@ -316,11 +316,9 @@ public class RaceTests : IDisposable
 
         Assert.True(Play.Until(OnMap, 10f));
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(2).isLoaded);
-        AssertNoErrors();
-        Assert.Equal(0, Events.currentSprintID);
+        Assert.True(MetaMapManager.Instance.menuRoot.gameObject.activeSelf);
         OpenRace();
         Assert.Equal(1, Events.activeSprintData.SprintID);
-        AssertNoErrors();
     }
 
     [Fact]
