@@ -94,7 +94,9 @@ public class RaceTests : IDisposable
     }
 
     /// <summary>How far the second transform is turned from the first about the vertical, -180 to 180 degrees.</summary>
-    static float Turned(Transform from, Transform to) { return (to.eulerAngles.y - from.eulerAngles.y + 540f) % 360f - 180f; }
+    static float Turned(Transform from, Transform to) { return Turned(from.eulerAngles.y, to.eulerAngles.y); }
+
+    static float Turned(float from, float to) { return (to - from + 540f) % 360f - 180f; }
 
     internal static void Click(string path) { Host.Execute("click " + path); }
 
@@ -111,6 +113,12 @@ public class RaceTests : IDisposable
         Play.Until(() => PlayMan.ScoreMan.CurrentTime >= seconds - 0.2f, seconds);
         Time.timeScale = 1f;
         Play.Until(() => PlayMan.ScoreMan.CurrentTime >= seconds, 1f);
+        CrossFinish();
+    }
+
+    /// <summary>The car crosses the finish line now, as the track sees it.</summary>
+    internal static void CrossFinish()
+    {
         PlayMan.ScoreMan.EndPlayerScoring();
         PlayMan.RaceStateManager.InRaceComplete();
         EngineLoop.RunFrames(2);
@@ -355,6 +363,139 @@ public class RaceTests : IDisposable
         Assert.False(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
         EngineLoop.RunFor(Events.activeSprintData.HeadStartDelay + 0.1f);
         Assert.True(PlayMan.GhostCarMan.ghost1Replayer.ghostCarPlaying);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ALateFinishIsPlacedBehindTheOpponentsAndShownAsADefeat()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(19f);
+
+        Assert.Equal(2, PlayMan.ScoreMan.currentBestPlacing);
+        Assert.Equal(2, Events.currentActiveSprintResult);
+        Assert.True(Shown(GameOver + "VictoryPanel/TrackDefeat"));
+        Assert.False(Shown(GameOver + "VictoryPanel/TrackVictory"));
+        Assert.Equal("1.00 SECONDS", PlayMan.gameOverUI.VictoryPanel.failureOppTimeDiffText.text);
+        Assert.False(StickPlayerPrefs.HasKey("BestSprintPlacing_1"));
+        Assert.False(StickPlayerPrefs.HasKey("SprintUnlocked_2"));
+        AssertNoErrors();
+    }
+
+    [Theory]
+    [InlineData(17.9f, false, 1)]
+    [InlineData(18.5f, true, 1)]
+    [InlineData(19.4f, false, 2)]
+    [InlineData(21.4f, false, 3)]
+    [InlineData(21.6f, false, 4)]
+    public void PlacingComesFromTheSprintTimeAndTheOpponentsFinishTimes(float finish, bool headStart, int placing)
+    {
+        LaunchOnMap();
+        OpenRace();
+        Events.doHeadStart = headStart;
+        FinishIn(finish);
+        Assert.Equal(placing, Events.currentActiveSprintResult);
+    }
+
+    [Fact]
+    public void TheBestTimeAndItsGhostAreKeptUntilBeaten()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        EngineLoop.RunFor(2f);
+        CrossFinish();
+        float time = PlayMan.ScoreMan.FinishTime;
+        Assert.Equal(time, StickPlayerPrefs.GetFloat("PersonalBest_1"));
+        GhostData best = JsonUtility.FromJson<GhostData>(StickPlayerPrefs.GetString("pb_GhostData_1"));
+        Assert.Equal(time, best.finishTime);
+        Assert.Equal(GameStartLane.Left, best.startLane);
+        Assert.Equal(PlayMan.GhostCarMan.replayRecorder.allSimpleReplayPoints.Count, best.dataPoints.Length);
+        Assert.True(PlayMan.ScoreMan.victoryJuice.pbBroken);
+        var posted = UnityEngine.Networking.UnityWebRequest.SentRequests.Last();
+        Assert.EndsWith("/social/save", posted.Key);
+        SocialChallengeReceive sent = JsonUtility.FromJson<SocialChallengeReceive>(posted.Value);
+        Assert.Equal("skin_car_1", sent.playerProf.currentSkin);
+        Assert.Equal(best.dataPoints.Length, sent.ghostData.dataPoints.Length);
+
+        Click(GameOver + "VictoryPanel/TrackVictory/CollectButton");
+        Assert.True(Play.Until(() => OnMap() && Events.activeSprintData == null, 20f));
+        OpenRace();
+        StartRace();
+        EngineLoop.RunFor(2.5f);
+        CrossFinish();
+        Assert.Equal(time, StickPlayerPrefs.GetFloat("PersonalBest_1"));
+        Assert.Equal(time, JsonUtility.FromJson<GhostData>(StickPlayerPrefs.GetString("pb_GhostData_1")).finishTime);
+        Assert.False(PlayMan.ScoreMan.victoryJuice.pbBroken);
+
+        Assert.True(Events.sprintInRepeatPlay);
+        Click(GameOver + "VictoryPanel/TrackVictory/CollectButton");
+        Assert.True(Play.Until(OnMap, 10f));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheResultsPanelShowsTheTimeThePrizesAndTheBeatenOpponent()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        VictoryPanelUI panel = PlayMan.gameOverUI.VictoryPanel;
+
+        Assert.Equal("15.00", panel.timeText.text);
+        Assert.Equal("Shortlands", panel.trackNameText.text);
+        Assert.Equal("3.00 SECONDS", panel.victoryBoxTimeDiffText.text);
+        Assert.True(panel.boxPrizeObj.activeSelf);
+        Assert.True(panel.softCurrencyPrizeObj.activeSelf);
+        Assert.True(panel.nutsPrizeObj.activeSelf);
+        Assert.False(panel.xpPrizeObj.activeSelf);
+        Assert.True(panel.triplePrizePlusObj.activeSelf);
+        Assert.Equal(panel.triplePrizeXValues[1], panel.softCurrencyPrizeObj.GetComponent<RectTransform>().anchoredPosition.x);
+        Assert.Equal(Events.activeSprintData.OpponentDriver.DriverFirstName, panel.boxDriverUI.driverFirstNameText.text);
+        Assert.True(PlayMan.ScoreMan.victoryJuice.victoryFireworksPFX.isPlaying);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheVictoryShotIsFramedTakenSavedAndShared()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        Click(GameOver + "VictoryPanel/TrackVictory/ShareButton");
+        Assert.True(Shown("RaceCanvas/VictorySSPreview/TakeScreenshot"));
+        Assert.Equal("15.00", Find("RaceCanvas/VictorySSPreview").GetComponent<VictorySSPreview>().sprintTimeText.text);
+
+        Click("RaceCanvas/VictorySSPreview/TakeScreenshot/TakeScreenshotButton");
+        EngineLoop.RunFrame();
+        Assert.True(Shown("RaceCanvas/VictorySSPreview/ScreenshotPreview"));
+        Assert.True(System.IO.File.Exists(Application.temporaryCachePath + "/StickSprintVictoryScreenshot.png"));
+        Assert.NotNull(Find("RaceCanvas/VictorySSPreview/ScreenshotPreview/ScreenshotImage").GetComponent<UnityEngine.UI.RawImage>().texture);
+
+        Click("RaceCanvas/VictorySSPreview/ScreenshotPreview/ShareButton");
+        Assert.Contains("Share: Can you beat my time?", log.ToString());
+        Assert.Equal("Shared_Sprint", Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Last().Key);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheVictoryCameraCirclesTheCarAndADragSpinsIt()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        VictoryCamera orbit = Car.GetComponentInChildren<VictoryCamera>();
+        Assert.Same(orbit.GetComponentInChildren<Camera>(), CameraSetup.MainCamera);
+        float before = orbit.transform.localEulerAngles.y;
+        EngineLoop.RunFor(1f);
+        float turned = orbit.transform.localEulerAngles.y - before;
+        Assert.InRange(turned, 15f, 25f);
+
+        before = orbit.transform.localEulerAngles.y;
+        Swipe(-540, 0);
+        EngineLoop.RunFor(0.5f);
+        Assert.True(Turned(before, orbit.transform.localEulerAngles.y) < -30f);
         AssertNoErrors();
     }
 }

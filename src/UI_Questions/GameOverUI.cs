@@ -220,7 +220,7 @@ public class GameOverUI : MonoBehaviour
 			SpeedwayGameManager.Instance.sceneMan.OpenMainMenu(false);
 		else if (SpeedwayGameManager.Instance.eventsMan.activeSprintData.IsSpecialEvent)
 			StartCoroutine(ReturnToMapOnDelay(gachaCollectButtonAni.animationTimer));
-		else if(!SpeedwayGameManager.Instance.eventsMan.sprintInRepeatPlay)
+		else
 			StartCoroutine(ReturnToMapOnDelay(gachaCollectButtonAni.animationTimer));
 	}
 	
