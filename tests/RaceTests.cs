@@ -498,4 +498,76 @@ public class RaceTests : IDisposable
         Assert.True(Turned(before, orbit.transform.localEulerAngles.y) < -30f);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void TheBeatenOpponentIsShownWithHisSpeechAndDisappointment()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        DriverUIElement opponent = PlayMan.gameOverUI.VictoryPanel.boxDriverUI;
+        ResourceDriverData driver = Events.activeSprintData.OpponentDriver;
+
+        Assert.Equal(driver.DriverLastName, opponent.driverLastNameText.text);
+        Assert.Equal(driver.RaceNumber, opponent.driverRaceNumText.text);
+        Assert.Equal(driver.PostRaceWinSpeech, opponent.driverSpeechText.text);
+        Assert.True(opponent.speechObj.activeSelf);
+        EngineLoop.RunFor(2.1f);
+        Assert.Equal("disappointed", opponent.GetComponentInChildren<Spine.Unity.SkeletonGraphic>().AnimationState.Current.AnimationName);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void IntroCamerasTakeTurnsUntilTheTapThenTheFlyByLeadsIntoTheCountdown()
+    {
+        LaunchOnMap();
+        OpenRace();
+        IntroCameraManager intro = PlayMan.IntroCamMan;
+        Assert.True(Shown("RaceCanvas/TapToPlay"));
+        EngineLoop.RunFrame();
+        Assert.Equal(3, intro.allIntroCameras.Count);
+        Assert.Same(intro.allIntroCameras[0].thisCam, CameraSetup.MainCamera);
+        EngineLoop.RunFor(5f);
+        Assert.Same(intro.allIntroCameras[1].thisCam, CameraSetup.MainCamera);
+        Assert.False(intro.allIntroCameras[0].gameObject.activeSelf);
+
+        Tap();
+        Assert.False(Shown("RaceCanvas/TapToPlay"));
+        Assert.Same(intro.nextPreRaceCamera.thisCamSetup.thisCamera, CameraSetup.MainCamera);
+        EngineLoop.RunFrame();
+        Assert.Empty(intro.GetComponentsInChildren<IntroCamera>(true));
+        Vector3 from = intro.nextPreRaceCamera.transform.position;
+        EngineLoop.RunFor(1f);
+        Assert.NotEqual(from, intro.nextPreRaceCamera.transform.position);
+        Assert.Equal(RaceStates.ReadyToRace, State);
+        Assert.True(Play.Until(() => State == RaceStates.Pre_Race, 1.5f));
+        Assert.Same(PlayMan.GameCamera, CameraSetup.MainCamera);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void TheCrashCameraFollowsTheWreckAndDevCamerasFollowTheCar()
+    {
+        LaunchOnMap();
+        SpeedwayGameManager.Instance.doDevBuild = true;
+        OpenRace();
+        StartRace();
+        Vector3 raceCamera = CameraSetup.MainCamera.transform.position;
+        Drive(turn: false);
+        CrashFollowCamera crashCam = PlayMan.CrashCamMan.currentCamera;
+        Assert.Same(crashCam.thisCamera.thisCamera, CameraSetup.MainCamera);
+        Assert.Same(Car.gameObject, crashCam.crashFollowObj);
+        EngineLoop.RunFor(1f);
+        Assert.True(Vector3.Distance(crashCam.transform.position, crashCam.LookTarget.position) < 40f);
+
+        Click("RaceCanvas/DevPanel/TopDownCameraButton");
+        TopDownCamera topDown = UnityEngine.Object.FindObjectOfType<TopDownCamera>();
+        Assert.Same(topDown.thisCamera.thisCamera, CameraSetup.MainCamera);
+        Assert.Equal(Car.transform.position, topDown.transform.position);
+        Click("RaceCanvas/DevPanel/FirstPersonCameraButton");
+        FirstPersonCamera firstPerson = UnityEngine.Object.FindObjectOfType<FirstPersonCamera>();
+        Assert.Same(firstPerson.thisCamera.thisCamera, CameraSetup.MainCamera);
+        Assert.Equal(Car.vehicleArrangement.transform.position, firstPerson.transform.position);
+        AssertNoErrors();
+    }
 }
