@@ -11,6 +11,12 @@ public static partial class Scenes
         IntroCameraManager intro;
         TopDownCamera topDown;
         FirstPersonCamera firstPerson;
+        playMan.ScoreMan = new GameObject("ScoreMan", typeof(GarteNo.Sprint.Rewards.OnlineScoreManager)).AddComponent<ScoreManager>();
+        playMan.ScoreMan.transform.SetParent(playMan.transform, false);
+        playMan.ScoreMan.replaySaveLoad = new GameObject("ReplaySaveLoad").AddComponent<ReplayDataSaveLoad>();
+        playMan.ScoreMan.replaySaveLoad.transform.SetParent(playMan.ScoreMan.transform, false);
+        playMan.ScoreMan.replaySaveLoad.mobileFilename = "SprintReplays";
+
         BuildRaceCameras(playMan, vm, out intro, out topDown, out firstPerson);
         BuildVehicleFeel(vm);
         BuildRaceUI(playMan, intro, topDown, firstPerson);

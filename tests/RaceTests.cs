@@ -570,4 +570,27 @@ public class RaceTests : IDisposable
         Assert.Equal(Car.vehicleArrangement.transform.position, firstPerson.transform.position);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void ARunSavedToTheReplayFileIsReadBackForItsSprint()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        EngineLoop.RunFor(1f);
+        ReplayDataSaveLoad replays = PlayMan.ScoreMan.replaySaveLoad;
+        int points = PlayMan.GhostCarMan.replayRecorder.allSimpleReplayPoints.Count;
+        replays.SaveSprintReplayData(1);
+        replays.SaveSprintReplayData(1);
+        Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/SprintReplays.json"));
+
+        replays.allReplayData = new AllReplayData();
+        replays.ReadSprintReplayData(1);
+        Assert.Single(replays.allReplayData.allSprintReplayData);
+        Assert.Equal(points, replays.currentSprintReplayData.allSimpleDataPoints.Length);
+        Assert.Equal(PlayMan.GhostCarMan.replayRecorder.allSimpleReplayPoints[0].pointPos, replays.ghostData.allSimpleDataPoints[0].pointPos);
+        replays.ReadSprintReplayData(2);
+        Assert.Null(replays.currentSprintReplayData);
+        AssertNoErrors();
+    }
 }

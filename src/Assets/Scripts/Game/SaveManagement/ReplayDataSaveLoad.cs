@@ -18,7 +18,7 @@ public class ReplayDataSaveLoad : MonoBehaviour
 
 	public void ReadSprintReplayData(int currentSprintID)
 	{
-		if (PlayerPrefs.HasKey("SaveLoadWritten"))
+		if (StickPlayerPrefs.HasKey("SaveLoadWritten"))
 		{
 			string dataAsJson = string.Empty;
 				string filename = mobileFilename;
