@@ -593,4 +593,28 @@ public class RaceTests : IDisposable
         Assert.Null(replays.currentSprintReplayData);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void AHeadToHeadEventRacesTheSavedBestRunOnTheOtherLane()
+    {
+        LaunchOnMap();
+        var run = new GhostData { uniqueTrackId = 1, finishTime = 16.5f, startLane = GameStartLane.Left };
+        run.dataPoints = new[]
+        {
+            new SimpleReplayDataPoint { timePoint = 0f, changedVehicleState = VehicleState.Accelerating, pointPos = new Vector3(18.5f, 0.5f, 42.8f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 4f, changedVehicleState = VehicleState.None, pointPos = new Vector3(18.5f, 0.5f, 170f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 16.5f, changedVehicleState = VehicleState.Finished, pointPos = new Vector3(60f, 0.5f, 481f), pointRotation = Quaternion.identity },
+        };
+        StickPlayerPrefs.SetString("pb_GhostData_1", JsonUtility.ToJson(run));
+
+        SpeedwayGameManager.Instance.sceneMan.PlaySpecialEvent("se_h2h_1");
+        Assert.True(Play.Until(() => PlayMan != null && State == RaceStates.ReadyToRace, 20f));
+        Assert.Equal(16.5f, Events.m_h2hPBGhost.finishTime);
+        Assert.Equal(GameStartLane.Right, Events.startLane);
+        Assert.True(PlayMan.GhostCarMan.replayRecorder.wasRightStart);
+        StartRace();
+        EngineLoop.RunFor(2f);
+        Assert.InRange(PlayMan.TrackManager.GarageMan.GhostVehicleController_1.transform.position.z, 42.8f + 127.2f * 0.4f, 42.8f + 127.2f * 0.6f);
+        AssertNoErrors();
+    }
 }
