@@ -220,6 +220,7 @@ public static partial class Scenes
         collectAni.toScale = Vector3.one * 0.8f;
         collectAni.animationTimer = 0.5f;
         collectAni.ignoreTimeScale = true;
+        collectAni.animationOnComplete = RaceNone<SprintUIAnimationScript>();
         gameOver.gachaCollectButtonAni = collectAni;
 
         gameOver.allRestartButtons = new[] { crashRestart, sharingRestart, defeatRestart };
@@ -264,6 +265,15 @@ public static partial class Scenes
         victory.doublePrizeXValues = new[] { -120f, 120f };
         victory.triplePrizeXValues = new[] { -240f, 0f, 240f };
         return victory;
+    }
+
+    /// <summary>A reference left empty (None) in the inspector: an object that compares equal to null.</summary>
+    static T RaceNone<T>() where T : Component
+    {
+        var go = new GameObject("None");
+        T missing = go.AddComponent<T>();
+        Object.DestroyImmediate(go);
+        return missing;
     }
 
     static object RaceField(object target, string field)

@@ -617,4 +617,112 @@ public class RaceTests : IDisposable
         Assert.InRange(PlayMan.TrackManager.GarageMan.GhostVehicleController_1.transform.position.z, 42.8f + 127.2f * 0.4f, 42.8f + 127.2f * 0.6f);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void CollectingPlaysTheCollectButtonsAnimationBeforeTheMapLoads()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(15f);
+        Transform collect = Find(GameOver + "VictoryPanel/TrackVictory/CollectButton").transform;
+        Click(GameOver + "VictoryPanel/TrackVictory/CollectButton");
+        Assert.False(collect.GetComponent<UnityEngine.UI.Button>().interactable);
+        EngineLoop.RunFor(0.2f);
+        Assert.InRange(collect.localScale.x, 0.81f, 0.99f);
+        EngineLoop.RunFor(0.4f);
+        Assert.Equal(0.8f, collect.localScale.x, 3);
+        Assert.True(SpeedwayGameManager.Instance.sceneMan.isAsyncLoading);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AScreenShowsWithItsAnimationAndItsButtonsWaitUntilItHasPlayed()
+    {
+        GameObject root = Play.Scene(typeof(SprintUIScreen))[0];
+        SprintUIScreen screen = root.GetComponent<SprintUIScreen>();
+        var button = new GameObject("Button", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
+        screen.allButtonsToDisableDuringAnimations = new[] { button };
+        screen.disableWithAnimation = true;
+        var panel = new GameObject("Panel", typeof(RectTransform));
+        panel.transform.SetParent(root.transform, false);
+        SprintUIAnimationScript slide = screen.screenAnimation = panel.AddComponent<SprintUIAnimationScript>();
+        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        slide.doMove = true;
+        slide.thisRectTransform = (RectTransform)panel.transform;
+        slide.fromPos = new Vector2(0f, -500f);
+        slide.toPos = Vector2.zero;
+        slide.animationTimer = 0.5f;
+        root.SetActive(false);
+
+        screen.EnableUIScreen();
+        Assert.True(root.activeSelf);
+        Assert.False(button.interactable);
+        EngineLoop.RunFor(0.25f);
+        Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -400f, -100f);
+        Assert.False(button.interactable);
+        EngineLoop.RunFor(0.3f);
+        Assert.Equal(0f, slide.thisRectTransform.anchoredPosition.y, 3);
+        Assert.True(button.interactable);
+
+        screen.DisableUIScreen();
+        Assert.True(root.activeSelf);
+        EngineLoop.RunFor(0.6f);
+        Assert.False(root.activeSelf);
+        Assert.Equal(-500f, slide.thisRectTransform.anchoredPosition.y, 3);
+    }
+
+    [Fact]
+    public void TheTraderHelperOpensLargeOnceThenSmallAndItsTapGoesToTheStore()
+    {
+        LaunchOnMap("PlayerExperience=500");
+        HelperPanelUI helper = MetaMapManager.Instance.mapUIMan.helperPanel;
+        helper.CheckHelperForActivatedScreen("map");
+        Assert.True(helper.gameObject.activeSelf);
+        Assert.True(helper.maxPanel.displayObj.activeSelf);
+        Assert.False(helper.minPanel.displayObj.activeSelf);
+        Assert.StartsWith("Swap the tiles", helper.maxPanel.helperText.text);
+        Assert.True(helper.maxPanel.overlayObj.activeSelf);
+        Assert.True(StickPlayerPrefs.HasKey("HelperFirstRun_map_trader"));
+
+        helper.CheckHelperForActivatedScreen("map");
+        Assert.True(helper.minPanel.displayObj.activeSelf);
+        Assert.Equal("The tile trader is open!", helper.minPanel.helperText.text);
+        helper.MaximiseHelper();
+        helper.LongHelperClicked();
+        Assert.True(helper.minPanel.displayObj.activeSelf);
+        Assert.True(MetaMapManager.Instance.mapUIMan.storePageV2Panel.gameObject.activeSelf);
+
+        helper.CheckHelperForActivatedScreen("city");
+        Assert.False(helper.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARookieSeesNoHelperAndTheStartupPromptClosesWithNothingToShow()
+    {
+        LaunchOnMap();
+        HelperPanelUI helper = MetaMapManager.Instance.mapUIMan.helperPanel;
+        helper.CheckHelperForActivatedScreen("map");
+        Assert.False(helper.gameObject.activeSelf);
+        Assert.False(Find("GamePrompt").activeSelf);
+    }
+
+    [Fact]
+    public void AMinimumVersionFromTheServerShowsTheCompulsoryUpdate()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
+        UpdateGameRemoteConfig lastLaunch = RemoteConfig.UpdateGameConfigData;
+        Host.Start();
+        Assert.True(Play.Until(() => RemoteConfig.UpdateGameConfigData != lastLaunch, 10f));
+        try
+        {
+            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", 2 } });
+            Assert.True(Play.Until(() => Find("GamePrompt") != null, 20f));
+            Assert.True(Find("GamePrompt").activeSelf);
+            Assert.True(Shown("GamePrompt/CompulsoryUpdatePrompt(Clone)"));
+        }
+        finally
+        {
+            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", 0 } });
+        }
+    }
 }
