@@ -672,7 +672,7 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
-    public void TheTraderHelperOpensLargeOnceThenSmallAndItsTapGoesToTheStore()
+    public void TheTraderHelperOpensLargeOnceThenSmallAndFolds()
     {
         LaunchOnMap("PlayerExperience=500");
         HelperPanelUI helper = MetaMapManager.Instance.mapUIMan.helperPanel;
@@ -688,9 +688,10 @@ public class RaceTests : IDisposable
         Assert.True(helper.minPanel.displayObj.activeSelf);
         Assert.Equal("The tile trader is open!", helper.minPanel.helperText.text);
         helper.MaximiseHelper();
-        helper.LongHelperClicked();
+        Assert.True(helper.maxPanel.displayObj.activeSelf);
+        Assert.False(helper.minPanel.displayObj.activeSelf);
+        helper.MinimiseHelper();
         Assert.True(helper.minPanel.displayObj.activeSelf);
-        Assert.True(MetaMapManager.Instance.mapUIMan.storePageV2Panel.gameObject.activeSelf);
 
         helper.CheckHelperForActivatedScreen("city");
         Assert.False(helper.gameObject.activeSelf);
