@@ -19,6 +19,7 @@ public static partial class Scenes
 
         BuildRaceCameras(playMan, vm, out intro, out topDown, out firstPerson);
         BuildVehicleFeel(vm);
+        BuildCollisionParticles(playMan, vm);
         BuildRaceUI(playMan, intro, topDown, firstPerson);
     }
 
@@ -50,6 +51,27 @@ public static partial class Scenes
         drift.drift90Curve = drift.drift180Curve = drift.drift270Curve = drift.drift360Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         drift.holdDriftCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
         drift.rightDriftCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+    }
+
+    /// <summary>The particles of a hit: a prefab for each collision group (kept under an inactive holder, as a prefab is
+    /// outside the scene), each disposing of itself once played.</summary>
+    static void BuildCollisionParticles(SprintGameplayManager playMan, VehicleMovement vm)
+    {
+        GameObject prefabs = new GameObject("RacePrefabs");
+        prefabs.SetActive(false);
+        var settings = ScriptableObject.CreateInstance<ParticleCollisionSettings>();
+        settings.defaultCollisionPrefab = RaceParticlePrefab("CollisionPFX", prefabs.transform);
+        settings.barrierCollisionPrefab = RaceParticlePrefab("BarrierCollisionPFX", prefabs.transform);
+        playMan.ParticleCollisionSettings = settings;
+        vm.GetComponent<VehicleCollision>().genericCollisionPFXPrefab = settings.defaultCollisionPrefab;
+    }
+
+    static GameObject RaceParticlePrefab(string name, Transform holder)
+    {
+        var pfx = new GameObject(name, typeof(ParticleSystem));
+        pfx.transform.SetParent(holder, false);
+        pfx.AddComponent(System.Type.GetType("ParticleDisposer, Game"));
+        return pfx;
     }
 
     /// <summary>A camera rig: the camera and the CameraSetup that makes it the one the race is seen through.</summary>

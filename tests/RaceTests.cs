@@ -726,4 +726,70 @@ public class RaceTests : IDisposable
             Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", 0 } });
         }
     }
+
+    [Fact]
+    public void HitParticlesClearThemselvesAwayOnceTheyHavePlayed()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        Drive(turn: false);
+        float start = Time.time;
+        GameObject hit = UnityEngine.Object.Instantiate(PlayMan.ParticleCollisionSettings.GetCollisionPrefab(CollisionGroup.Barrier), Car.transform.position, Quaternion.identity, PlayMan.spawnCleanerTransform);
+        EngineLoop.RunFrame();
+        Assert.True(hit.activeInHierarchy);
+        Assert.True(Play.Until(() => hit == null, 10f));
+        Assert.InRange(Time.time - start, 4.9f, 5.1f);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void APropOnTheTrackIsSmashedAwayByTheCar()
+    {
+        LaunchOnMap();
+        OpenRace();
+        var prop = new GameObject("Cone", typeof(BoxCollider), typeof(PointsOnCollision)) { tag = "SmashColliders" };
+        prop.transform.position = new Vector3(18.5f, 0.5f, 100f);
+        StartRace();
+
+        Drive(until: () => Car.transform.position.z > prop.transform.position.z + 5f);
+        Assert.True(prop != null);
+        Assert.Equal(RaceStates.Racing, State);
+        Assert.True(Play.Until(() => prop == null, 10f));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void StayingInAHotLapZoneDamagesTheCarUntilItIsForcedToCrash()
+    {
+        LaunchOnMap();
+        OpenRace();
+        HotLapCrashHandler handler = new GameObject("HotLapCrash", typeof(RectTransform)).AddComponent<HotLapCrashHandler>();
+        handler.damageSpriteObj = new GameObject("Damage", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
+        handler.tempForcedCrashObj = new GameObject("ForcedCrash");
+        handler.tempForcedCrashObj.transform.SetParent(handler.transform, false);
+        var zone = new GameObject("HotLapZone", typeof(BoxCollider)).AddComponent<HotLapDamager>();
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.GetComponent<BoxCollider>().size = new Vector3(40f, 4f, 80f);
+        zone.transform.position = new Vector3(20f, 1f, 140f);
+        zone.hotLapManager = handler;
+        zone.timeToDestruction = 1f;
+        // the zones look for the car's own collider (tagged as the player), not its body's
+        Car.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        EngineLoop.RunFrame();
+        Assert.False(handler.damageSpriteObj.gameObject.activeSelf);
+        StartRace();
+
+        Drive(until: () => Car.transform.position.z > 95f);
+        Assert.False(handler.damageSpriteObj.gameObject.activeSelf);
+        EngineLoop.RunFor(0.5f);
+        Assert.True(zone.playerInside);
+        Assert.True(handler.damageSpriteObj.gameObject.activeSelf);
+        Assert.InRange(handler.damageSpriteObj.material.color.a, 0.05f, 0.25f);
+        Assert.False(handler.tempForcedCrashObj.activeSelf);
+        EngineLoop.RunFor(0.6f);
+        Assert.True(handler.tempForcedCrashObj.activeSelf);
+        Assert.Null(handler.tempForcedCrashObj.transform.parent);
+        AssertNoErrors();
+    }
 }
