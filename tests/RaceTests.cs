@@ -792,4 +792,53 @@ public class RaceTests : IDisposable
         Assert.Null(handler.tempForcedCrashObj.transform.parent);
         AssertNoErrors();
     }
+
+    [Fact]
+    public void TheRouteIsFollowedTileByTileAndFinishesPastTheLastTilesFarSide()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        TrackManager track = PlayMan.TrackManager;
+        var route = track.RouteMan.routeByTileCoords;
+        Vector3 lift = Vector3.up * 0.5f;
+
+        Car.transform.position = track.TileCenter(route[route.Count - 1]) + lift;
+        EngineLoop.RunFrame();
+        Assert.Equal(0, track.RouteMan.currentPlayerPosIndex);
+
+        for (int i = 1; i < route.Count; i++)
+        {
+            Car.transform.position = track.TileCenter(route[i]) + lift;
+            EngineLoop.RunFrame();
+            Assert.Equal(i, track.RouteMan.currentPlayerPosIndex);
+            Assert.Equal(RaceStates.Racing, State);
+        }
+        Assert.Same(track.PlayerCurrentPiece, track.GetComponentsInChildren<TrackGridPiece>()[route.Count - 1]);
+        Car.transform.position = track.TileCenter(route[route.Count - 1]) + TrackRouteData.GetUnityDirection(route[route.Count - 1].Direction) * (track.tileSize * 0.5f + 1f) + lift;
+        EngineLoop.RunFrame();
+        Assert.Equal(RaceStates.Race_Complete, State);
+        Assert.Equal(PlayMan.ScoreMan.FinishTime, PlayMan.ScoreMan.CurrentTime);
+    }
+
+    [Fact]
+    public void ThePlaceCountsTheGhostsFurtherAlongTheRoute()
+    {
+        LaunchOnMap();
+        OpenRace();
+        StartRace();
+        TrackManager track = PlayMan.TrackManager;
+        GameHUDDisplay hud = PlayMan.gameHudObj.GetComponent<GameHUDDisplay>();
+        VehicleMovement ghost = track.GarageMan.GhostVehicleController_1;
+        EngineLoop.RunFor(0.5f);
+        Assert.Equal("1st", hud.racePositionText.text);
+
+        Car.transform.position = track.TileCenter(track.RouteMan.routeByTileCoords[1]) + Vector3.up * 0.5f;
+        Car.canMove = false;
+        Assert.True(Play.Until(() => ghost.transform.position.z > Car.transform.position.z + 1f, 5f));
+        Car.canMove = true;
+        EngineLoop.RunFrame();
+        Assert.Equal(2, track.GetPlayerRacePosition());
+        Assert.Equal("2nd", hud.racePositionText.text);
+    }
 }
