@@ -830,7 +830,7 @@ public class RaceTests : IDisposable
         TrackManager track = PlayMan.TrackManager;
         GameHUDDisplay hud = PlayMan.gameHudObj.GetComponent<GameHUDDisplay>();
         VehicleMovement ghost = track.GarageMan.GhostVehicleController_1;
-        EngineLoop.RunFor(0.5f);
+        EngineLoop.RunFor(1.5f);
         Assert.Equal("1st", hud.racePositionText.text);
 
         Car.transform.position = track.TileCenter(track.RouteMan.routeByTileCoords[1]) + Vector3.up * 0.5f;
