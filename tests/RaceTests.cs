@@ -402,6 +402,7 @@ public class RaceTests : IDisposable
     public void TheBestTimeAndItsGhostAreKeptUntilBeaten()
     {
         LaunchOnMap();
+        SpeedwayGameManager.Instance.doDevBuild = true;
         OpenRace();
         StartRace();
         EngineLoop.RunFor(2f);
@@ -413,11 +414,11 @@ public class RaceTests : IDisposable
         Assert.Equal(GameStartLane.Left, best.startLane);
         Assert.Equal(PlayMan.GhostCarMan.replayRecorder.allSimpleReplayPoints.Count, best.dataPoints.Length);
         Assert.True(PlayMan.ScoreMan.victoryJuice.pbBroken);
-        var posted = UnityEngine.Networking.UnityWebRequest.SentRequests.Last();
-        Assert.EndsWith("/social/save", posted.Key);
+        var posted = UnityEngine.Networking.UnityWebRequest.SentRequests.Last(r => r.Key.EndsWith("/social/save"));
         SocialChallengeReceive sent = JsonUtility.FromJson<SocialChallengeReceive>(posted.Value);
         Assert.Equal("skin_car_1", sent.playerProf.currentSkin);
         Assert.Equal(best.dataPoints.Length, sent.ghostData.dataPoints.Length);
+        Assert.Contains(UnityEngine.Networking.UnityWebRequest.SentRequests, r => r.Key.EndsWith("/score/save") && r.Value.Contains("\"pbTime\":" + time.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
         Click(GameOver + "VictoryPanel/TrackVictory/CollectButton");
         Assert.True(Play.Until(() => OnMap() && Events.activeSprintData == null, 20f));
