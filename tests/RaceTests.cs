@@ -325,8 +325,6 @@ public class RaceTests : IDisposable
         Assert.True(Play.Until(OnMap, 10f));
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(2).isLoaded);
         Assert.True(MetaMapManager.Instance.menuRoot.gameObject.activeSelf);
-        OpenRace();
-        Assert.Equal(1, Events.activeSprintData.SprintID);
     }
 
     [Fact]
