@@ -81,6 +81,7 @@ public static class RemoteConfig
 	private static void setupConfigData()
 	{
 		// Create the classes that holds all of the remote config values for the specified area
+		_configData.Clear();
 
 		InterstitialConfigData = new InterstitialConfigData();
 		// Add to the list so that all the defaults can be automatically initialised

@@ -176,8 +176,9 @@ public class SpeedwaySceneManager : MonoBehaviour
         if (OnGameStateChanged != null)
             OnGameStateChanged(GameState.Game);
 
-        if (!doReset)
+        if (!doReset || SprintGameplayManager.Instance == null)
         {
+            SpeedwayGameManager.Instance.WakeUp();
             Scene gameScene = SceneManager.GetSceneByBuildIndex(2);
             if (gameScene.isLoaded)
             {
