@@ -50,6 +50,7 @@ public static class Host
             case "tap": Tap(new Vector2(Number(words[1]), Number(words[2]))); break;
             case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
             case "show": Show(words.Length > 1 ? Find(words[1]) : null); break;
+            case "focus": EngineLoop.Focus(words[1] == "on"); EngineLoop.RunFrame(); break;
             case "prefs": Prefs(); break;
             case "quit": return false;
             default: Console.WriteLine("Unknown command: " + words[0]); break;

@@ -9,7 +9,7 @@ public static partial class Scenes
 {
     public static void Register()
     {
-        EngineLoop.RegisterScene(0, "Loading", () => Roots(typeof(SprintAndroidLauncher), typeof(LoadingSceneStarter)));
+        EngineLoop.RegisterScene(0, "Loading", BuildLoading);
         EngineLoop.RegisterScene(1, "MetaMap", BuildMetaMap);
         EngineLoop.RegisterScene(2, "Race", BuildRace);
     }

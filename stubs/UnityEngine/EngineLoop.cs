@@ -1,6 +1,6 @@
 // Stand-in only (no Unity counterpart): the Unity player's frame loop. It advances Time, runs scene loads,
 // sends the lifecycle messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy,
-// OnApplicationQuit) by reflection as Unity does, runs coroutines and destroys objects at the end of the frame.
+// OnApplicationFocus/Pause/Quit) by reflection as Unity does, runs coroutines and destroys objects at the end of the frame.
 // The host drives it; it reads no wall clock, so runs repeat exactly.
 using System;
 using System.Collections;
@@ -103,6 +103,15 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
                 if (!mb.m_destroyed) Send(mb, "OnApplicationQuit");
+        }
+
+        /// <summary>The player leaves the app (false) or comes back to it (true): OnApplicationFocus and
+        /// OnApplicationPause go to every awake script, in the order an Android player sends them.</summary>
+        public static void Focus(bool hasFocus)
+        {
+            foreach (string message in hasFocus ? new[] { "OnApplicationPause", "OnApplicationFocus" } : new[] { "OnApplicationFocus", "OnApplicationPause" })
+                foreach (MonoBehaviour mb in s_behaviours.ToArray())
+                    if (!mb.m_destroyed) Send(mb, message, message == "OnApplicationFocus" ? hasFocus : !hasFocus);
         }
 
         static void SendToRunning(string message)
