@@ -27,8 +27,9 @@ public class APISDKManager : MonoBehaviour
         RewardedVideoMan.Initialise();
         purchaseHandler.SetupPurchasing();
 
-        StartCoroutine(authenticationGameInit.Init());
+        // the social platform signs the player in first (and sets the analytics platform), then Firebase signs in as that player
         socialHandler.SetupSocial();
+        StartCoroutine(authenticationGameInit.Init());
     }
 
     private void OnApplicationPause(bool isPaused)

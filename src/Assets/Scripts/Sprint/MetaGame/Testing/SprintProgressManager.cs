@@ -149,8 +149,8 @@ public class SprintProgressManager : MonoBehaviour
 
             StickPlayerPrefs.DeleteKey(FormatString("SprintUnlocked_", sprintID));
             StickPlayerPrefs.DeleteKey(FormatString("BestSprintPlacing_", sprintID));
-            StickPlayerPrefs.DeleteKey(FormatString("PersonalBest_", sprintID));
-            StickPlayerPrefs.DeleteKey(FormatString("PersonalBestEarnDateTime_", sprintID));
+            StickPlayerPrefs.DeleteKey(FormatString("PersonalBest_", sprintData.TrackID));
+            StickPlayerPrefs.DeleteKey(FormatString("PersonalBestEarnDateTime_", sprintData.TrackID));
         }
         StickPlayerPrefs.Save(false);
     }
