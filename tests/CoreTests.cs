@@ -225,6 +225,8 @@ public class CoreTests
         Assert.False(SceneManager.GetSceneByBuildIndex(2).isLoaded);
         Assert.Equal(GameState.Menu, gm.sceneMan.currentGameState);
         Assert.Equal(BGMusic.MenuLoop, gm.soundMan.currentMusic);
+        Assert.True(gm.sceneMan.loadSceneScript.fadeInCanvasGroupRoot_GameToMap.gameObject.activeSelf);
+        Assert.False(gm.sceneMan.loadSceneScript.fadeInCanvasGroupRoot_GameToMap_GachaTrans.gameObject.activeSelf);
 
         gm.sceneMan.PlaySprint(1);
         Assert.True(Play.Until(() => InRace(gm), 20f));

@@ -96,7 +96,7 @@ public class LoadingSceneScript : MonoBehaviour
         }
         else if (SpeedwayGameManager.Instance.sceneMan.currentGameState == GameState.Menu && SpeedwayGameManager.Instance.sceneMan.lastGameState == GameState.Game)
         {
-            if (fadeInCanvasGroupRoot_GameToMap.gameObject.activeInHierarchy)
+            if (SpeedwayGameManager.Instance.rewardsMan.xpBoxCount <= 0)
             {
                 groupRef = fadeInCanvasGroupRoot_GameToMap;
                 fadeInCanvasGroupRoot_LoadingToMap.gameObject.SetActive(false);
