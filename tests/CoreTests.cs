@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>The boot chain (scene 0 to the map), the scene flows between the map and the race, the save, the
 /// daily clock, the dev tools and the outside services started at boot.</summary>
-public class CoreTests
+public partial class CoreTests
 {
     /// <summary>A fresh install launched from scene 0, run until the game manager has loaded the player's data.</summary>
     static SpeedwayGameManager Boot()

@@ -117,6 +117,7 @@ public class RewardManager : MonoBehaviour
 		if (StickPlayerPrefs.HasKey("StickSprintPresetTileVal"))
 		{
 			int @int = StickPlayerPrefs.GetInt("StickSprintPresetTileVal");
+			presetTileIDs.Clear();
 			for (int i = 0; i < @int; i++)
 			{
 				presetTileIDs.Add(StickPlayerPrefs.GetString("StickSprintPresetTileID_" + i));
@@ -164,6 +165,7 @@ public class RewardManager : MonoBehaviour
 		}
 		stickTokensPerGachaAmount = int.Parse(StickJsonData.Constants.Get("gacha_sticktokens_value").Value);
 		xpBoxCount = StickPlayerPrefs.GetInt("StickSprintXPBoxVal");
+		toBeAwardedBoxes.Clear();
 		for (int j = 0; StickPlayerPrefs.HasKey(string.Format("StickSprintBoxAwards_{0}", j)); j++)
 		{
 			toBeAwardedBoxes.Add(StickPlayerPrefs.GetString(string.Format("StickSprintBoxAwards_{0}", j)));
@@ -209,6 +211,7 @@ public class RewardManager : MonoBehaviour
 		boxOpenCostPerMin = float.Parse(StickJsonData.Constants.Get("box_open_cost").Value);
 		nextDailyCollectionTime = StickPlayerPrefs.GetDate("LastDailyBoxCollectionTime", DateTime.MinValue);
 		UpdateDailyCollection();
+		skinDisplayData.Clear();
 		for (int l = 0; l < skinPartsData.allPartItems.Length; l++)
 		{
 			SkinPartDisplayData skinPartDisplayData = new SkinPartDisplayData();
@@ -296,7 +299,7 @@ public class RewardManager : MonoBehaviour
 	public void AddReward_StoreBox(string boxID)
 	{
 		toBeAwardedBoxes.Add(boxID);
-		StickPlayerPrefs.SetString(string.Format("StickSprintBoxAwards_{0}", toBeAwardedBoxes.Count - 1), "box_store_03");
+		StickPlayerPrefs.SetString(string.Format("StickSprintBoxAwards_{0}", toBeAwardedBoxes.Count - 1), boxID);
 		StickPlayerPrefs.Save();
 	}
 
@@ -386,6 +389,7 @@ public class RewardManager : MonoBehaviour
 		int num = skinPart.currentNumber - skinPart.skinData.PartTotals;
 		int addAmount = num * skinPart.skinData.ConversionRate;
 		AddReward(RewardType.Soft_Currency, addAmount);
+		skinPart.currentNumber = skinPart.skinData.PartTotals;
 	}
 
 	public bool CheckTokensForGacha()

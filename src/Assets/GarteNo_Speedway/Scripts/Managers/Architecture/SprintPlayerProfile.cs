@@ -180,6 +180,18 @@ public class SprintPlayerProfile : MonoBehaviour
         {
             ownedVehicleSkinIDs.Add(skinID);
             StickPlayerPrefs.SetString("OwnedVehicleSkin_" + (ownedVehicleSkinIDs.Count - 1), skinID);
+
+            // an owned skin has all of its parts: a part found after that turns into soft currency
+            ResourceSkinsData skinData = StickJsonData.Skins.GetData<ResourceSkinsData>(skinID);
+            if (skinData != null && StickPlayerPrefs.GetInt("VehicleParts_" + skinID) < skinData.PartTotals)
+            {
+                StickPlayerPrefs.SetInt("VehicleParts_" + skinID, skinData.PartTotals);
+                SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinID);
+                if (parts != null)
+                {
+                    parts.currentNumber = skinData.PartTotals;
+                }
+            }
             StickPlayerPrefs.Save();
         }
     }
