@@ -4,6 +4,13 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    /// <summary>The map scene's objects of the core area: the dev options and the main menu's notices.</summary>
+    static void BuildMapCore()
+    {
+        BuildMapDevOptions();
+        BuildMapNotifications();
+    }
+
     /// <summary>The map's dev options: a button opening the dev panel, and the panel's buttons (hidden in a release build).</summary>
     static void BuildMapDevOptions()
     {
@@ -21,6 +28,19 @@ public static partial class Scenes
         GameObject video = DevButton(panel, "VideoEncodingButton").gameObject;
         video.GetComponent<Button>().onClick.AddListener(dev.ToggleInEditorVideoEncoding);
         Set(dev, "_inEditorVideoEncodingLabel", DevChild(video, "Label").AddComponent<TextMeshProUGUI>());
+    }
+
+    /// <summary>The main menu's notices: the one shown after an update changed the player's map (version 3).</summary>
+    static void BuildMapNotifications()
+    {
+        NotificationsUI notices = new GameObject("NotificationsUI", typeof(RectTransform)).AddComponent<NotificationsUI>();
+        GameObject mapChanged = DevChild(notices.gameObject, "MapChangedNotification");
+        mapChanged.SetActive(false);
+        SingleNotificationUI notice = mapChanged.AddComponent<SingleNotificationUI>();
+        notice.notificationID = "map_changed";
+        notice.versionUpdatedTo = 3;
+        DevChild(mapChanged, "Message").AddComponent<TextMeshProUGUI>().text = "The map has changed: tiles that no longer fit are back in your inventory.";
+        notices.allNotifications = new[] { notice };
     }
 
     static GameObject DevChild(GameObject parent, string name)

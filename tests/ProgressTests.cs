@@ -237,4 +237,259 @@ public partial class CoreTests
         Rewards.SetupActiveDailyDeals();
         Assert.Equal(deals, Rewards.activeDailyDeals);
     }
+
+    /// <summary>Saved keys of a player who won Shortlands' rookie sprint and holds a best run of its track, so that
+    /// its head to head event can run (with the event given, as saved by an earlier session).</summary>
+    static Action ShortlandsWon(string activeEvent = null, double availableInMinutes = 0)
+    {
+        return () =>
+        {
+            StickPlayerPrefs.SetInt("BestSprintPlacing_1", 1);
+            StickPlayerPrefs.SetString("pb_GhostData_1", JsonUtility.ToJson(new GhostData { uniqueTrackId = 1, finishTime = 17.5f }));
+            if (activeEvent == null) return;
+            StickPlayerPrefs.SetString("ActiveSpecialEvent_se1", activeEvent);
+            StickPlayerPrefs.SetDate("se1AvailableTime", DateTime.Now.AddMinutes(availableInMinutes));
+        };
+    }
+
+    static SpecialEventCategoryBase HeadToHead
+    {
+        get { return SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Head_to_Head); }
+    }
+
+    [Fact]
+    public void AStatPastItsTargetMakesItsAchievementReadyAndCollectingPaysItsTierOnce()
+    {
+        SpeedwayGameManager gm = BootOnMap(() => StickPlayerPrefs.SetFloat("TrackedStat_Crashed", 6));
+        AchievementsManager achievements = gm.achievementsManager;
+        Assert.Equal(1, achievements.AchievementsReadyToCollect());
+        int hard = Rewards.hardCurrencyVal;
+
+        gm.sprintPlayerProfile.UpdateStatProgress(StatTrackingActionType.Jump, 10);
+        Assert.Equal(2, achievements.AchievementsReadyToCollect());
+
+        MetaMapManager.Instance.mapUIMan.OpenAchievementsPanel();
+        SingleAchievementUI crashRow = MetaMapManager.Instance.mapUIMan.achievementPanel.allAchievementPrefabs
+            .First(row => row.achieveRef.achieveDataRef.AchievementID == "ach1");
+        HostDevice.Click(crashRow.collectButton.gameObject);
+
+        Assert.True(StickPlayerPrefs.GetBool("AchievementCollected_1_ach1"));
+        Assert.Equal(hard + 10, StickPlayerPrefs.GetInt("HardCurrencyVal"));
+        Assert.Equal(1f, gm.sprintPlayerProfile.GetTrackedStatValue(StatTrackingActionType.Achievements, VehicleType.None, 0));
+        Assert.Equal(1, achievements.AchievementsReadyToCollect());
+        achievements.CollectAchievement(StatTrackingActionType.Crashed);
+        Assert.Equal(hard + 10, StickPlayerPrefs.GetInt("HardCurrencyVal"));
+    }
+
+    [Fact]
+    public void AnAchievementRowShowsItsTitleTargetProgressRewardAndStars()
+    {
+        SpeedwayGameManager gm = BootOnMap(() =>
+        {
+            StickPlayerPrefs.SetFloat("TrackedStat_Crashed", 12);
+            StickPlayerPrefs.SetBool("AchievementCollected_1_ach1", true);
+        });
+
+        MetaMapManager.Instance.mapUIMan.OpenAchievementsPanel();
+        SingleAchievementUI row = MetaMapManager.Instance.mapUIMan.achievementPanel.allAchievementPrefabs
+            .First(r => r.achieveRef.achieveDataRef.AchievementID == "ach1");
+
+        Assert.Equal("Crash Test", row.achievementNameText.text);
+        Assert.Equal("Crash 25 times.", row.achievementDescriptionText.text);
+        Assert.Equal("12/25", row.achievementProgressText.text);
+        Assert.Equal(Rewards.GetCurrencyIconString(RewardType.Hard_Currency) + "20", row.achievementPrizeTokensText.text);
+        Assert.Equal(12f / 25f, row.fillBarImage.fillAmount);
+        Assert.True(row.starEarnedObj_1.activeSelf);
+        Assert.False(row.starEarnedObj_2.activeSelf);
+        Assert.False(row.achievementReadyToCollectObj.activeSelf);
+    }
+
+    [Fact]
+    public void TheSpecialEventCategoriesLoadWithTheirEventsAndMoveOldSaveKeysOver()
+    {
+        SpeedwayGameManager gm = BootOnMap(() =>
+        {
+            StickPlayerPrefs.SetString("ActiveSpecialEvent_RR", "se_rr_1");
+            StickPlayerPrefs.SetDate("RRAvailableTime", DateTime.Now.AddMinutes(10));
+            StickPlayerPrefs.SetString("LastIDs_RR_0", "se_rr_0");
+        });
+        SpecialEventCategoryBase revenge = gm.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race);
+
+        Assert.Equal(StickJsonData.SECategories.DataCount, Enum.GetValues(typeof(RaceFormats)).Cast<RaceFormats>()
+            .Count(f => gm.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(f) != null));
+        Assert.Equal("se_rr_1", revenge.CurrentActiveSE.SprintEventID);
+        Assert.Equal(SpecialEventStatus.Waiting, revenge.CurrentStatus);
+        Assert.Equal(new[] { "se_rr_0" }, revenge.LastIDs);
+        Assert.Equal("se_rr_1", StickPlayerPrefs.GetString("ActiveSpecialEvent_se3"));
+        Assert.False(StickPlayerPrefs.HasKey("ActiveSpecialEvent_RR"));
+        Assert.False(StickPlayerPrefs.HasKey("LastIDs_RR_0"));
+    }
+
+    [Fact]
+    public void ACityThatMeetsTheEventsPrerequisitesGetsTheHeadToHeadEvent()
+    {
+        BootOnMap(ShortlandsWon());
+        CityBaseTileHandler shortlands = MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1");
+
+        SpeedwayGameManager.Instance.eventsMan.specialEventsMan.DetermineCurrentSpecialEvents();
+
+        Assert.Equal("se_h2h_1", HeadToHead.CurrentActiveSE.SprintEventID);
+        Assert.Same(shortlands, HeadToHead.CityRef);
+        Assert.Same(HeadToHead.CurrentActiveSE, shortlands.activeSpecialEvent);
+        Assert.Equal(SpecialEventStatus.Unlocked, HeadToHead.CurrentStatus);
+        Assert.Equal("se_h2h_1", StickPlayerPrefs.GetString("ActiveSpecialEvent_se1"));
+        Assert.True(StickPlayerPrefs.GetBool("Head_to_HeadHasShard"));
+        Assert.Null(SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race).CurrentActiveSE);
+
+        StickPlayerPrefs.DeleteKey("pb_GhostData_1");
+        HeadToHead.ExpireCurrentEvent();
+        SpeedwayGameManager.Instance.eventsMan.specialEventsMan.DetermineCurrentSpecialEvents();
+        Assert.Null(HeadToHead.CurrentActiveSE);
+    }
+
+    /// <summary>The head to head event saved to become available at the given time, loaded as the boot and the map load it.</summary>
+    static void ReloadHeadToHead(DateTime available)
+    {
+        StickPlayerPrefs.SetString("ActiveSpecialEvent_se1", "se_h2h_1");
+        StickPlayerPrefs.SetDate("se1AvailableTime", available);
+        SpeedwayGameManager.Instance.eventsMan.SetupEventsManager();
+        SpeedwayGameManager.Instance.eventsMan.specialEventsMan.DetermineCurrentSpecialEvents();
+    }
+
+    [Fact]
+    public void AWaitingEventUnlocksWhenItsTimeComesAndExpiresAfterItsRun()
+    {
+        BootOnMap(ShortlandsWon("se_h2h_1", 20));
+        Assert.Equal(SpecialEventStatus.Waiting, HeadToHead.CurrentStatus);
+
+        ReloadHeadToHead(DateTime.Now.AddSeconds(0.4));
+        System.Threading.Thread.Sleep(500);
+        Host.Execute("frames 1");
+        Assert.Equal(SpecialEventStatus.Unlocked, HeadToHead.CurrentStatus);
+
+        ReloadHeadToHead(DateTime.Now.AddMinutes(-60).AddSeconds(0.4));
+        Assert.Equal(SpecialEventStatus.Unlocked, HeadToHead.CurrentStatus);
+        System.Threading.Thread.Sleep(500);
+        Host.Execute("frames 1");
+
+        Assert.Null(HeadToHead.CurrentActiveSE);
+        Assert.Equal("se_h2h_1", StickPlayerPrefs.GetString("LastIDs_se1_0"));
+        Assert.False(StickPlayerPrefs.HasKey("ActiveSpecialEvent_se1"));
+        Assert.Null(MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1").activeSpecialEvent);
+    }
+
+    [Fact]
+    public void AWaitingEventCanBeFastTrackedByWatchingAnAd()
+    {
+        BootOnMap(ShortlandsWon("se_h2h_1", 20));
+        CityBaseTileHandler shortlands = MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1");
+        Assert.True(HeadToHead.CanFastTrackWithAd());
+        MetaMapManager.Instance.mapUIMan.cityUIPanel.currentCityRef = shortlands;
+
+        MetaMapManager.Instance.mapUIMan.cityUIPanel.SpeedUpSpecialEventActivation();
+        Host.Execute("frames 2");
+
+        Assert.Equal(SpecialEventStatus.Unlocked, HeadToHead.CurrentStatus);
+        Assert.InRange((DateTime.Now - StickPlayerPrefs.GetDate("se1AvailableTime")).TotalSeconds, 0, 5);
+        Assert.False(HeadToHead.CanFastTrackWithAd());
+    }
+
+    [Fact]
+    public void WinningASpecialEventEndsItAndCountsIt()
+    {
+        SpeedwayGameManager gm = BootOnMap(ShortlandsWon("se_h2h_1", -1));
+        int logged = FirebaseAnalytics.LoggedEvents.Count;
+
+        gm.eventsMan.SetupCurrentSpecialEvent("se_h2h_1");
+        gm.eventsMan.SprintComplete();
+
+        Assert.True(Logged(logged, "Special_Event_Ended", "EventResult", "Stick_Challenge"));
+        Assert.Null(HeadToHead.CurrentActiveSE);
+        Assert.Null(MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1").activeSpecialEvent);
+        Assert.Equal("se_h2h_1", StickPlayerPrefs.GetString("LastIDs_se1_0"));
+        Assert.Equal(1f, gm.sprintPlayerProfile.GetTrackedStatValue(StatTrackingActionType.SpecialEvent1_Complete, VehicleType.None, 0));
+    }
+
+    [Fact]
+    public void TheGlobalHeadToHeadAsksTheServerForAnOpponentAndKeepsItsReply()
+    {
+        SpeedwayGameManager gm = BootOnMap();
+        NewSpecialEventsManager events = gm.eventsMan.specialEventsMan;
+        SpecialEventCategoryBase global = events.GetSpecialEventCategoryForFormat(RaceFormats.Elimination_Race);
+        string server = Play.NewDataDir();
+        System.IO.Directory.CreateDirectory(server + "/api/sprint/social");
+        string reply = "{\"ghostData\":{\"uniqueTrackId\":3,\"finishTime\":16.5}}";
+        System.IO.File.WriteAllText(server + "/api/sprint/social/event", reply);
+        Environment.SetEnvironmentVariable("GAME_SERVER_DIR", server);
+        try
+        {
+            events.SocialChallengeRequest(events.GetSpecialEventForID("se_sc_1"));
+            Host.Execute("frames 2");
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER_DIR", null); }
+
+        KeyValuePair<string, string> sent = UnityEngine.Networking.UnityWebRequest.SentRequests.Last();
+        Assert.Equal("http://www.game-api.example/api/sprint/social/event", sent.Key);
+        Assert.Contains("\"trackId\":3", sent.Value);
+        Assert.Contains("\"pbTime\":17", sent.Value);
+        Assert.Equal(16.5f, global.ReceiveData.ghostData.finishTime);
+        Assert.Equal(reply, StickPlayerPrefs.GetString("social_event_data"));
+
+        events.SocialChallengeRequest(events.GetSpecialEventForID("se_sc_1"));
+        Host.Execute("frames 2");
+        Assert.Equal("FalseData", StickPlayerPrefs.GetString("social_event_data"));
+    }
+
+    [Fact]
+    public void LeavingTheAppSchedulesTheRemindersAndComingBackCancelsThem()
+    {
+        BootOnMap(() =>
+        {
+            StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_pro_01");
+            StickPlayerPrefs.SetString("ActiveSpecialEvent_se1", "se_h2h_1");
+            StickPlayerPrefs.SetDate("se1AvailableTime", DateTime.Now.AddMinutes(20));
+        });
+        int logged = FirebaseAnalytics.LoggedEvents.Count;
+
+        Host.Execute("focus off");
+
+        Func<string, DateTime> at = message => NotificationManager.Scheduled.Single(n => n.Value.Message == StickJsonData.Constants.Get(message).Value).Key;
+        Assert.InRange((at("local_notif_away_week") - DateTime.Now).TotalDays, 6.99, 7);
+        Assert.InRange((at("local_notif_away_day") - DateTime.Now).TotalDays, 0.99, 1);
+        Assert.InRange((at("local_notif_forgot") - DateTime.Now).TotalMinutes, 1439, 1440);
+        Assert.InRange((at("local_notif_specialEvents") - DateTime.Now).TotalMinutes, 19, 20);
+        Assert.All(NotificationManager.Scheduled, n => Assert.Equal("Stick Sprint", n.Value.Title));
+        Assert.Equal(4, StickPlayerPrefs.GetInt("notificationsCount"));
+
+        NotificationManager.TappedCallback = new NotificationCallback { Data = NotificationManager.Scheduled.First(n => n.Value.Message.StartsWith("Your speedway")).Value.CallbackData };
+        Host.Execute("focus on");
+        NotificationManager.TappedCallback = null;
+
+        Assert.Empty(NotificationManager.Scheduled);
+        Assert.True(Logged(logged, "Notification_Open", "NotificationID", "AwayDay"));
+        Host.Quit();
+        Assert.Equal(4, NotificationManager.Scheduled.Count);
+    }
+
+    [Fact]
+    public void AnUpdateThatTookTilesOffTheMapShowsTheMapChangedNotice()
+    {
+        BootOnMap(() =>
+        {
+            StickPlayerPrefs.SetFloat("StickSprintcurrentVersionNumber", 2f);
+            StickPlayerPrefs.SetInt("SprintTileLoc_Type_0_5", 99);
+            StickPlayerPrefs.SetInt("SprintTileLoc_Surf_0_5", 1);
+        });
+
+        Assert.True(StickPlayerPrefs.migrationOccured);
+        Assert.False(StickPlayerPrefs.HasKey("SprintTileLoc_Type_0_5"));
+        Assert.True(Play.Until(() => MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeInHierarchy, 2f));
+        NotificationsUI notices = UnityEngine.Object.FindObjectOfType<NotificationsUI>();
+        SingleNotificationUI shown = notices.GetComponentsInChildren<SingleNotificationUI>().Single(n => n.gameObject.activeSelf);
+        Assert.Equal("map_changed", shown.notificationID);
+
+        shown.DeactivateThisNotificationUI();
+        Host.Execute("frames 1");
+        Assert.DoesNotContain(notices.GetComponentsInChildren<SingleNotificationUI>(), n => n.gameObject.activeSelf);
+    }
 }

@@ -43,7 +43,7 @@ public class AndroidLocalNotification : ISprintLocalNotification
       SmallIcon = NotificationIcon.Coin,
       SmallIconColor = Color.white,
       LargeIcon = "app_icon",
-      CallbackData = notificationData.Title
+      CallbackData = notificationData.ID
     };
 
     NotificationManager.SendCustom(notificationParams);

@@ -10,6 +10,7 @@ public static class MapMigrator
     {
         ResourceMetaTiles mapData = StickJsonData.Maps.GetData<ResourceMetaTiles>(0);
         MetaRoadTileManager roadTileMan = SpeedwayGameManager.Instance.roadTileMan;
+        DidMakeChanges = false;
 
         for (int x = mapData.XMin; x < mapData.XMax; x++)
         {

@@ -57,10 +57,8 @@ public static class StickPlayerPrefs
         }
 
         string savedVersion, currentVersion;
-        if (saved.TryGetValue(VersionKey, out savedVersion) && unsaved.TryGetValue(VersionKey, out currentVersion))
-        {
-            migrationOccured = ParseFloat(savedVersion, 0f) < ParseFloat(currentVersion, 0f);
-        }
+        migrationOccured = saved.TryGetValue(VersionKey, out savedVersion) && unsaved.TryGetValue(VersionKey, out currentVersion)
+            && ParseFloat(savedVersion, 0f) < ParseFloat(currentVersion, 0f);
 
         if (unsavedDeleteAll)
         {

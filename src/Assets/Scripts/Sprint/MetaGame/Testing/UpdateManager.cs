@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UpdateManager : MonoBehaviour
 {
-    public float currentVersionNumber;
+    public float currentVersionNumber = 3f;
 
     public void RunUpdateManager()
     {
