@@ -136,7 +136,7 @@ public partial class CoreTests
     }
 
     [Fact]
-    public void TheDayTicksOverAtMidnightResettingTheDailyDealsAndAdCount()
+    public void TheDayClockCountsToMidnightAndATickResetsTheDailyDealsAndAdCount()
     {
         SpeedwayGameManager gm = BootOnMap(() => StickPlayerPrefs.SetInt("AdsShownToday", 3));
         TimeSpan toMidnight = DateTime.Today.AddDays(1) - DateTime.Now;
@@ -359,9 +359,14 @@ public partial class CoreTests
         GooglePlayGames.PlayGamesPlatform.AchievementSteps.TryGetValue(crash.AchievementGoogle_1, out steps);
 
         gm.sprintPlayerProfile.UpdateStatProgress(StatTrackingActionType.Crashed, 1);
-        gm.apisdkMan.socialHandler.ShowLeaderboard("c_sc_1");
+        TextWriter stdout = Console.Out;
+        var shown = new StringWriter();
+        Console.SetOut(shown);
+        try { gm.apisdkMan.socialHandler.ShowLeaderboard("c_sc_1"); }
+        finally { Console.SetOut(stdout); }
 
         Assert.Equal(steps + 1, GooglePlayGames.PlayGamesPlatform.AchievementSteps[crash.AchievementGoogle_1]);
+        Assert.Contains("leaderboard " + StickJsonData.Cities.GetData<ResourceCityData>("c_sc_1").LB_Google + " would show", shown.ToString());
     }
 
     [Fact]

@@ -176,7 +176,7 @@ public class SpeedwaySceneManager : MonoBehaviour
         if (OnGameStateChanged != null)
             OnGameStateChanged(GameState.Game);
 
-        if (!doReset || SprintGameplayManager.Instance == null)
+        if (!doReset)
         {
             SpeedwayGameManager.Instance.WakeUp();
             Scene gameScene = SceneManager.GetSceneByBuildIndex(2);
