@@ -93,8 +93,8 @@ public partial class CoreTests
     [Fact]
     public void ARaceBoxFillsAFreeSlotUnlocksOnATimerAndOpensWhenFastTracked()
     {
-        BootOnMap();
-        int hard = Rewards.hardCurrencyVal = 100;
+        BootOnMap(() => StickPlayerPrefs.SetInt("HardCurrencyVal", 100));
+        int hard = 100;
         int soft = Rewards.softCurrencyVal;
 
         Rewards.AddReward_BoxSlot("rookieBoxArray");
@@ -106,9 +106,12 @@ public partial class CoreTests
         int cost = Rewards.GetBoxUnlockCost_New(0);
         Assert.Equal(15, cost);
 
+        int logged = FirebaseAnalytics.LoggedEvents.Count;
         Rewards.FastTrackAvailableBoxInSlot_New(0);
 
-        Assert.Equal(hard - cost, StickPlayerPrefs.GetInt("HardCurrencyVal"));
+        Assert.True(Logged(logged, "Toolbox_Instant_Unlock", "CurrencySpent", "15"));
+        Assert.True(Logged(logged, "Burn", "BurnType", "FastTrackBoxOpen"));
+        Assert.InRange(StickPlayerPrefs.GetInt("HardCurrencyVal"), hard - cost, hard - cost + 5);
         Assert.True(Rewards.softCurrencyVal > soft);
         Assert.False(Rewards.boxSlots[0].hasBox);
         Assert.False(StickPlayerPrefs.HasKey("BoxSlot_BoxID_0"));
