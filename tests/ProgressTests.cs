@@ -30,6 +30,8 @@ public partial class CoreTests
             StickPlayerPrefs.SetInt("BoxSlot_BoxType_1", 1);
             StickPlayerPrefs.SetString("StickSprintBoxAwards_0", "box_store_02");
             StickPlayerPrefs.SetInt("VehicleParts_skin_car_3", 2);
+            StickPlayerPrefs.SetInt("StickSprintPresetTileVal", 1);
+            StickPlayerPrefs.SetString("StickSprintPresetTileID_0", "d_s_e");
         });
 
         Assert.Equal(77, Rewards.hardCurrencyVal);
@@ -41,11 +43,12 @@ public partial class CoreTests
         Assert.Equal(new[] { "box_store_02" }, Rewards.toBeAwardedBoxes);
         Assert.Equal(2, Rewards.GetSkinDisplayaData("skin_car_3").currentNumber);
 
-        gm.StartCoroutine(gm.DoLighterReset());
+        MetaMapManager.Instance.ResetDataAndGame();
         Assert.True(Play.Until(() => gm.sceneMan.isAsyncLoading, 5f));
         Assert.True(Play.Until(() => OnMap(gm), 20f));
 
         Assert.Equal(new[] { "box_store_02" }, Rewards.toBeAwardedBoxes);
+        Assert.Equal(new[] { "d_s_e" }, Rewards.presetTileIDs);
         Assert.Equal(StickJsonData.Skins.DataCount, Rewards.skinDisplayData.Count);
     }
 
