@@ -92,7 +92,7 @@ namespace UnityEngine
             Run(ctx);
         }
 
-        static GameObject NewPrefab(string name, Type component, int depth)
+        internal static GameObject NewPrefab(string name, Type component, int depth)
         {
             var go = new GameObject(name, (SceneData)null);
             if (component != null) go.AddComponent(component);
