@@ -1,5 +1,6 @@
-using System;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -24,36 +25,53 @@ public static partial class Scenes
         MapPanels();
         CityPanel();
         MainMenu();
+        StorePage();
     }
 
     // ------------------------------------ { helpers }--------------------------------------------
 
     /// <summary>A child object with a component, named as the inspector field it fills (a UI child under UI).</summary>
-    static T Child<T>(Component parent, string name) where T : Component
+    static T Child<T>(Component parent, string name, bool active = true) where T : Component
     {
         var go = new GameObject(name);
         if (parent.transform is RectTransform) go.AddComponent<RectTransform>();
         go.transform.SetParent(parent.transform, false);
-        return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
+        go.SetActive(active);
+        return typeof(T) == typeof(Transform) || typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
     }
 
-    static GameObject Child(Component parent, string name) { return Child<Transform>(parent, name).gameObject; }
+    static GameObject Child(Component parent, string name, bool active = true) { return Child<Transform>(parent, name, active).gameObject; }
 
-    /// <summary>A button under the parent whose onClick calls the script method, as set in the inspector.</summary>
-    static Button ButtonTo(Component parent, string name, UnityEngine.Events.UnityAction call)
+    /// <summary>A button whose onClick calls the script method, as wired in the inspector.</summary>
+    static Button ButtonTo(Component parent, string name, UnityAction call)
     {
         Button button = Child<Button>(parent, name);
-        button.onClick.AddListener(call);
+        Wire(button, call);
         return button;
     }
+
+    static void Wire(Button button, UnityAction call) { UnityEventTools.AddPersistentListener(button.onClick, call); }
 
     /// <summary>An object reference left empty (None) in the inspector: a reference that compares equal to null.</summary>
     static T None<T>() where T : Component
     {
         var go = new GameObject("None");
         T missing = go.AddComponent<T>();
-        UnityEngine.Object.DestroyImmediate(go);
+        Object.DestroyImmediate(go);
         return missing;
+    }
+
+    /// <summary>A prefab asset with the component (a UI one when ui).</summary>
+    static T Prefab<T>(string name, bool ui = false) where T : Component
+    {
+        return (ui ? EngineLoop.NewPrefab(name, typeof(RectTransform), typeof(T)) : EngineLoop.NewPrefab(name, typeof(T))).GetComponent<T>();
+    }
+
+    static Sprite[] Sprites(params string[] names)
+    {
+        var sprites = new Sprite[names.Length];
+        for (int i = 0; i < names.Length; i++) sprites[i] = new Sprite { name = names[i] };
+        return sprites;
     }
 
     // ------------------------------------ { map world }--------------------------------------------
@@ -76,11 +94,11 @@ public static partial class Scenes
         idle.collectThreshold = 0.9f;
     }
 
-    /// <summary>A city or base: tapped through its touch collider (the stadium's box, over the road tiles), and the camera stands at its hold point when
-    /// its panel is open (looking down at it, the panel below).</summary>
+    /// <summary>A city or base: tapped through its touch collider (the stadium's box, over the road tiles), and
+    /// the camera stands at its hold point when its panel is open (looking down at it, the panel below).</summary>
     static CityBaseTileHandler CityTilePrefab(string name)
     {
-        var city = EngineLoop.NewPrefab(name, typeof(CityBaseTileHandler)).GetComponent<CityBaseTileHandler>();
+        var city = Prefab<CityBaseTileHandler>(name);
         city.touchCollider.transform.localPosition = new Vector3(0f, 1f, 0f);
         city.touchCollider.transform.localScale = new Vector3(1.5f, 2f, 1.5f);
         city.cameraHoldPos.localPosition = new Vector3(0f, 10.6f, -12.6f);
@@ -111,7 +129,8 @@ public static partial class Scenes
 
     // ------------------------------------ { panels }--------------------------------------------
 
-    /// <summary>The map UI's plain screens, each its own object (the constant top bar, settings, gacha).</summary>
+    /// <summary>The map UI's own screens (the constant top bar, settings, gacha), the back-to-map button, the
+    /// reward counters and fly-ins, the helper and the developer buttons.</summary>
     static void MapPanels()
     {
         mapUI.constantPanel = Child<SprintUIScreen>(mapUI, "constantPanel");
@@ -120,11 +139,67 @@ public static partial class Scenes
         mapUI.settingsPanel.screenID = "settings";
         mapUI.gachaPanel = Child<SprintUIScreen>(mapUI, "gachaPanel");
         mapUI.gachaPanel.screenID = "gacha";
+        mapUI.menuButton = ButtonTo(mapUI, "menuButton", mapUI.OpenMainMenu).gameObject;
+
+        var rewards = Child<MetaRewardsUIHandler>(mapUI, "metaRewardsUI");
+        mapManager.metaRewardsUI = rewards;
+        rewards.nutsSpawner = FlyIn(rewards, "nutsSpawner");
+        rewards.nutsSpawner_FromBases = FlyIn(rewards, "nutsSpawner_FromBases");
+        rewards.softCurrencySpawner = FlyIn(rewards, "softCurrencySpawner");
+        rewards.hardCurrencySpawner = FlyIn(rewards, "hardCurrencySpawner");
+        rewards.xpSpawner = FlyIn(rewards, "xpSpawner");
+
+        var helper = Child<HelperPanelUI>(mapUI, "helperPanel", false);
+        mapUI.helperPanel = helper;
+        helper.minPanel = HelperPanel(helper, "minPanel", HelperSizeType.Min, helper.MaximiseHelper);
+        helper.maxPanel = HelperPanel(helper, "maxPanel", HelperSizeType.Max, helper.LongHelperClicked);
+        ButtonTo(helper, "closeButton", helper.HideHelper);
+        ButtonTo(helper.maxPanel.displayObj.transform, "minimiseButton", helper.MinimiseHelper);
+
+        var dev = Child(mapUI, "devParentOBJ");
+        mapUI.devParentOBJ = dev;
+        ButtonTo(dev.transform, "resetDataAndGameButton", mapManager.ResetDataAndGame);
+        ButtonTo(dev.transform, "resetSaveDataButton", mapManager.ResetGameSaveDataOnly);
+        ButtonTo(dev.transform, "unlockAllSkinsButton", mapManager.UnlockAllSkins);
+        ButtonTo(dev.transform, "gainXPButton", mapManager.GainXPForLevel);
+        ButtonTo(dev.transform, "unlockEverythingButton", mapManager.UnlockEverythingDevButton);
+        ButtonTo(dev.transform, "resetDayButton", mapManager.ResetDayButton);
+    }
+
+    /// <summary>A counter's fly-in: tokens spread from where the reward came and count up over about a second.</summary>
+    static NewCurrencySpawnerEffect FlyIn(Component parent, string name)
+    {
+        var spawner = Child<NewCurrencySpawnerEffect>(parent, name);
+        spawner.minTokenVal = 1;
+        spawner.maxTokenVal = 10;
+        spawner.spawnPerTokenNum = 10f;
+        spawner.maxDelayTimer = 0.5f;
+        spawner.textAniTime = 0.5f;
+        spawner.minSpreadToPos = new Vector2(-50f, -50f);
+        spawner.maxSpreadToPos = new Vector2(50f, 50f);
+        return spawner;
+    }
+
+    /// <summary>A helper panel: its text and a tap on it (maximise the short tip, follow the long one).</summary>
+    static HelperUIReferences HelperPanel(HelperPanelUI helper, string name, HelperSizeType size, UnityAction tapped)
+    {
+        Button display = ButtonTo(helper, name, tapped);
+        display.gameObject.SetActive(false);
+        return new HelperUIReferences
+        {
+            helperUIID = name,
+            sizeType = size,
+            displayObj = display.gameObject,
+            helperText = Child<TMPro.TextMeshProUGUI>(display, "helperText"),
+            overlayObj = Child(display, "overlayObj", false),
+            extraText = Child<TMPro.TextMeshProUGUI>(display, "extraText"),
+        };
     }
 
     // ------------------------------------ { city panel }--------------------------------------------
 
-    /// <summary>The city/base panel: its back buttons, race, collect, leaderboard and special event buttons.</summary>
+    /// <summary>The city/base panel: its back button, race, leaderboard, special event and prize layout; the base
+    /// pages with their docks, collect and video buttons.</summary>
     static void CityPanel()
     {
         var panel = Child<CityInfoUI>(mapUI, "cityUIPanel");
@@ -139,11 +214,194 @@ public static partial class Scenes
 
         panel.playPanel = Child(panel, "playPanel");
         ButtonTo(panel.playPanel.transform, "raceButton", panel.RaceCity);
+        Set(panel, "_leaderboardbutton", ButtonTo(panel, "_leaderboardbutton", panel.OpenLeaderboards));
+        panel.slotsFullWarningObj = Child(panel, "slotsFullWarningObj", false);
+        ButtonTo(panel, "slotsFullWarningButton", panel.OpenCloseFullBoxWarning);
+        ButtonTo(panel, "speedUpSpecialEventButton", panel.SpeedUpSpecialEventActivation);
+        ButtonTo(panel, "fastTrackPopupButton", panel.PromptFastTrackPopup);
+
+        panel.baseActivatedObj = Child(panel, "baseActivatedObj");
+        Transform bases = panel.baseActivatedObj.transform;
+        panel.collectButton = ButtonTo(bases, "collectButton", panel.CollectButtonPressed);
+        ButtonTo(bases, "watchVideoButton", panel.WatchVideoForBaseFill);
+        ButtonTo(bases, "leftButton", panel.MoveBaseUILeft);
+        ButtonTo(bases, "rightButton", panel.MoveBaseUIRight);
+        panel.baseUIObjPrefab = BasePagePrefab(panel);
+    }
+
+    /// <summary>A base's page: its six docks (spawned), and the dock upgrade and unlock panels.</summary>
+    static SingleBaseUIObject BasePagePrefab(CityInfoUI panel)
+    {
+        var page = Prefab<SingleBaseUIObject>("baseUIObjPrefab", true);
+        page.doSpawn = true;
+        page.startY = 250f;
+        page.yPerItem = 100f;
+        Wire(page.upgradeButton, panel.PurchaseDockUpgrade);
+        Wire(Child<Button>((RectTransform)Get(page, "_unlockPanel"), "unlockButton"), panel.PurchaseDockUnlock);
+
+        BaseConnectionUIElement dock = Prefab<BaseConnectionUIElement>("baseElementPrefab", true);
+        page.baseElementPrefab = dock;
+        Set(dock, "currentState", BaseStates.NotConnected);
+        Wire(dock.m_openUpgradeCanvas, dock.OpenUpgradePanel);
+        Wire(dock.m_upgradeButton, dock.OpenUpgradePanel);
+        Wire(dock.m_unlockButton, dock.CheckUnlockPurchase);
+        return page;
     }
 
     // ------------------------------------ { main menu }--------------------------------------------
 
+    /// <summary>The main menu over the map: settings button, ratings prompt, off-screen indicators, upsells.</summary>
     static void MainMenu()
     {
+        var menu = Child<MainMenuPanelUI>(mapUI, "mainMenuPanel");
+        mapUI.mainMenuPanel = menu;
+        menu.screenID = "map";
+        menu.mapUIMan = mapUI;
+        menu.settingsButton = ButtonTo(menu, "settingsButton", mapUI.OpenSettingsPage);
+
+        var ratings = Child<RatingsPromptUI>(menu, "ratingsUI", false);
+        menu.ratingsUI = ratings;
+        ButtonTo(ratings, "rateButton", ratings.GoToRatingsPage);
+        ButtonTo(ratings, "closeButton", ratings.ClosePrompt);
+
+        var indicators = Child<OffScreenMapIndicators>(menu, "offScreenIndicators");
+        menu.offScreenIndicators = indicators;
+        indicators.totalIndiesAtOnce = 3;
+        indicators.showSideAmount = 0f;
+        indicators.mainMenuCanvas = Child<RectTransform>(indicators, "mainMenuCanvas");
+        indicators.mainMenuCanvas.sizeDelta = new Vector2(1152f, 2048f);
+        indicators.h2hIndicatorObj = Indicator(indicators, "h2hIndicatorObj", indicators.NavigateToH2HLocation);
+        indicators.erIndicatorObj = Indicator(indicators, "erIndicatorObj", indicators.NavigateToERLocation);
+        indicators.rrIndicatorObj = Indicator(indicators, "rrIndicatorObj", indicators.NavigateToRRLocation);
+        indicators.se4IndicatorObj = Indicator(indicators, "se4IndicatorObj", indicators.NavigateToSE4Location);
+        indicators.notRacedIndicatorObj = Indicator(indicators, "notRacedIndicatorObj", indicators.NavigateToCity);
+        indicators.notRacedTrophies = new[]
+        {
+            Child(indicators.notRacedIndicatorObj, "rookieTrophy", false),
+            Child(indicators.notRacedIndicatorObj, "proTrophy", false),
+            Child(indicators.notRacedIndicatorObj, "eliteTrophy", false),
+        };
+
+        // The upsell popup is a screen of its own over the map (its cooldowns are read when the map opens).
+        var upsells = Child<IAPUpsells>(mapUI, "upsellsScript");
+        menu.upsellsScript = upsells;
+        upsells.screenID = "upsell";
+        upsells.currencyFromPos = new Vector2(540f, 960f);
+        upsells.tokenUpsellObj = Child(upsells, "tokenUpsellObj", false);
+        ButtonTo(upsells.tokenUpsellObj.transform, "buyButton", upsells.AttemptUpsellPurchase);
+        ButtonTo(upsells.tokenUpsellObj.transform, "cancelButton", upsells.CancelUpsell);
+        upsells.boxUpsellObj = Child(upsells, "boxUpsellObj", false);
+        ButtonTo(upsells.boxUpsellObj.transform, "buyButton", upsells.BuyBoxUpsell);
+        ButtonTo(upsells.boxUpsellObj.transform, "cancelButton", upsells.CancelUpsell);
+        upsells.tileUpsellObj = Child(upsells, "tileUpsellObj", false);
+        ButtonTo(upsells.tileUpsellObj.transform, "buyButton", upsells.BuyTileUpsell);
+        ButtonTo(upsells.tileUpsellObj.transform, "cancelButton", upsells.CancelUpsell);
+        upsells.purchasePendingObj = Child(upsells, "purchasePendingObj", false);
+    }
+
+    static RectTransform Indicator(Component parent, string name, UnityAction navigate)
+    {
+        Button indicator = ButtonTo(parent, name, navigate);
+        indicator.gameObject.SetActive(false);
+        return (RectTransform)indicator.transform;
+    }
+
+    // ------------------------------------ { store }--------------------------------------------
+
+    /// <summary>The store page: its sections' lists, item prefabs, popups and layout (a section's height, an
+    /// item's step), and the buttons of each item.</summary>
+    static void StorePage()
+    {
+        var page = Child<StorePageV2>(mapUI, "storePageV2Panel");
+        mapUI.storePageV2Panel = page;
+        page.screenID = "store";
+        page.mapUIMan = mapUI;
+        ButtonTo(page, "backButton", mapUI.CloseStorePage);
+
+        var store = Child<StoreUIV2>(page, "m_tileStoreRef");
+        page.m_tileStoreRef = store;
+        store.storePageRef = page;
+        store.scrollDuration = 0.5f;
+        store.firstStoreItemStartY = 100f;
+        store.extraBottomStorePadding = 200f;
+        store.bundleStoreYLength = 600f;
+        store.dailyStoreYLength = 900f;
+        store.boxesStoreYLength = 700f;
+        store.packsStoreYLength = 600f;
+        store.yPerPack = 250f;
+        store.softCurrency_yPerItem = 200f;
+        store.softCurrencyStoreY_StartLength = 150f;
+        store.hardCurrency_yPerItem = 200f;
+        store.hardCurrencyStoreY_StartLength = 150f;
+        store.softTokenSprites = Sprites("soft_small", "soft_medium", "soft_large");
+        store.hardTokenSprites = Sprites("hard_small", "hard_medium", "hard_large");
+
+        store.bundleStorePlacementParent = Child<RectTransform>(store, "bundleStorePlacementParent");
+        store.singleBundleUI = Child<SingleStoreBundleUI>(store.bundleStorePlacementParent, "singleBundleUI");
+        store.singleBundleUI.doublePrizeXValues = new[] { -110f, 110f };
+        store.singleBundleUI.triplePrizeXValues = new[] { -220f, 0f, 220f };
+        var buyBundle = ButtonTo(store.singleBundleUI, "_purchaseBundle", store.singleBundleUI.AttemptPurchaseBundleDeal);
+        Set(store.singleBundleUI, "_purchaseBundle", buyBundle);
+
+        store.tileStorePlacementParent = Child<RectTransform>(store, "tileStorePlacementParent");
+        store.dailyDealItemUIs = new SingleDailyDealItemUI[9];
+        for (int i = 0; i < store.dailyDealItemUIs.Length; i++)
+        {
+            var deal = Child<SingleDailyDealItemUI>(store.tileStorePlacementParent, "dailyDeal_" + (i + 1));
+            deal.storeUI = store;
+            deal.thisButton = ButtonTo(deal, "thisButton", deal.DailyDealItemClicked);
+            store.dailyDealItemUIs[i] = deal;
+        }
+        store.tileShopPopup = Child<SingleTilePopupStoreUI>(store, "tileShopPopup", false);
+        store.tileShopPopup.storeUI = store;
+        store.tileShopPopup.purchaseButton = ButtonTo(store.tileShopPopup, "purchaseButton", store.tileShopPopup.PurchaseTile);
+        ButtonTo(store.tileShopPopup, "closeButton", store.tileShopPopup.CloseTilePopup);
+
+        store.boxesStorePlacementParent = Child<RectTransform>(store, "boxesStorePlacementParent");
+        store.boxElement_Daily = StoreBox(store, "boxElement_Daily");
+        store.boxElement_1 = StoreBox(store, "boxElement_1");
+        store.boxElement_2 = StoreBox(store, "boxElement_2");
+        store.boxElement_3 = StoreBox(store, "boxElement_3");
+        store.boxesPopupOBJ = Child<StoreBoxPopUps>(store, "boxesPopupOBJ", false);
+        store.boxesPopupOBJ.storeUiRef = store;
+        ButtonTo(store.boxesPopupOBJ, "buyButton", store.boxesPopupOBJ.PurchaseBox);
+        ButtonTo(store.boxesPopupOBJ, "closeButton", store.boxesPopupOBJ.ClosePopUp);
+
+        store.packsStorePlacementParent = Child<RectTransform>(store, "packsStorePlacementParent");
+        store.tilePackParentObj = store.packsStorePlacementParent.gameObject;
+        store.packParentTransform = store.packsStorePlacementParent;
+        store.packUIPrefab = Prefab<StorePackUIElement>("packUIPrefab", true);
+        ButtonTo(store.packUIPrefab, "packButton", store.packUIPrefab.PackButtonClicked);
+        store.tilePackPopup = Child<TileBundlePopupStoreUI>(store, "tilePackPopup", false);
+        store.tilePackPopup.storeUI = store;
+        ButtonTo(store.tilePackPopup, "buyButton", store.tilePackPopup.PurchaseButtonClicked);
+        ButtonTo(store.tilePackPopup, "closeButton", store.tilePackPopup.PopupClosed);
+
+        store.softCurrencyStorePlacementParent = Child<RectTransform>(store, "softCurrencyStorePlacementParent");
+        store.softCurrencyItemParent = store.softCurrencyStorePlacementParent;
+        store.softCurrencyUIPrefab = Prefab<SingleTokenStoreUI>("softCurrencyUIPrefab", true);
+        store.hardCurrencyStorePlacementParent = Child<RectTransform>(store, "hardCurrencyStorePlacementParent");
+        store.hardCurrencyItemParent = store.hardCurrencyStorePlacementParent;
+        store.hardCurrencyUIPrefab = Prefab<SingleTokenStoreUI>("hardCurrencyUIPrefab", true);
+
+        Set(store, "_parentRects", new System.Collections.Generic.List<RectTransform>
+        {
+            store.tileStorePlacementParent, store.boxesStorePlacementParent, store.packsStorePlacementParent,
+            store.softCurrencyStorePlacementParent, store.hardCurrencyStorePlacementParent,
+        });
+    }
+
+    static StoreBoxUIElement StoreBox(StoreUIV2 store, string name)
+    {
+        var box = Child<StoreBoxUIElement>(store.boxesStorePlacementParent, name);
+        box.storeUI = store;
+        ButtonTo(box, "boxButton", box.BoxButtonClicked);
+        ButtonTo(box, "adButton", box.DailyRewardAdWatch);
+        return box;
+    }
+
+    static object Get(object target, string field)
+    {
+        return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }

@@ -27,7 +27,7 @@ namespace UnityEngine
 
         /// <summary>A prefab asset, as a scene builder's inspector holds one: in no scene and inert, its serialized
         /// references filled as a prefab's are; the builder may then set its inspector values.</summary>
-        public static GameObject NewPrefab(string name, Type component) { return SceneReferences.NewPrefab(name, component, 0); }
+        public static GameObject NewPrefab(string name, params Type[] components) { return SceneReferences.NewPrefab(name, components, 0); }
 
         internal static SceneData SceneForNewObjects { get { return SceneManager.s_building ?? SceneManager.ActiveOrDefault; } }
 

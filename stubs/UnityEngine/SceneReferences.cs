@@ -92,10 +92,10 @@ namespace UnityEngine
             Run(ctx);
         }
 
-        internal static GameObject NewPrefab(string name, Type component, int depth)
+        internal static GameObject NewPrefab(string name, Type[] components, int depth)
         {
             var go = new GameObject(name, (SceneData)null);
-            if (component != null) go.AddComponent(component);
+            foreach (Type component in components) go.AddComponent(component);
             var ctx = new Context { prefabRoot = go };
             QueueComponents(ctx, go, depth);
             Run(ctx);
@@ -147,13 +147,13 @@ namespace UnityEngine
             bool prefab = from.asset || fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (type == typeof(GameObject))
             {
-                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, null, from.depth + 1) : null;
+                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, new Type[0], from.depth + 1) : null;
                 return from.owner != null ? NewChild(from.owner, fieldName) : null;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;
-                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, type, from.depth + 1).GetComponent(type) : null;
+                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, new[] { type }, from.depth + 1).GetComponent(type) : null;
                 if (from.owner == null) return null;
                 if (!UnitySerialization.IsEngineType(type))
                 {
@@ -320,7 +320,26 @@ namespace UnityEngine
             }
             object instance = Activator.CreateInstance(value.GetType(), true);
             CopyFields(value, instance, map);
+            FieldInfo persistent = PersistentCalls(value.GetType());
+            if (persistent != null)
+            {
+                // An event's inspector-set listeners: those on the copied object call the copy.
+                var copy = (IList)persistent.GetValue(instance);
+                foreach (Delegate call in (IList)persistent.GetValue(value))
+                {
+                    Object mapped;
+                    copy.Add(call.Target is Object target && map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call);
+                }
+            }
             return instance;
+        }
+
+        static FieldInfo PersistentCalls(Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+                if (t == typeof(Events.UnityEvent) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)))
+                    return t.GetField("m_persistent", BindingFlags.Instance | BindingFlags.NonPublic);
+            return null;
         }
     }
 }
