@@ -15,9 +15,15 @@ public static partial class Scenes
     {
         mapManager = new GameObject("MetaMapManager").AddComponent<MetaMapManager>();
         Roots(typeof(EventSystem));
-        var camera = new GameObject("MapCamera", typeof(Camera), typeof(PhysicsRaycaster)) { tag = "MainCamera" };
-        camera.AddComponent<MetaMapCameraController>().cam = camera.GetComponent<Camera>();
-        mapUI = new GameObject("MapUI", typeof(RectTransform), typeof(GraphicRaycaster), typeof(MetaMapUIManager)).GetComponent<MetaMapUIManager>();
+        // The map's world, camera and menus, switched off while a race is on.
+        mapManager.menuRoot = new GameObject("MenuRoot").AddComponent<MenuRootHandler>();
+        var camera = Child<Camera>(mapManager.menuRoot, "MapCamera");
+        camera.tag = "MainCamera";
+        camera.gameObject.AddComponent<PhysicsRaycaster>();
+        camera.gameObject.AddComponent<MetaMapCameraController>().cam = camera;
+        var ui = Child<RectTransform>(mapManager.menuRoot, "MapUI");
+        ui.gameObject.AddComponent<GraphicRaycaster>();
+        mapUI = ui.gameObject.AddComponent<MetaMapUIManager>();
         new GameObject("MenuGarageCamera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion), typeof(MenuGarageCamera));
 
         MapWorld();
@@ -37,7 +43,7 @@ public static partial class Scenes
         if (parent.transform is RectTransform) go.AddComponent<RectTransform>();
         go.transform.SetParent(parent.transform, false);
         go.SetActive(active);
-        return typeof(T) == typeof(Transform) || typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
+        return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
     }
 
     static GameObject Child(Component parent, string name, bool active = true) { return Child<Transform>(parent, name, active).gameObject; }
@@ -76,12 +82,13 @@ public static partial class Scenes
 
     // ------------------------------------ { map world }--------------------------------------------
 
-    /// <summary>The map's cities and bases (spawned from the data by MetaTileBuilder), base taps and the base
-    /// earners' collect threshold.</summary>
+    /// <summary>The map's cities and bases (spawned from the data by MetaTileBuilder) and its road tiles (placed
+    /// under the tile manager), base taps and the base earners' collect threshold.</summary>
     static void MapWorld()
     {
-        var builder = Child<MetaTileBuilder>(mapManager, "metaTileBuilder");
+        var builder = Child<MetaTileBuilder>(mapManager.menuRoot, "metaTileBuilder");
         mapManager.metaTileBuilder = builder;
+        mapManager.grabTileMan = Child<GrabTilePieceManager>(mapManager.menuRoot, "grabTileMan");
         builder.cityTilePrefab = CityTilePrefab("cityTilePrefab");
         builder.baseTilePrefab = CityTilePrefab("baseTilePrefab");
 
