@@ -66,6 +66,69 @@ public class MapTests
     }
 
     [Fact]
+    public void CityShowsItsTierTrophiesAndStadiumAndAnUnjoinedBaseIsGrey()
+    {
+        LaunchMap(() =>
+        {
+            StickPlayerPrefs.SetInt("SprintUnlocked_127", 1);
+            StickPlayerPrefs.SetInt("BestSprintPlacing_127", 1);
+            StickPlayerPrefs.SetInt("SprintUnlocked_128", 1);
+        });
+        CityBaseTileHandler burley = City("c_st_13"), bobbyLake = City("c_sc_10"), base2 = City("b_2");
+
+        Assert.Equal(128, burley.currentSprint.SprintID);
+        Assert.True(burley.rookieDisplayObj.activeSelf);
+        Assert.False(burley.proDisplayObj.activeSelf);
+        Assert.True(burley.cityBaseActiveObj.activeSelf);
+        Assert.Contains(HostDevice.AllObjects(), go => go.name == "sprintTruckStadium" && go.activeSelf && go.transform.parent == burley.transform);
+        Assert.True(bobbyLake.rookieSprint.IsUnlocked);
+        Assert.Equal(28, bobbyLake.currentSprint.SprintID);
+        Assert.True(base2.cityBaseInactiveObj.activeSelf);
+        Assert.True(base2.baseMapObj_grey.activeSelf);
+        Assert.False(base2.baseMapObj.activeSelf);
+    }
+
+    [Fact]
+    public void CitiesJoinTheMainBaseThroughAnyChainOfRoadsAndBases()
+    {
+        MetaMapManager map = LaunchMap();
+
+        Assert.Equal(new[] { "c_sc_1", "b_1", "c_st_13", "c_sr_3", "c_sc_10" }, map.metaTileBuilder.allCitySpawns.Where(c => c.isConnectedToMainBase).Select(c => c.cityBaseID));
+        Assert.Contains(City("c_sc_10").cityBaseConnections, c => c.connectedBase == City("c_sr_3"));
+        Assert.DoesNotContain(City("c_sc_10").cityBaseConnections, c => c.connectedBase == City("c_sc_1"));
+        Assert.False(City("b_2").isConnectedToMainBase);
+    }
+
+    [Fact]
+    public void WithoutTheRoadPastTheMainBaseNoCityIsJoined()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.DeleteKey("SprintTileLoc_Type_-1_6"));
+
+        Assert.Equal(new[] { "c_sc_1" }, map.metaTileBuilder.allCitySpawns.Where(c => c.isConnectedToMainBase).Select(c => c.cityBaseID));
+        Assert.False(City("c_st_13").rookieSprint.IsUnlocked);
+        Assert.True(City("c_st_13").cityBaseInactiveObj.activeSelf);
+    }
+
+    [Fact]
+    public void DeveloperButtonsGiveNutsSkinsAndEveryCity()
+    {
+        MetaMapManager map = LaunchMap();
+        RewardManager rewards = SpeedwayGameManager.Instance.rewardsMan;
+
+        Click("unlockAllSkinsButton");
+        Assert.Equal(rewards.skinDisplayData.Count, SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs.Count);
+
+        Click("unlockEverythingButton");
+        Assert.True(City("b_2").isConnectedToMainBase);
+        Assert.True(City("b_2").wasConnectedToMainBase);
+
+        Click("gainXPButton");
+        EngineLoop.RunFor(3f);
+        Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
+        Assert.Equal(0, rewards.xpBoxCount);
+    }
+
+    [Fact]
     public void TappingAJoinedCityOpensItsPanelAndTheRaceButtonStartsItsRace()
     {
         MetaMapManager map = LaunchMap();
