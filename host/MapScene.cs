@@ -233,6 +233,9 @@ public static partial class Scenes
         ButtonTo(bases, "watchVideoButton", panel.WatchVideoForBaseFill);
         ButtonTo(bases, "leftButton", panel.MoveBaseUILeft);
         ButtonTo(bases, "rightButton", panel.MoveBaseUIRight);
+        panel.scrollSnapRectSetup = Child<ScrollSnapRect>(bases, "scrollSnapRectSetup");
+        panel.scrollSnapRectSetup.Container = Child<RectTransform>(panel.scrollSnapRectSetup, "Container");
+        panel.scrollPanelParent = panel.scrollSnapRectSetup.Container;
         panel.baseUIObjPrefab = BasePagePrefab(panel);
     }
 

@@ -149,6 +149,118 @@ public class MapTests
         Assert.True(StickPlayerPrefs.HasKey("CityLastPlayedTimestamp_c_st_13"));
     }
 
+    /// <summary>The base b_1's earners, each holding the amount given (left for a long time when it is the cap).</summary>
+    static void BaseEarnings(params float[] amounts)
+    {
+        string[] cities = { "c_sc_1", "c_st_13", "c_sr_3", "c_sc_10" };
+        for (int i = 0; i < amounts.Length; i++)
+        {
+            StickPlayerPrefs.SetFloat("CurrentIdleEarn_" + cities[i] + "_b_1", amounts[i]);
+            StickPlayerPrefs.SetDate("IdleStartTimer_" + cities[i] + "_b_1", DateTime.Now);
+            StickPlayerPrefs.SetDate("LastEarnTimer_" + cities[i] + "_b_1", DateTime.Now);
+        }
+    }
+
+    static SingleBaseUIObject OpenBase(MetaMapManager map)
+    {
+        TapOnMap(City("b_1").transform.position);
+        Assert.True(map.mapUIMan.cityUIPanel.baseActivatedObj.activeSelf);
+        return map.mapUIMan.cityUIPanel.BaseUIOBJ.Single();
+    }
+
+    [Fact]
+    public void TappingABaseOpensItsPageWithADockPerJoinedCity()
+    {
+        MetaMapManager map = LaunchMap(() => BaseEarnings(10f, 20f, 0f, 0f));
+
+        SingleBaseUIObject page = OpenBase(map);
+
+        Assert.False(map.mapUIMan.cityUIPanel.cityActivatedObj.activeSelf);
+        Assert.Equal("Shortlands Base", page.baseNameText.text);
+        Assert.Equal(new[] { BaseStates.ConnectedCanUpgrade, BaseStates.ConnectedCanUpgrade, BaseStates.ConnectedCanUpgrade, BaseStates.ConnectedCanUpgrade, BaseStates.LockedCanUpgrade, BaseStates.LockedCantUpgrade },
+            page.baseConUIElements.Select(d => d.CurrentState));
+        Assert.Equal(new[] { "Shortlands", "Burley", "Wolf Point", "Bobby Lake" }, page.baseConUIElements.Take(4).Select(d => d.connectedCityNameText.text));
+        int earned = City("b_1").allIdleEarners.Sum(e => (int)e.currentEarnedAmount);
+        Assert.InRange(earned, 30, 40);
+        Assert.Equal(earned + "/500", map.mapUIMan.cityUIPanel.totalEarnCollectText.text);
+        Assert.True(map.mapUIMan.cityUIPanel.collectButton.interactable);
+    }
+
+    [Fact]
+    public void TappingAFullBaseCollectsEveryBaseAtOnce()
+    {
+        MetaMapManager map = LaunchMap(() => BaseEarnings(50f, 100f, 150f, 200f));
+
+        TapOnMap(City("b_1").transform.position);
+        EngineLoop.RunFor(3f);
+
+        Assert.False(map.mapUIMan.cityUIPanel.gameObject.activeSelf);
+        Assert.All(City("b_1").allIdleEarners, e => Assert.True(e.currentEarnedAmount < 5f));
+        Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CollectButtonEmptiesTheBasesIntoNuts()
+    {
+        MetaMapManager map = LaunchMap(() => BaseEarnings(3f, 4f, 0f, 0f));
+        OpenBase(map);
+
+        Click("collectButton");
+        EngineLoop.RunFor(5f);
+
+        Assert.InRange(SpeedwayGameManager.Instance.rewardsMan.currentXPVal, 7, 9);
+        Assert.All(City("b_1").allIdleEarners, e => Assert.True(e.currentEarnedAmount < 5f));
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Key == "Bases_Collected");
+        Assert.True(map.mapUIMan.cityUIPanel.backButtons[0].activeSelf);
+    }
+
+    [Fact]
+    public void UpgradingADockSpendsItsCostAndRaisesItsCap()
+    {
+        MetaMapManager map = LaunchMap();
+        SingleBaseUIObject page = OpenBase(map);
+        BaseConnectionUIElement dock = page.baseConUIElements[0];
+
+        HostDevice.Click(dock.m_upgradeButton.gameObject);
+        Assert.True(page.upgradePanel.activeSelf);
+        HostDevice.Click(page.upgradeButton.gameObject);
+        EngineLoop.RunFor(2f);
+
+        Assert.Equal(300, SpeedwayGameManager.Instance.rewardsMan.softCurrencyVal);
+        Assert.Equal(2, StickPlayerPrefs.GetInt("b_1_dock_unlocks_1"));
+        Assert.Equal(100f, City("b_1").allIdleEarners[0].earningCap);
+        Assert.Equal("2", dock.dockLevelText.text);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Key == "Base_Dock_Upgraded");
+    }
+
+    [Fact]
+    public void ADockThePlayerCannotAffordOffersTheStore()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetInt("SoftCurrencyVal", 100));
+        SingleBaseUIObject page = OpenBase(map);
+
+        HostDevice.Click(page.baseConUIElements[4].m_unlockButton.gameObject);
+        Assert.True(map.metaRewardsUI.gotoStorePanel.activeSelf);
+        Assert.False(((RectTransform)typeof(SingleBaseUIObject).GetField("_unlockPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).gameObject.activeSelf);
+
+        Click("gotoStoreButton");
+        Assert.True(map.mapUIMan.storePageV2Panel.gameObject.activeSelf);
+        Assert.Equal(0, StickPlayerPrefs.GetInt("b_1_dock_unlocks_5"));
+    }
+
+    [Fact]
+    public void WatchingAVideoFillsTheOpenBase()
+    {
+        MetaMapManager map = LaunchMap();
+        OpenBase(map);
+
+        float[] before = City("b_1").allIdleEarners.Select(e => e.currentEarnedAmount).ToArray();
+        Click("watchVideoButton");
+
+        Assert.Equal(before.Select(b => b + map.idleMan.flatEarningAmount), City("b_1").allIdleEarners.Select(e => e.currentEarnedAmount));
+        Assert.True(StickPlayerPrefs.HasKey("LastRVidWatchTime_auto_fill_base"));
+    }
+
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
     /// the race's end does (the race scene passes the sprint, the result is saved, the map is opened).</summary>
     static void RaceAndReturn(CityBaseTileHandler city, bool win)
