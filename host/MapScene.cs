@@ -59,12 +59,21 @@ public static partial class Scenes
     static void Wire(Button button, UnityAction call) { UnityEventTools.AddPersistentListener(button.onClick, call); }
 
     /// <summary>An object reference left empty (None) in the inspector: a reference that compares equal to null.</summary>
-    static T None<T>() where T : Component
+    static T None<T>() where T : Object
     {
-        var go = new GameObject("None");
-        T missing = go.AddComponent<T>();
-        Object.DestroyImmediate(go);
-        return missing;
+        Object missing;
+        if (typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
+        {
+            missing = ScriptableObject.CreateInstance(typeof(T));
+            Object.DestroyImmediate(missing);
+        }
+        else
+        {
+            var go = new GameObject("None");
+            missing = go.AddComponent(typeof(T));
+            Object.DestroyImmediate(go);
+        }
+        return (T)missing;
     }
 
     /// <summary>A prefab asset with the component (a UI one when ui).</summary>
@@ -106,6 +115,8 @@ public static partial class Scenes
     static CityBaseTileHandler CityTilePrefab(string name)
     {
         var city = Prefab<CityBaseTileHandler>(name);
+        city.currentSprint = None<ResourceSprintData>();
+        city.activeSpecialEvent = None<ResourceSprintData>();
         city.touchCollider.transform.localPosition = new Vector3(0f, 1f, 0f);
         city.touchCollider.transform.localScale = new Vector3(1.5f, 2f, 1.5f);
         city.cameraHoldPos.localPosition = new Vector3(0f, 10.6f, -12.6f);
@@ -219,13 +230,23 @@ public static partial class Scenes
         panel.doublePrizeXValues = new[] { -110f, 110f };
         panel.triplePrizeXValues = new[] { -220f, 0f, 220f };
 
+        // Shown only for a special event in the city, or while one waits.
+        panel.specialEventUIObj = Child(panel, "specialEventUIObj", false);
+        panel.sePendingPanel_opp = Child(panel, "sePendingPanel_opp", false);
+        panel.sePendingPanel_opp_video = Child(panel, "sePendingPanel_opp_video", false);
+        panel.sePendingPanel_pb = Child(panel, "sePendingPanel_pb", false);
+        panel.sePendingPanel_pb_video = Child(panel, "sePendingPanel_pb_video", false);
+        panel.pbFirstRevealPanel = Child(panel, "pbFirstRevealPanel", false);
+
         panel.playPanel = Child(panel, "playPanel");
         ButtonTo(panel.playPanel.transform, "raceButton", panel.RaceCity);
         Set(panel, "_leaderboardbutton", ButtonTo(panel, "_leaderboardbutton", panel.OpenLeaderboards));
         panel.slotsFullWarningObj = Child(panel, "slotsFullWarningObj", false);
         ButtonTo(panel, "slotsFullWarningButton", panel.OpenCloseFullBoxWarning);
-        ButtonTo(panel, "speedUpSpecialEventButton", panel.SpeedUpSpecialEventActivation);
-        ButtonTo(panel, "fastTrackPopupButton", panel.PromptFastTrackPopup);
+        ButtonTo(panel.sePendingPanel_opp_video.transform, "speedUpButton", panel.SpeedUpSpecialEventActivation);
+        ButtonTo(panel.sePendingPanel_pb_video.transform, "speedUpButton", panel.SpeedUpSpecialEventActivation);
+        ButtonTo(panel.sePendingPanel_opp.transform, "fastTrackPopupButton", panel.PromptFastTrackPopup);
+        ButtonTo(panel.sePendingPanel_pb.transform, "fastTrackPopupButton", panel.PromptFastTrackPopup);
 
         panel.baseActivatedObj = Child(panel, "baseActivatedObj");
         Transform bases = panel.baseActivatedObj.transform;

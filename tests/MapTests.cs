@@ -261,6 +261,105 @@ public class MapTests
         Assert.True(StickPlayerPrefs.HasKey("LastRVidWatchTime_auto_fill_base"));
     }
 
+    [Fact]
+    public void CityPanelShowsTheOpponentAndUpToThreePrizesInARow()
+    {
+        MetaMapManager map = LaunchMap();
+        CityInfoUI panel = map.mapUIMan.cityUIPanel;
+
+        TapOnMap(City("c_sr_3").transform.position);
+
+        Assert.Equal("Wolf Point", panel.cityBaseNameActivatedText.text);
+        Assert.Equal("Sprint Racer", panel.currentSprintVehicleText.text);
+        Assert.True(panel.rookiePanel.activeSelf);
+        Assert.False(panel.proPanel.activeSelf);
+        Assert.Equal("Ruby", panel.rookieDriverUI.driverFirstNameText.text);
+        Assert.True(panel.playPanel.activeSelf);
+        Assert.True(panel.boxPrizeObj.activeSelf);
+        Assert.Equal("50", panel.softCurrencyText.text);
+        Assert.True(panel.nutsPrizeObj.activeSelf);
+        Assert.False(panel.xpPrizeObj.activeSelf);
+        Assert.True(panel.triplePrizePlusObj.activeSelf);
+        Assert.Equal(new Vector2(220f, 0f), panel.nutsPrizeObj.GetComponent<RectTransform>().anchoredPosition);
+
+        Host.Execute("key Escape");
+        EngineLoop.RunFor(1f);
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.True(map.mapUIMan.mainMenuPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ACityWonAtEveryTierShowsThePersonalBestAndWhenItWasSet()
+    {
+        MetaMapManager map = LaunchMap(() =>
+        {
+            foreach (int sprint in new[] { 127, 128, 129 })
+            {
+                StickPlayerPrefs.SetInt("SprintUnlocked_" + sprint, 1);
+                StickPlayerPrefs.SetInt("BestSprintPlacing_" + sprint, 1);
+            }
+            StickPlayerPrefs.SetFloat("PersonalBest_2", 17.35f);
+            StickPlayerPrefs.SetString("PersonalBestEarnDateTime_2", DateTime.Now.AddDays(-3).AddHours(-1).ToBinary().ToString());
+        });
+        CityInfoUI panel = map.mapUIMan.cityUIPanel;
+
+        TapOnMap(City("c_st_13").transform.position);
+
+        Assert.True(panel.pbRacePanel.activeSelf);
+        Assert.False(panel.oppPanel.activeSelf);
+        Assert.Equal(SpeedwayTime.FloatToTimeString(17.35f), panel.trackPBTimeText.text);
+        Assert.Equal("3 DAYS AGO", panel.trackPBEarnDateTimeText.text);
+        Assert.True(panel.champStar.activeSelf);
+        Assert.False(panel.playPanel.activeSelf);
+        Assert.True(City("c_st_13").champDisplayObj.activeSelf);
+    }
+
+    /// <summary>Rookie races won at three cities (what the revenge race event asks) and Burley's revenge race
+    /// chosen, opening in twenty minutes.</summary>
+    static void RevengeRaceWaitingAtBurley()
+    {
+        foreach (int sprint in new[] { 1, 127, 52 })
+        {
+            StickPlayerPrefs.SetInt("SprintUnlocked_" + sprint, 1);
+            StickPlayerPrefs.SetInt("BestSprintPlacing_" + sprint, 1);
+        }
+        StickPlayerPrefs.SetString("ActiveSpecialEvent_se3", "se_rr_1");
+        StickPlayerPrefs.SetString("LastIDs_se3_0", "se_rr_0");
+        StickPlayerPrefs.SetDate("se3AvailableTime", DateTime.Now.AddMinutes(20));
+    }
+
+    [Fact]
+    public void AWaitingSpecialEventSpedUpByAVideoOpensAndItsRaceStarts()
+    {
+        MetaMapManager map = LaunchMap(RevengeRaceWaitingAtBurley);
+        CityBaseTileHandler burley = City("c_st_13");
+        CityInfoUI panel = map.mapUIMan.cityUIPanel;
+        SpecialEventCategoryBase revenge = SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race);
+        Assert.Equal(SpecialEventStatus.Waiting, revenge.CurrentStatus);
+        Assert.True(burley.activeSpecialEventObj_RR.activeSelf);
+
+        TapOnMap(burley.transform.position);
+        Assert.False(panel.specialEventUIObj.activeSelf);
+        Assert.True(panel.sePendingPanel_pb_video.activeSelf);
+        Assert.True(panel.sePendingIcon_se3_pb_video.activeSelf);
+        Assert.StartsWith("00:19:", panel.seWaitingTimeText_pb_video.text);
+
+        Click("MenuRoot/MapUI/cityUIPanel/sePendingPanel_pb_video/speedUpButton");
+        EngineLoop.RunFor(2f);
+
+        Assert.Equal(SpecialEventStatus.Unlocked, revenge.CurrentStatus);
+        Assert.True(panel.specialEventUIObj.activeSelf);
+        Assert.True(panel.rrObj.activeSelf);
+        Assert.True(panel.rrObj_rookie.activeSelf);
+        Assert.StartsWith("00:59:", panel.seExpiringTimerText.text);
+        Assert.True(burley.specialEventUnlocked);
+
+        Click("MenuRoot/MapUI/cityUIPanel/playPanel/raceButton");
+        Assert.True(Play.Until(() => SprintGameplayManager.Instance != null, 20f));
+        Assert.Equal(SprintGameMode.Special_Event, SpeedwayGameManager.Instance.sceneMan.currentGameMode);
+        Assert.Equal("se_rr_1", SpeedwayGameManager.Instance.eventsMan.currentSpecialEventID);
+    }
+
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
     /// the race's end does (the race scene passes the sprint, the result is saved, the map is opened).</summary>
     static void RaceAndReturn(CityBaseTileHandler city, bool win)
