@@ -360,6 +360,62 @@ public class MapTests
         Assert.Equal("se_rr_1", SpeedwayGameManager.Instance.eventsMan.currentSpecialEventID);
     }
 
+    [Fact]
+    public void TheMapCameraPansWithAFingerZoomsWithTwoAndDoubleTapZoomsToThePlace()
+    {
+        MetaMapManager map = LaunchMap();
+        Transform camera = map.metaCam.transform;
+        Vector3 start = camera.position;
+
+        Host.Execute("drag MapCamera -300 -500");
+        EngineLoop.RunFor(1f);
+        Assert.True(camera.position.x > start.x && camera.position.z > start.z);
+        Assert.Equal(start.y, camera.position.y);
+
+        Host.Execute("drag MapCamera 5000 0");
+        EngineLoop.RunFor(1f);
+        Assert.Equal(-4f, camera.position.x, 3);
+
+        Host.Execute("pinch 600 200");
+        EngineLoop.RunFor(1f);
+        Assert.Equal(50f, map.metaCam.cam.fieldOfView);
+        Assert.Equal(50f, StickPlayerPrefs.GetFloat("CameraZoomLevel", 0f));
+
+        Host.Execute("pinch 200 1200");
+        EngineLoop.RunFor(1f);
+        Assert.Equal(map.metaCam.MinZoomFOV, map.metaCam.cam.fieldOfView);
+
+        Host.Execute("tap 540 900");
+        Host.Execute("tap 540 900");
+        EngineLoop.RunFor(1f);
+        Assert.Equal(map.metaCam.MaxZoomFOV, map.metaCam.cam.fieldOfView);
+    }
+
+    [Fact]
+    public void AnArrowAtTheScreenEdgePointsToTheNextCityToWinAndOpensIt()
+    {
+        MetaMapManager map = LaunchMap(() =>
+        {
+            StickPlayerPrefs.SetInt("SprintUnlocked_1", 1);
+            StickPlayerPrefs.SetInt("BestSprintPlacing_1", 1);
+        });
+        OffScreenMapIndicators indicators = map.mapUIMan.mainMenuPanel.offScreenIndicators;
+        EngineLoop.RunFor(0.5f);
+
+        Assert.True(indicators.notRacedIndicatorObj.gameObject.activeSelf);
+        Assert.True(indicators.notRacedTrophies[0].activeSelf);
+        Assert.Equal(1535f, indicators.notRacedIndicatorObj.anchoredPosition.y);
+
+        Click("notRacedIndicatorObj");
+        Assert.True(map.mapUIMan.cityUIPanel.gameObject.activeSelf);
+        Assert.Same(City("c_st_13"), map.mapUIMan.cityUIPanel.currentCityRef);
+
+        Host.Execute("key Escape");
+        Host.Execute("drag MapCamera 0 -2000");
+        EngineLoop.RunFor(1f);
+        Assert.False(indicators.notRacedIndicatorObj.gameObject.activeSelf);
+    }
+
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
     /// the race's end does (the race scene passes the sprint, the result is saved, the map is opened).</summary>
     static void RaceAndReturn(CityBaseTileHandler city, bool win)

@@ -104,6 +104,27 @@ namespace UnityEngine
             EngineLoop.RunFrame();
         }
 
+        /// <summary>Two fingers on the screen, around its centre, moving from one gap to another over a few frames
+        /// (a pinch when the gap closes, a spread when it opens), then lifted.</summary>
+        public static void Pinch(float fromGap, float toGap)
+        {
+            EventSystem.s_hostDeliversEvents = true;
+            try
+            {
+                Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                for (int i = 0; i <= DragSteps + 1; i++)
+                {
+                    float gap = Mathf.Lerp(fromGap, toGap, Mathf.Clamp01(i / (float)DragSteps));
+                    TouchPhase phase = i == 0 ? TouchPhase.Began : i > DragSteps ? TouchPhase.Ended : TouchPhase.Moved;
+                    Input.s_touches.Clear();
+                    Input.s_touches.Add(new Touch { fingerId = 0, position = centre - new Vector2(0f, gap / 2f), phase = phase, deltaTime = EngineLoop.FrameTime });
+                    Input.s_touches.Add(new Touch { fingerId = 1, position = centre + new Vector2(0f, gap / 2f), phase = phase, deltaTime = EngineLoop.FrameTime });
+                    EngineLoop.RunFrame();
+                }
+            }
+            finally { EventSystem.s_hostDeliversEvents = false; }
+        }
+
         static Vector2 ScreenPosition(GameObject target) { return new Vector2(Screen.width / 2f, Screen.height / 2f); }
 
         static T Handler<T>(GameObject target) where T : class
