@@ -153,6 +153,11 @@ public static partial class Scenes
     {
         mapUI.constantPanel = Child<SprintUIScreen>(mapUI, "constantPanel");
         mapUI.constantPanel.screenID = "constant";
+        mapUI.constantPanel.allScreenAnimations = new[]
+        {
+            new SprintUIScreenAnimations { enableAnimation = Child<SprintUIAnimationScript>(mapUI.constantPanel, "enableAnimation") },
+        };
+        mapUI.constantPanel.allScreenAnimations[0].enableAnimation.animationTimer = 0.25f;
         mapUI.settingsPanel = Child<SprintUIScreen>(mapUI, "settingsPanel");
         mapUI.settingsPanel.screenID = "settings";
         mapUI.gachaPanel = Child<SprintUIScreen>(mapUI, "gachaPanel");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -414,6 +415,67 @@ public class MapTests
         Host.Execute("drag MapCamera 0 -2000");
         EngineLoop.RunFor(1f);
         Assert.False(indicators.notRacedIndicatorObj.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheMenuButtonsSwitchPanelsAndTheBackButtonReturnsToTheMap()
+    {
+        MetaMapManager map = LaunchMap();
+        MetaMapUIManager ui = map.mapUIMan;
+
+        Click("storeButton");
+        Assert.True(ui.storePageV2Panel.gameObject.activeSelf);
+        Assert.True(ui.menuButton.activeSelf);
+        Assert.False(map.metaRewardsUI.m_nutsPanel.activeSelf);
+        Assert.False(ui.mainMenuPanel.offScreenIndicators.gameObject.activeSelf);
+
+        Click("menuButton");
+        Assert.False(ui.storePageV2Panel.gameObject.activeSelf);
+        Assert.False(ui.menuButton.activeSelf);
+        Assert.True(map.metaRewardsUI.m_nutsPanel.activeSelf);
+
+        Click("garageButton");
+        Assert.True(ui.garagePanel.gameObject.activeSelf);
+        Assert.Contains(ui.garagePanel, ui.ActivePanels);
+        Click("achievementsButton");
+        Assert.False(ui.garagePanel.gameObject.activeSelf);
+        Assert.True(ui.achievementPanel.gameObject.activeSelf);
+        Click("settingsButton");
+        Assert.True(ui.settingsPanel.gameObject.activeSelf);
+        Assert.False(ui.constantPanel.gameObject.activeSelf);
+        Click("menuButton");
+        Assert.False(ui.settingsPanel.gameObject.activeSelf);
+        Assert.Empty(ui.ActivePanels);
+
+        Click("editModeButton");
+        Assert.True(ui.editUIPanel.gameObject.activeSelf);
+        Assert.False(ui.mainMenuPanel.gameObject.activeSelf);
+        Assert.True(map.metaCam.inEditMode);
+        Assert.False(map.baseClickHandler.canClickOnBase);
+    }
+
+    [Fact]
+    public void TheMainMenuShowsItsBadgesAndTheRatingsPromptOnceTheLevelIsReached()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetInt("PlayerExperience", 250));
+        MainMenuPanelUI menu = map.mapUIMan.mainMenuPanel;
+
+        Assert.Equal(3, SpeedwayGameManager.Instance.sprintPlayerProfile.currentLevel);
+        Assert.True(menu.dailyBoxNotif.activeSelf);
+        Assert.True(menu.boxSlotUI.gameObject.activeSelf);
+        Assert.True(menu.ratingsUI.gameObject.activeSelf);
+        Assert.True(StickPlayerPrefs.GetBool("RatingsPromptShown_1"));
+
+        var output = new System.IO.StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try { Click("rateButton"); }
+        finally { Console.SetOut(console); }
+        Assert.Contains("OpenURL: market://details?id=com.example.sprintgame", output.ToString());
+        Assert.False(menu.ratingsUI.gameObject.activeSelf);
+
+        Click("menuButton");
+        Assert.False(menu.ratingsUI.gameObject.activeSelf);
     }
 
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
