@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -117,7 +118,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in UnitySerialization.Fields(item.target.GetType()))
                 {
                     object value = f.GetValue(item.target);
-                    if (value == null)
+                    if (value == null || (value is IList empty && empty.Count == 0 && AssetsOfType(ElementType(f.FieldType)).Count > 0))
                     {
                         value = Make(ctx, f.FieldType, f.Name, item);
                         if (value != null) f.SetValue(item.target, value);
@@ -140,8 +141,22 @@ namespace UnityEngine
         static object Make(Context ctx, Type type, string fieldName, Item from)
         {
             if (type == typeof(string)) return "";
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (typeof(IList).IsAssignableFrom(type)) return Activator.CreateInstance(type);
+            if (type.IsArray)
+            {
+                // A list of data assets that a folder of them ships for (Resources/<TypeName>/), as an inspector
+                // list holds them; any other list starts empty.
+                List<Object> assets = AssetsOfType(type.GetElementType());
+                Array array = Array.CreateInstance(type.GetElementType(), assets.Count);
+                for (int i = 0; i < assets.Count; i++) array.SetValue(assets[i], i);
+                return array;
+            }
+            if (typeof(IList).IsAssignableFrom(type))
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                if (type.IsGenericType)
+                    foreach (Object asset in AssetsOfType(type.GetGenericArguments()[0])) list.Add(asset);
+                return list;
+            }
             if (type.IsValueType) return null;
             if (type == typeof(AnimationCurve)) return AnimationCurve.Linear(0f, 0f, 1f, 1f);
             bool prefab = from.asset || fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -187,6 +202,27 @@ namespace UnityEngine
                 return instance;
             }
             return null;
+        }
+
+        static Type ElementType(Type listType)
+        {
+            return listType.IsArray ? listType.GetElementType() : listType.IsGenericType ? listType.GetGenericArguments()[0] : typeof(object);
+        }
+
+        static readonly Dictionary<Type, string[]> s_assetFiles = new Dictionary<Type, string[]>();
+
+        static List<Object> AssetsOfType(Type type)
+        {
+            string[] files;
+            if (!s_assetFiles.TryGetValue(type, out files))
+            {
+                string folder = Path.Combine(Resources.Folder, type.Name);
+                files = typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && Directory.Exists(folder)
+                    ? Directory.GetFiles(folder, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(f => f, StringComparer.Ordinal).ToArray()
+                    : new string[0];
+                s_assetFiles[type] = files;
+            }
+            return files.Select(file => Resources.Load(type.Name + "/" + file, type)).ToList();
         }
 
         static GameObject NewChild(GameObject owner, string name)
