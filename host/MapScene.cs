@@ -376,6 +376,10 @@ public static partial class Scenes
         store.singleBundleUI = Child<SingleStoreBundleUI>(store.bundleStorePlacementParent, "singleBundleUI");
         store.singleBundleUI.doublePrizeXValues = new[] { -110f, 110f };
         store.singleBundleUI.triplePrizeXValues = new[] { -220f, 0f, 220f };
+        Set(store.singleBundleUI, "_tilesPerRow", 5);
+        Set(store.singleBundleUI, "_xSeperation", new Vector2(70f, 50f));
+        Set(store.singleBundleUI, "_ySeperation", 60f);
+        Set(store.singleBundleUI, "_scalePerTile", new Vector2(1f, 0.7f));
         var buyBundle = ButtonTo(store.singleBundleUI, "_purchaseBundle", store.singleBundleUI.AttemptPurchaseBundleDeal);
         Set(store.singleBundleUI, "_purchaseBundle", buyBundle);
 
@@ -390,6 +394,14 @@ public static partial class Scenes
         }
         store.tileShopPopup = Child<SingleTilePopupStoreUI>(store, "tileShopPopup", false);
         store.tileShopPopup.storeUI = store;
+        // The popup shows one to three of the deal's tiles or skin parts, as many as are left.
+        var tilesContainer = Child(store.tileShopPopup, "tilesContainer");
+        Set(store.tileShopPopup, "tilesContainer", tilesContainer);
+        Set(store.tileShopPopup, "tiles", new[] { Child<Tile>(tilesContainer.transform, "tile_1"), Child<Tile>(tilesContainer.transform, "tile_2"), Child<Tile>(tilesContainer.transform, "tile_3") });
+        store.tileShopPopup.skinItemObj = Child(store.tileShopPopup, "skinItemObj");
+        store.tileShopPopup.skinPopupImages = new Image[3];
+        for (int i = 0; i < 3; i++)
+            store.tileShopPopup.skinPopupImages[i] = Child<Image>(Child(store.tileShopPopup.skinItemObj.transform, "skinPart_" + (i + 1)).transform, "image");
         store.tileShopPopup.purchaseButton = ButtonTo(store.tileShopPopup, "purchaseButton", store.tileShopPopup.PurchaseTile);
         ButtonTo(store.tileShopPopup, "closeButton", store.tileShopPopup.CloseTilePopup);
 
@@ -410,6 +422,19 @@ public static partial class Scenes
         ButtonTo(store.packUIPrefab, "packButton", store.packUIPrefab.PackButtonClicked);
         store.tilePackPopup = Child<TileBundlePopupStoreUI>(store, "tilePackPopup", false);
         store.tilePackPopup.storeUI = store;
+        // Room for the largest pack's tiles, each in its place, and a tile flying from each place to the inventory.
+        const int packTiles = 6;
+        var packTileList = new Tile[packTiles];
+        store.tilePackPopup.storeTileParents = new GameObject[packTiles];
+        store.tilePackPopup.movingTiles = new SingleStoreTileMoveStuff[packTiles];
+        for (int i = 0; i < packTiles; i++)
+        {
+            store.tilePackPopup.storeTileParents[i] = Child(store.tilePackPopup, "tilePlace_" + (i + 1));
+            packTileList[i] = Child<Tile>(store.tilePackPopup.storeTileParents[i].transform, "tile");
+            store.tilePackPopup.movingTiles[i] = Child<SingleStoreTileMoveStuff>(store.tilePackPopup, "movingTile_" + (i + 1), false);
+        }
+        Set(store.tilePackPopup, "tiles", packTileList);
+        store.tilePackPopup.inbetweenTileAni = 0.1f;
         ButtonTo(store.tilePackPopup, "buyButton", store.tilePackPopup.PurchaseButtonClicked);
         ButtonTo(store.tilePackPopup, "closeButton", store.tilePackPopup.PopupClosed);
 

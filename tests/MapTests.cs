@@ -13,7 +13,7 @@ public class MapTests
 
     /// <summary>A fresh install past onboarding, with the roads the onboarding lays (every city of the first
     /// sector joined to the main base through b_1), launched until the map's main menu is open.</summary>
-    static MetaMapManager LaunchMap(Action presets = null)
+    internal static MetaMapManager LaunchMap(Action presets = null)
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
         StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.OnBoarding_Completed);
