@@ -111,6 +111,39 @@ public class MapTests
     }
 
     [Fact]
+    public void LayingTheLastRoadToACityJoinsItAndRewardsItsFirstLink()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.DeleteKey("SprintTileLoc_Type_6_9"));
+        CityBaseTileHandler bobbyLake = City("c_sc_10");
+        Assert.False(bobbyLake.isConnectedToMainBase);
+        Assert.False(bobbyLake.rookieSprint.IsUnlocked);
+
+        // In edit mode, a corner road put down beside Bobby Lake, as the tile grabber puts a dropped tile down.
+        Click("editModeButton");
+        GrabTilePieceItem item = map.grabTileMan.GetTilePieceItemOfTypes(GrabTileSurfaceTypes.Dirt, GrabTileRoadTypes.Corner_North);
+        GrabbableTile tile = UnityEngine.Object.Instantiate(item.associatedObj, map.grabTileMan.transform).GetComponent<GrabbableTile>();
+        tile.gameObject.SetActive(true);
+        tile.grabTileMan = map.grabTileMan;
+        tile.tileBuilder = map.metaTileBuilder;
+        tile.ptGrabber = map.playerClicker;
+        tile.thisSurfaceType = GrabTileSurfaceTypes.Dirt;
+        tile.thisTileType = GrabTileRoadTypes.Corner_North;
+        tile.currentXPos = 6;
+        tile.currentYPos = 9;
+        map.grabTileMan.allPlacedTiles.Add(tile);
+        map.metaTileBuilder.CheckAllConnectionsToMain();
+        EngineLoop.RunFor(2f);
+
+        Assert.True(bobbyLake.isConnectedToMainBase);
+        Assert.True(bobbyLake.rookieSprint.IsUnlocked);
+        Assert.Equal(bobbyLake.CityData.XPReward, SpeedwayGameManager.Instance.sprintPlayerProfile.currentExperience);
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Key == "City_Unlocked" && e.Value.Any(p => p.Value == "c_sc_10"));
+        Assert.Equal((int)GrabTileRoadTypes.Corner_North, StickPlayerPrefs.GetInt("SprintTileLoc_Type_6_9"));
+        Assert.True(map.mapUIMan.mainMenuPanel.gameObject.activeSelf);
+        Assert.False(map.metaCam.inEditMode);
+    }
+
+    [Fact]
     public void DeveloperButtonsGiveNutsSkinsAndEveryCity()
     {
         MetaMapManager map = LaunchMap();
@@ -344,6 +377,12 @@ public class MapTests
         Assert.True(panel.sePendingPanel_pb_video.activeSelf);
         Assert.True(panel.sePendingIcon_se3_pb_video.activeSelf);
         Assert.StartsWith("00:19:", panel.seWaitingTimeText_pb_video.text);
+        Assert.True(map.mapUIMan.helperPanel.gameObject.activeSelf);
+        Assert.Equal("A special event is on!", map.mapUIMan.helperPanel.minPanel.helperText.text);
+        Assert.True(map.mapUIMan.helperPanel.rrSpeedUpObj.activeSelf);
+        Click("minPanel");
+        Assert.True(map.mapUIMan.helperPanel.maxPanel.displayObj.activeSelf);
+        Assert.Equal("Race it before the timer runs out.", map.mapUIMan.helperPanel.maxPanel.helperText.text);
 
         Click("MenuRoot/MapUI/cityUIPanel/sePendingPanel_pb_video/speedUpButton");
         EngineLoop.RunFor(2f);
@@ -476,6 +515,34 @@ public class MapTests
 
         Click("menuButton");
         Assert.False(menu.ratingsUI.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ABoxInASlotIsUnlockedFastTrackedAndOpenedFromTheMainMenu()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_rookie_01"));
+        BoxSlotsUI slots = map.mapUIMan.mainMenuPanel.boxSlotUI;
+        BoxSlotUIElement slot = slots.allBoxSlots[0];
+        Assert.Equal(4, slots.allBoxSlots.Length);
+        Assert.True(slot.lockedObj.activeSelf);
+        Assert.Equal("00:15:00", slot.unlockTimeText.text);
+
+        HostDevice.Click(slot.slotButton.gameObject);
+        Assert.True(slots.boxPopup.gameObject.activeSelf);
+        HostDevice.Click(slots.boxPopup.unlockButton.gameObject);
+        Assert.True(slot.unlockingObj.activeSelf);
+        Assert.True(StickPlayerPrefs.HasKey("BoxSlot_OpenTime_0"));
+
+        HostDevice.Click(slot.slotButton.gameObject);
+        Assert.False(slots.boxPopup.unlockButton.gameObject.activeSelf);
+        int tokens = SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal;
+        HostDevice.Click(slots.boxPopup.fastTrackButton.gameObject);
+        EngineLoop.RunFor(1f);
+
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal < tokens);
+        Assert.True(slot.emptyObj.activeSelf);
+        Assert.False(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].hasBox);
+        Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
     }
 
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
