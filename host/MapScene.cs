@@ -147,10 +147,12 @@ public static partial class Scenes
 
     // ------------------------------------ { panels }--------------------------------------------
 
-    /// <summary>The map UI's own screens (the constant top bar, settings, gacha), the back-to-map button, the
-    /// reward counters and fly-ins, the helper and the developer buttons.</summary>
+    /// <summary>The map UI's canvas and own screens (the constant top bar, settings, gacha), the back-to-map button,
+    /// the reward counters and fly-ins, the helper and the developer buttons.</summary>
     static void MapPanels()
     {
+        // The canvas's first child: what the onboarding's map panels are spawned under, over the other screens.
+        mapUI.MainCanvasRect = Child<RectTransform>(mapUI, "MainCanvasRect");
         mapUI.constantPanel = Child<SprintUIScreen>(mapUI, "constantPanel");
         mapUI.constantPanel.screenID = "constant";
         mapUI.constantPanel.allScreenAnimations = new[]

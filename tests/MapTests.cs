@@ -268,6 +268,22 @@ public class MapTests
     }
 
     [Fact]
+    public void UnlockingTheFifthDockSpendsItsPriceAndSavesIt()
+    {
+        MetaMapManager map = LaunchMap();
+        SingleBaseUIObject page = OpenBase(map);
+
+        HostDevice.Click(page.baseConUIElements[4].m_unlockButton.gameObject);
+        Assert.Equal("<sprite=0>500", ((TMPro.TextMeshProUGUI)typeof(SingleBaseUIObject).GetField("_unlockCostText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).text);
+        Click("unlockButton");
+        EngineLoop.RunFor(2f);
+
+        Assert.Equal(0, SpeedwayGameManager.Instance.rewardsMan.softCurrencyVal);
+        Assert.Equal(1, StickPlayerPrefs.GetInt("b_1_dock_unlocks_5"));
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Key == "Base_Dock_Added");
+    }
+
+    [Fact]
     public void ADockThePlayerCannotAffordOffersTheStore()
     {
         MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetInt("SoftCurrencyVal", 100));
@@ -346,6 +362,7 @@ public class MapTests
         Assert.True(panel.champStar.activeSelf);
         Assert.False(panel.playPanel.activeSelf);
         Assert.True(City("c_st_13").champDisplayObj.activeSelf);
+        Assert.True(Shown("MenuRoot/MapUI/cityUIPanel/_leaderboardbutton"));
     }
 
     /// <summary>Rookie races won at three cities (what the revenge race event asks) and Burley's revenge race
