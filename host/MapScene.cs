@@ -454,12 +454,18 @@ public static partial class Scenes
         });
     }
 
+    /// <summary>A store box: its box button shown while it can be had, the daily box's video button while a video
+    /// can give it again, and its countdown while it cannot.</summary>
     static StoreBoxUIElement StoreBox(StoreUIV2 store, string name)
     {
         var box = Child<StoreBoxUIElement>(store.boxesStorePlacementParent, name);
         box.storeUI = store;
-        ButtonTo(box, "boxButton", box.BoxButtonClicked);
-        ButtonTo(box, "adButton", box.DailyRewardAdWatch);
+        box.availableObj = Child(box, "availableObj");
+        ButtonTo(box.availableObj.transform, "boxButton", box.BoxButtonClicked);
+        var adBox = Child(box, "_adAvaliableBox", false);
+        Set(box, "_adAvaliableBox", adBox);
+        ButtonTo(adBox.transform, "adButton", box.DailyRewardAdWatch);
+        box.boxUnavailableObj = Child(box, "boxUnavailableObj", false);
         return box;
     }
 

@@ -89,18 +89,25 @@ public class StoreTests
     }
 
     [Fact]
-    public void AfterTheDailyBoxAVideoGivesAFreeBoxOnce()
+    public void TheDailyBoxIsFreeOnceThenAVideoGivesItOnceMore()
     {
-        MetaMapManager map = MapTests.LaunchMap(() => StickPlayerPrefs.SetDate("LastDailyBoxCollectionTime", DateTime.Now.AddHours(2)));
+        MetaMapManager map = MapTests.LaunchMap();
         StoreUIV2 store = OpenStore(map);
-        Assert.True(map.mapUIMan.mainMenuPanel.dailyBoxNotif.activeSelf);
+        Transform daily = store.boxElement_Daily.transform;
+        Assert.True(daily.Find("availableObj").gameObject.activeSelf);
 
-        Press(store.boxElement_Daily, "adButton");
+        Press(daily, "availableObj/boxButton");
+        Assert.True(Rewards.hasCollectedLastDailyBox);
+        Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
+        EngineLoop.RunFrame();
+        Assert.False(daily.Find("availableObj").gameObject.activeSelf);
+        Assert.True(daily.Find("_adAvaliableBox").gameObject.activeSelf);
 
+        Press(daily, "_adAvaliableBox/adButton");
         Assert.True(StickPlayerPrefs.GetBool("HasWatchedFreeGachaAd"));
         Assert.True(Logged("Rewarded_Video_Viewed", "free_box"));
-        Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
-        Assert.True(store.boxElement_Daily.transform.Find("boxUnavailableObj").gameObject.activeSelf);
+        Assert.True(daily.Find("boxUnavailableObj").gameObject.activeSelf);
+        Assert.StartsWith("23:59:", store.boxElement_Daily.boxAvailableCountdownText.text);
         Assert.False(SpeedwayGameManager.Instance.apisdkMan.RewardedVideoMan.CanWatchRewardedVideo("free_box"));
     }
 
@@ -201,7 +208,7 @@ public class StoreTests
         MetaMapManager map = MapTests.LaunchMap();
         StoreUIV2 store = OpenStore(map);
 
-        Press(store.boxElement_2, "boxButton");
+        Press(store.boxElement_2, "availableObj/boxButton");
         Assert.True(store.boxesPopupOBJ.gameObject.activeSelf);
         Assert.Equal("Titanium Box", store.boxesPopupOBJ.boxNameText.text);
         Press(store.boxesPopupOBJ, "buyButton");
@@ -209,7 +216,7 @@ public class StoreTests
         Assert.Equal(50, Rewards.hardCurrencyVal);
         Press(store.boxesPopupOBJ, "closeButton");
 
-        Press(store.boxElement_1, "boxButton");
+        Press(store.boxElement_1, "availableObj/boxButton");
         Press(store.boxesPopupOBJ, "buyButton");
         Assert.InRange(Rewards.hardCurrencyVal, 30, 35);
         Assert.False(store.boxesPopupOBJ.gameObject.activeSelf);
@@ -261,7 +268,7 @@ public class StoreTests
     {
         MetaMapManager map = MapTests.LaunchMap();
         StoreUIV2 store = OpenStore(map);
-        Press(store.boxElement_1, "boxButton");
+        Press(store.boxElement_1, "availableObj/boxButton");
 
         Host.Execute("key Escape");
         Assert.False(store.boxesPopupOBJ.gameObject.activeSelf);

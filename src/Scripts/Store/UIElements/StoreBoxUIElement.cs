@@ -96,6 +96,7 @@ public class StoreBoxUIElement : MonoBehaviour
         }
         else
         {
+            if (oldDailyBoxActive) setupDailyBox();
             UpdateDailyBoxDisplay();
         }
 
