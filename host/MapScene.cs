@@ -127,11 +127,11 @@ public static partial class Scenes
     // ------------------------------------ { camera }--------------------------------------------
 
     /// <summary>The map camera: 45 degrees down, 15 units from the point it looks at (its zDepth), over the main
-    /// base at first; a steeper, nearer edit view.</summary>
+    /// base at first (with its base and Burley in view); a steeper, nearer edit view.</summary>
     static void MapCamera(MetaMapCameraController metaCam)
     {
-        Set(metaCam, "_minZoomFOV", 35f);
-        Set(metaCam, "_maxZoomFOV", 60f);
+        Set(metaCam, "_minZoomFOV", 45f);
+        Set(metaCam, "_maxZoomFOV", 70f);
         Set(metaCam, "_editorZoomSpeed", 0.1f);
         Set(metaCam, "_mobileZoomSpeed", 0.05f);
         Set(metaCam, "standardViewEulerAngles", new Vector3(45f, 0f, 0f));
@@ -141,7 +141,7 @@ public static partial class Scenes
         ResourceCityData main = StickJsonData.Cities.GetData<ResourceCityData>(mapManager.metaTileBuilder.mainBaseID);
         metaCam.transform.position = new Vector3(main.x, 0f, main.y) + metaCam.startOffset;
         metaCam.transform.eulerAngles = new Vector3(45f, 0f, 0f);
-        metaCam.cam.fieldOfView = 35f;
+        metaCam.cam.fieldOfView = 45f;
         mapManager.metaCam = metaCam;
     }
 

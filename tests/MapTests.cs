@@ -61,7 +61,7 @@ public class MapTests
         Assert.Equal("Burley", City("c_st_13").cityBaseNameActiveText.text);
         Assert.True(map.menuRoot.gameObject.activeSelf);
         Assert.False(SpeedwayGameManager.Instance.sceneMan.loadSceneScript.gameObject.activeSelf);
-        Assert.Equal(35f, map.metaCam.cam.fieldOfView);
+        Assert.Equal(map.metaCam.MinZoomFOV, map.metaCam.cam.fieldOfView);
         Assert.True(map.mapUIMan.constantPanel.gameObject.activeSelf);
         Assert.Empty(map.sectorHandler.k_StaticSectorHolder);
     }
@@ -435,8 +435,8 @@ public class MapTests
 
         Host.Execute("pinch 600 200");
         EngineLoop.RunFor(1f);
-        Assert.Equal(50f, map.metaCam.cam.fieldOfView);
-        Assert.Equal(50f, StickPlayerPrefs.GetFloat("CameraZoomLevel", 0f));
+        Assert.Equal(map.metaCam.MinZoomFOV + 15f, map.metaCam.cam.fieldOfView);
+        Assert.Equal(map.metaCam.MinZoomFOV + 15f, StickPlayerPrefs.GetFloat("CameraZoomLevel", 0f));
 
         Host.Execute("pinch 200 1200");
         EngineLoop.RunFor(1f);
@@ -458,19 +458,20 @@ public class MapTests
         });
         OffScreenMapIndicators indicators = map.mapUIMan.mainMenuPanel.offScreenIndicators;
         EngineLoop.RunFor(0.5f);
+        Assert.False(indicators.notRacedIndicatorObj.gameObject.activeSelf);
 
+        for (int i = 0; i < 2; i++)
+        {
+            Host.Execute("drag MapCamera -1000 0");
+            EngineLoop.RunFor(1f);
+        }
         Assert.True(indicators.notRacedIndicatorObj.gameObject.activeSelf);
         Assert.True(indicators.notRacedTrophies[0].activeSelf);
-        Assert.Equal(1535f, indicators.notRacedIndicatorObj.anchoredPosition.y);
+        Assert.Equal(indicators.offScreenBorderSize, indicators.notRacedIndicatorObj.anchoredPosition.x);
 
         Click("notRacedIndicatorObj");
         Assert.True(map.mapUIMan.cityUIPanel.gameObject.activeSelf);
         Assert.Same(City("c_st_13"), map.mapUIMan.cityUIPanel.currentCityRef);
-
-        Host.Execute("key Escape");
-        Host.Execute("drag MapCamera 0 -2000");
-        EngineLoop.RunFor(1f);
-        Assert.False(indicators.notRacedIndicatorObj.gameObject.activeSelf);
     }
 
     [Fact]
