@@ -48,6 +48,7 @@ public static class Host
             case "click": Click(Find(words[1])); break;
             case "drag": Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3]))); break;
             case "tap": Tap(new Vector2(Number(words[1]), Number(words[2]))); break;
+            case "hold": HostDevice.Hold(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), words.Length > 5 ? new Vector2(Number(words[4]), Number(words[5])) : Vector2.zero); break;
             case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
             case "show": Show(words.Length > 1 ? Find(words[1]) : null); break;
             case "prefs": Prefs(); break;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Firebase.Auth;
+using Firebase.Extensions;
 using Firebase.Storage;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -166,7 +167,7 @@ public class ProgressSyncManager : MonoBehaviour
         m_metadata = null;
 
         reference.GetMetadataAsync()
-            .ContinueWith(OnMetadataResponse);
+            .ContinueWithOnMainThread(OnMetadataResponse);
     }
 
     private bool IsLocalSaveValid()
@@ -269,7 +270,7 @@ public class ProgressSyncManager : MonoBehaviour
         }
 
         // Download the save from the server
-        reference.GetBytesAsync(m_metadata.SizeBytes).ContinueWith(OnBytesSyncResponse);
+        reference.GetBytesAsync(m_metadata.SizeBytes).ContinueWithOnMainThread(OnBytesSyncResponse);
     }
 
     private void OnBytesSyncResponse(Task<byte[]> task)
@@ -450,7 +451,7 @@ public class ProgressSyncManager : MonoBehaviour
         IsUploading = true;
 
         reference.PutBytesAsync(System.Text.Encoding.UTF8.GetBytes(m_jsonToUpload))
-            .ContinueWith(OnFileUploadedResponse);
+            .ContinueWithOnMainThread(OnFileUploadedResponse);
 
         m_jsonToUpload = null;
     }
@@ -483,7 +484,7 @@ public class ProgressSyncManager : MonoBehaviour
         }
 
         // We are deleting this user's file. No one else has permissions to do so
-        reference.DeleteAsync().ContinueWith(task =>
+        reference.DeleteAsync().ContinueWithOnMainThread(task =>
         {
         });
     }

@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         internal static readonly List<AsyncOperation> s_pendingOperations = new List<AsyncOperation>();
+        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_mainThreadActions = new System.Collections.Concurrent.ConcurrentQueue<Action>();
         static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
         /// <summary>Registers a scene of the build: its index, name and the builder that creates its root objects.</summary>
@@ -51,6 +52,12 @@ namespace UnityEngine
             {
                 s_pendingOperations.Remove(op);
                 op.Complete();
+            }
+
+            for (int count = s_mainThreadActions.Count; count > 0 && s_mainThreadActions.TryDequeue(out Action action); count--)
+            {
+                try { action(); }
+                catch (Exception e) { Debug.LogException(e); }
             }
 
             while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
@@ -87,11 +94,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Runs an action on the main thread at the start of the next frame (for the Firebase task continuations).</summary>
+        internal static void RunOnMainThread(Action action) { s_mainThreadActions.Enqueue(action); }
+
         /// <summary>Stand-in only: the player process ends - every object of every scene, DontDestroyOnLoad included,
         /// is destroyed and nothing is left running, so the next load starts as a fresh launch.</summary>
         public static void Shutdown()
         {
             s_pendingOperations.Clear();
+            while (s_mainThreadActions.TryDequeue(out Action _)) { }
             s_destroyQueue.Clear();
             SceneManager.UnloadAll();
             s_coroutines.Clear();

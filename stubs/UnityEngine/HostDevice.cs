@@ -104,6 +104,28 @@ namespace UnityEngine
             EngineLoop.RunFrame();
         }
 
+        /// <summary>A touch held still at the screen position for the given seconds, then slid by delta over a few frames
+        /// and lifted: the press and hold that picks up what stays under the finger. The scene's event system delivers its
+        /// pointer events.</summary>
+        public static void Hold(Vector2 position, float seconds, Vector2 delta)
+        {
+            Touch(position, TouchPhase.Began, Vector2.zero);
+            EngineLoop.RunFrame();
+            for (float held = EngineLoop.FrameTime; held < seconds; held += EngineLoop.FrameTime)
+            {
+                Touch(position, TouchPhase.Stationary, Vector2.zero);
+                EngineLoop.RunFrame();
+            }
+            Vector2 step = delta / DragSteps;
+            for (int i = 1; i <= DragSteps && delta != Vector2.zero; i++)
+            {
+                Touch(position + step * i, TouchPhase.Moved, step);
+                EngineLoop.RunFrame();
+            }
+            Touch(position + delta, TouchPhase.Ended, Vector2.zero);
+            EngineLoop.RunFrame();
+        }
+
         static Vector2 ScreenPosition(GameObject target) { return new Vector2(Screen.width / 2f, Screen.height / 2f); }
 
         static T Handler<T>(GameObject target) where T : class

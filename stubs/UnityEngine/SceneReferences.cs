@@ -203,9 +203,10 @@ namespace UnityEngine
             IEnumerable<GameObject> objects = ctx.prefabRoot != null ? Descendants(ctx.prefabRoot)
                 : ctx.instanceRoot != null ? Descendants(ctx.instanceRoot).Concat(SceneManager.AllSceneObjects())
                 : ctx.scene.AllObjects().Concat(SceneManager.AllSceneObjects());
+            // Of exactly that type: a field of a base class (a SprintUIScreen panel) is not given a subclass's object.
             foreach (GameObject go in objects.ToArray())
             {
-                Component c = go.GetComponent(type);
+                Component c = go.m_components.FirstOrDefault(x => x.GetType() == type);
                 if (c != null) return c;
             }
             return null;

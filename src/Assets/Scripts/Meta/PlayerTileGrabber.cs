@@ -117,6 +117,7 @@ public class PlayerTileGrabber : MonoBehaviour
             {
                 // the tile has left the roads it was part of
                 MetaMapManager.Instance.metaTileBuilder.CheckAllConnectionsToMain();
+                RelinkEarners();
             }
         }
     }
@@ -135,6 +136,29 @@ public class PlayerTileGrabber : MonoBehaviour
         holdingTile = false;
         HideIndicators();
         MetaMapManager.Instance.tileInventory.inventoryUI.LiveUpdateUI();
+
+        if (MetaMapManager.Instance.tileInventory.inventoryUI.inEditView)
+        {
+            RelinkEarners();
+        }
+    }
+
+    /// <summary>
+    /// The roads have changed while editing: the bases' earners are linked again along the roads as they are now, and
+    /// every tile's lines show which roads earn. The helmets go until the edit is saved or reverted.
+    /// </summary>
+    private void RelinkEarners()
+    {
+        IdleEarnManager idleMan = MetaMapManager.Instance.idleMan;
+        idleMan.HelmetManager.DestroyAllHelmets();
+        idleMan.LiveUpdateConnectionsForEarners();
+
+        List<GrabbableTile> placedTiles = MetaMapManager.Instance.grabTileMan.allPlacedTiles;
+        for (int i = 0; i < placedTiles.Count; i++)
+        {
+            bool shownBroken = placedTiles[i].idleEarnIndicators.Exists(x => x.earningState == LineConnectionState.Disconnected);
+            placedTiles[i].grabTileAnimation.UpdateLineAppearance(shownBroken);
+        }
     }
 
     public void AddToUpgrader(GrabbableTile gt)

@@ -200,6 +200,7 @@ public class IdleEarnManager : MonoBehaviour
     public void LiveUpdateConnectionsForEarners()
     {
         allIdleEarners.Clear();
+        allPossibleEarners.Clear();
         resetConnectionChains();
 
         int maxConnections = 0;

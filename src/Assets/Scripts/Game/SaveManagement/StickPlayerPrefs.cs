@@ -89,6 +89,11 @@ public static class StickPlayerPrefs
 
         unsaved.Clear();
         unsavedDeleteAll = false;
+
+        if (uploadToServer && ProgressSyncManager.Instance != null)
+        {
+            ProgressSyncManager.Instance.OnProgressFileSaved(json, forceUpload);
+        }
     }
 
     public static bool HasKey(string key)
