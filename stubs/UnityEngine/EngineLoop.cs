@@ -26,6 +26,10 @@ namespace UnityEngine
         /// <summary>Registers a scene of the build: its index, name and the builder that creates its root objects.</summary>
         public static void RegisterScene(int buildIndex, string name, Action build) { SceneManager.Register(buildIndex, name, build); }
 
+        /// <summary>A prefab asset, as a scene builder's inspector holds one: in no scene and inert, its serialized
+        /// references filled as a prefab's are; the builder may then set its inspector values.</summary>
+        public static GameObject NewPrefab(string name, params Type[] components) { return SceneReferences.NewPrefab(name, components, 0); }
+
         internal static SceneData SceneForNewObjects { get { return SceneManager.s_building ?? SceneManager.ActiveOrDefault; } }
 
         public static void RunFrames(int count)

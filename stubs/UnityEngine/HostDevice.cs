@@ -104,9 +104,9 @@ namespace UnityEngine
             EngineLoop.RunFrame();
         }
 
-        /// <summary>A touch held still at the screen position for the given seconds, then slid by delta over a few frames
-        /// and lifted: the press and hold that picks up what stays under the finger. The scene's event system delivers its
-        /// pointer events.</summary>
+        /// <summary>A touch held still at the screen position for the given seconds, then slid by delta over half a
+        /// second and lifted: the press and hold that picks up what is under the finger and moves it. The scene's event
+        /// system delivers its pointer events.</summary>
         public static void Hold(Vector2 position, float seconds, Vector2 delta)
         {
             Touch(position, TouchPhase.Began, Vector2.zero);
@@ -116,10 +116,10 @@ namespace UnityEngine
                 Touch(position, TouchPhase.Stationary, Vector2.zero);
                 EngineLoop.RunFrame();
             }
-            Vector2 step = delta / DragSteps;
-            for (int i = 1; i <= DragSteps && delta != Vector2.zero; i++)
+            int steps = delta == Vector2.zero ? 0 : Mathf.RoundToInt(0.5f / EngineLoop.FrameTime);
+            for (int i = 1; i <= steps; i++)
             {
-                Touch(position + step * i, TouchPhase.Moved, step);
+                Touch(position + delta * i / steps, TouchPhase.Moved, delta / steps);
                 EngineLoop.RunFrame();
             }
             Touch(position + delta, TouchPhase.Ended, Vector2.zero);

@@ -92,10 +92,10 @@ namespace UnityEngine
             Run(ctx);
         }
 
-        static GameObject NewPrefab(string name, Type component, int depth)
+        internal static GameObject NewPrefab(string name, Type[] components, int depth)
         {
             var go = new GameObject(name, (SceneData)null);
-            if (component != null) go.AddComponent(component);
+            foreach (Type component in components) go.AddComponent(component);
             var ctx = new Context { prefabRoot = go };
             QueueComponents(ctx, go, depth);
             Run(ctx);
@@ -147,13 +147,13 @@ namespace UnityEngine
             bool prefab = from.asset || fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (type == typeof(GameObject))
             {
-                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, null, from.depth + 1) : null;
+                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, new Type[0], from.depth + 1) : null;
                 return from.owner != null ? NewChild(from.owner, fieldName) : null;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;
-                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, type, from.depth + 1).GetComponent(type) : null;
+                if (prefab) return from.depth < MaxDepth ? NewPrefab(fieldName, new[] { type }, from.depth + 1).GetComponent(type) : null;
                 if (from.owner == null) return null;
                 if (!UnitySerialization.IsEngineType(type))
                 {

@@ -66,9 +66,9 @@ public class GrabTilePieceManager : MonoBehaviour
     {
         ResourceMetaTiles tileData = StickJsonData.Maps.GetData<ResourceMetaTiles>(0);
         
-        for (int x = tileData.XMin; x < tileData.XMax; x++)
+        for (int x = tileData.XMin; x <= tileData.XMax; x++)
         {
-            for (int y = tileData.YMin; y < tileData.YMax; y++)
+            for (int y = tileData.YMin; y <= tileData.YMax; y++)
             {
                 int placedTileID = TileDataManager.GetTileTypeID(x, y);
 

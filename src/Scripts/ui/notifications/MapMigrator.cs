@@ -11,9 +11,9 @@ public static class MapMigrator
         ResourceMetaTiles mapData = StickJsonData.Maps.GetData<ResourceMetaTiles>(0);
         MetaRoadTileManager roadTileMan = SpeedwayGameManager.Instance.roadTileMan;
 
-        for (int x = mapData.XMin; x < mapData.XMax; x++)
+        for (int x = mapData.XMin; x <= mapData.XMax; x++)
         {
-            for (int y = UnityEngine.Mathf.Min(mapData.YMin, mapData.YMax); y < UnityEngine.Mathf.Max(mapData.YMin, mapData.YMax); y++)
+            for (int y = mapData.YMin; y <= mapData.YMax; y++)
             {
                 string locType = string.Format("SprintTileLoc_Type_{0}_{1}", x, y);
                 string locSurf = string.Format("SprintTileLoc_Surf_{0}_{1}", x, y);
