@@ -75,11 +75,12 @@ public class TilesTests
         return ScreenOf(x, y) + new Vector2(Screen.width / 8f, -Screen.height / 10f);
     }
 
-    /// <summary>Press and hold on a placed tile, then slide the finger to the screen position and lift it.</summary>
+    /// <summary>Press and hold on a placed tile, then slide the finger to the screen position and lift it (the host's
+    /// hold command).</summary>
     static void HoldAndSlide(GrabbableTile tile, Vector2 to)
     {
         Vector2 from = ScreenOf(tile.currentXPos, tile.currentYPos);
-        HostDevice.Hold(from, 0.5f, to - from);
+        Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "hold {0} {1} 0.5 {2} {3}", from.x, from.y, to.x - from.x, to.y - from.y));
         EngineLoop.RunFrames(2);
     }
 
