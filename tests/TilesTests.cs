@@ -449,6 +449,38 @@ public class TilesTests
     }
 
     [Fact]
+    public void AnEditSaveGoesToTheServerAfterTheUploadIntervalWithTheLatestSave()
+    {
+        float interval = ProgressSyncManager.UploadIntervalInSeconds;
+        ProgressSyncManager.UploadIntervalInSeconds = 10f;    // as the remote config's SaveUploadIntervalInSeconds
+        string server;
+        try
+        {
+            string dir = LaunchOnMap();
+            string uploaded = Path.Combine(dir, "firebase-storage", "savedData", ProgressSyncManager.GetUserId(), "StickSprintSave.stk");
+            EnterEditMode(6f, 7f);
+            HoldAndSlide(TileAt(5, 9), FingerFor(7, 8));
+            HostDevice.Click(Map.tileInventory.inventoryUI.saveButton.gameObject);
+            EnterEditMode(6f, 7f);
+            HoldAndSlide(TileAt(5, 8), FingerFor(6, 8));
+            HostDevice.Click(Map.tileInventory.inventoryUI.saveButton.gameObject);
+
+            EngineLoop.RunFor(5f);
+            Assert.False(File.Exists(uploaded) && File.ReadAllText(uploaded).Contains("SprintTileLoc_Type_7_8"));
+
+            EngineLoop.RunFor(6f);
+            server = File.ReadAllText(uploaded);
+            Assert.Equal(File.GetLastWriteTime(uploaded).ToBinary().ToString(), PlayerPrefs.GetString("ProgressLastUpdated"));
+        }
+        finally
+        {
+            ProgressSyncManager.UploadIntervalInSeconds = interval;
+        }
+        Assert.Contains("SprintTileLoc_Type_7_8", server);
+        Assert.Contains("SprintTileLoc_Type_6_8", server);
+    }
+
+    [Fact]
     public void KeepingTheDevicesOwnSaveDownloadsNothingAndUnansweredAsksAgain()
     {
         string dir = LaunchOnMap();
