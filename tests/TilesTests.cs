@@ -48,11 +48,17 @@ public class TilesTests
         TileDataManager.SetTileData(GrabTileRoadTypes.Straight_East, GrabTileSurfaceTypes.Dirt, -1, 6);
     }
 
-    /// <summary>The edit button's call; the camera then looks down at the cell (as the player pans it there).</summary>
+    /// <summary>The main menu's edit button; the camera then looks down at the cell (as the player pans it there).</summary>
     static void EnterEditMode(float lookX, float lookY)
     {
-        Map.mapUIMan.OpenEditUI();
+        HostDevice.Click(Map.mapUIMan.mainMenuPanel.editModeButton.gameObject);
         EngineLoop.RunFor(1f);
+        Assert.True(Map.tileInventory.inventoryUI.inEditView);
+        LookAt(lookX, lookY);
+    }
+
+    static void LookAt(float lookX, float lookY)
+    {
         Camera cam = Camera.main;
         cam.transform.eulerAngles = new Vector3(60f, 0f, 0f);
         cam.transform.position = new Vector3(lookX, 10f, lookY - 5.77f);
@@ -224,6 +230,28 @@ public class TilesTests
         Assert.False(tile.CanBePlacedAt(4, 8));     // wet ground: dirt roads can't cross it
         Assert.False(tile.CanBePlacedAt(11, 5));    // off the map
         Assert.True(tile.CanBePlacedAt(6, 8));
+    }
+
+    [Fact]
+    public void InTheOnboardingItsTileGoesOnlyToTheCellItIsAskedFor()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
+        StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.Edit_Mode_1);
+        StickPlayerPrefs.SetInt("GrabTileTotal_d_s_e", 3);
+        StickPlayerPrefs.Save();
+        Relaunch();
+        Map.mapUIMan.OpenEditUI();    // as the onboarding's edit step does
+        EngineLoop.RunFor(1f);
+        LookAt(-1f, 5f);
+        InventoryUIButton button = Map.tileInventory.inventoryUI.GetButtonOfTypes(GrabTileSurfaceTypes.Dirt, GrabTileRoadTypes.Straight_East);
+
+        DragOutOfStrip(button, FingerFor(0, 5));
+        Assert.Null(TileAt(0, 5));
+        Assert.Equal(1, Item("d_s_e").numberOfStoredTiles);
+
+        DragOutOfStrip(Map.tileInventory.inventoryUI.GetButtonOfTypes(GrabTileSurfaceTypes.Dirt, GrabTileRoadTypes.Straight_East), FingerFor(-1, 6));
+        Assert.True(TileAt(-1, 6).isOnBoardingTile);
+        Assert.True(Map.metaTileBuilder.GetCityWithID("b_1").isConnectedToMainBase);
     }
 
     // ------------------------------------ { save and revert }--------------------------------------------
