@@ -33,6 +33,7 @@ public static partial class Scenes
         MainMenu();
         StorePage();
         BuildMapCore();
+        BuildMapTiles();
     }
 
     // ------------------------------------ { helpers }--------------------------------------------

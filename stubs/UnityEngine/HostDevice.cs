@@ -125,6 +125,28 @@ namespace UnityEngine
             finally { EventSystem.s_hostDeliversEvents = false; }
         }
 
+        /// <summary>A touch held still at the screen position for the given seconds, then slid by delta over half a
+        /// second and lifted: the press and hold that picks up what is under the finger and moves it. The scene's event
+        /// system delivers its pointer events.</summary>
+        public static void Hold(Vector2 position, float seconds, Vector2 delta)
+        {
+            Touch(position, TouchPhase.Began, Vector2.zero);
+            EngineLoop.RunFrame();
+            for (float held = EngineLoop.FrameTime; held < seconds; held += EngineLoop.FrameTime)
+            {
+                Touch(position, TouchPhase.Stationary, Vector2.zero);
+                EngineLoop.RunFrame();
+            }
+            int steps = delta == Vector2.zero ? 0 : Mathf.RoundToInt(0.5f / EngineLoop.FrameTime);
+            for (int i = 1; i <= steps; i++)
+            {
+                Touch(position + delta * i / steps, TouchPhase.Moved, delta / steps);
+                EngineLoop.RunFrame();
+            }
+            Touch(position + delta, TouchPhase.Ended, Vector2.zero);
+            EngineLoop.RunFrame();
+        }
+
         static Vector2 ScreenPosition(GameObject target) { return new Vector2(Screen.width / 2f, Screen.height / 2f); }
 
         static T Handler<T>(GameObject target) where T : class
