@@ -11,5 +11,6 @@ public static partial class Scenes
         camera.AddComponent<MetaMapCameraController>().cam = camera.GetComponent<Camera>();
         new GameObject("MapUI", typeof(RectTransform), typeof(GraphicRaycaster), typeof(MetaMapUIManager));
         new GameObject("MenuGarageCamera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion), typeof(MenuGarageCamera));
+        BuildMapOnboarding();
     }
 }

@@ -32,5 +32,6 @@ public static partial class Scenes
         new GameObject("ReplayRecorder").AddComponent<ReplayRecorder>();
         GarageManager garage = new GameObject("GarageManager").AddComponent<GarageManager>();
         Set(garage, "vehicleParentObj", body);
+        BuildRaceOnboarding();
     }
 }

@@ -37,6 +37,8 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return m_data != null ? m_data.buildIndex : -1; } }
         public string name { get { return m_data?.name; } }
         public bool isLoaded { get { return m_data != null && m_data.isLoaded; } }
+
+        public GameObject[] GetRootGameObjects() { return m_data != null ? m_data.roots.ToArray() : new GameObject[0]; }
     }
 
     public static class SceneManager

@@ -306,6 +306,8 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
+            if (value is Events.UnityEventBase unityEvent)
+                return unityEvent.CopyPersistent(o => { Object mapped; return map.TryGetValue(o, out mapped) ? mapped : o; });
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);

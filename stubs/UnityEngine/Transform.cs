@@ -151,6 +151,14 @@ namespace UnityEngine
             return current;
         }
 
+        public void SetAsFirstSibling()
+        {
+            List<Transform> siblings = m_parent != null ? m_parent.m_children : null;
+            if (siblings == null) return;
+            siblings.Remove(this);
+            siblings.Insert(0, this);
+        }
+
         public void SetAsLastSibling()
         {
             List<Transform> siblings = m_parent != null ? m_parent.m_children : null;
