@@ -43,7 +43,7 @@ public class OBSection_AchievementCollect : OnBoardingSection
 
                 MetaMapManager.Instance.mapUIMan.CloseAchievementsPanel();
                 MetaMapManager.Instance.mapUIMan.OpenMainMenu(true, false, false);
-                SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, false);
+                SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, true);
                 break;
         }
     }

@@ -46,7 +46,7 @@ public class OBSection_BobbyLakeConnect : OnBoardingSection
 
                 MetaMapManager.Instance.metaRewardsUI.ShowRewardsUI();
 
-            SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, false);
+            SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, true);
                 break;
         }
     }

@@ -61,7 +61,7 @@ public class OBSection_DailyBox : OnBoardingSection
                 MetaMapManager.Instance.mapUIMan.CloseStorePage();
                 MetaMapManager.Instance.mapUIMan.OpenMainMenu(true, false, false);
 
-                SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, false);
+                SpeedwayGameManager.Instance.onBoardingMan.CompleteOBSection(extraOBStepState, true);
                 break;
         }
     }
