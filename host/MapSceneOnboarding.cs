@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +19,73 @@ public static partial class Scenes
 
         BuildOnBoardingPrefabs(SpeedwayGameManager.Instance.onBoardingMan);
         CityUIValues(mapUI);
+        BuildGarage(canvas.scene.GetRootGameObjects(), mapUI);
+    }
+
+    /// <summary>The map's garage: the manager with its pedestal prefab (the three vehicles of a skin, their drivers,
+    /// exhaust flame points and the equip effect), the garage camera moving one pedestal's width per pedestal, and
+    /// the garage panel with the swipe area over the pedestal and the equip button.</summary>
+    static void BuildGarage(GameObject[] roots, GameObject mapUI)
+    {
+        GameObject mapManager = Array.Find(roots, go => go.GetComponent<MetaMapManager>() != null);
+        MenuGarageCamera garageCamera = Array.Find(roots, go => go.GetComponent<MenuGarageCamera>() != null).GetComponent<MenuGarageCamera>();
+
+        var garageObject = new GameObject("garageMan");
+        garageObject.transform.SetParent(mapManager.transform, false);
+        MenuGarageManager garage = garageObject.AddComponent<MenuGarageManager>();
+        garage.pedastalParent = new GameObject("pedastalParent").transform;
+        garage.pedastalParent.SetParent(garageObject.transform, false);
+        garage.garageCamera = garageCamera;
+        garage.pedastalPrefab = Pedestal(garageObject.transform);
+
+        garageCamera.thisCamera = garageCamera.GetComponent<Camera>();
+        garageCamera.thisCamera.enabled = false;
+        garageCamera.xMovePerPedastal = garage.xPerPedastal;
+        garageCamera.transform.localPosition = new Vector3(0f, 2f, -6f);
+
+        var panelObject = new GameObject("garagePanel", typeof(RectTransform));
+        panelObject.transform.SetParent(mapUI.transform, false);
+        GarageMenuPanelUI panel = panelObject.AddComponent<GarageMenuPanelUI>();
+        panel.menuGarageMan = garage;
+        var swipe = new GameObject("SwipePanel", typeof(RectTransform));
+        swipe.transform.SetParent(panelObject.transform, false);
+        swipe.AddComponent<Image>();
+    }
+
+    /// <summary>The pedestal prefab, kept inactive under the garage, which instantiates and activates it.</summary>
+    static GaragePedastalSetup Pedestal(Transform parent)
+    {
+        var root = new GameObject("pedastalPrefab");
+        root.SetActive(false);
+        root.transform.SetParent(parent, false);
+        GaragePedastalSetup pedestal = root.AddComponent<GaragePedastalSetup>();
+        pedestal.minSwipeDist = 75f;
+        pedestal.sprintCarVehicle = Vehicle("SprintCar", root.transform, -3f);
+        pedestal.sprintRacerVehicle = Vehicle("SprintRacer", root.transform, 0f);
+        pedestal.sprintTruckVehicle = Vehicle("SprintTruck", root.transform, 3f);
+        pedestal.allDrivers = new[] { pedestal.sprintCarVehicle, pedestal.sprintRacerVehicle, pedestal.sprintTruckVehicle }
+            .Select(v => Child("Driver", v.transform).AddComponent<CharacterDriver>()).ToArray();
+        pedestal.vehilcleFlames = new[] { Child("Flame_L", pedestal.sprintCarVehicle.transform).transform, Child("Flame_R", pedestal.sprintCarVehicle.transform).transform };
+        pedestal.equipPFX = new[] { Child("EquipPFX", root.transform).AddComponent<ParticleSystem>() };
+        pedestal.allPFXToPause = new ParticleSystem[0];
+        return pedestal;
+    }
+
+    static VehiclePaintHandler Vehicle(string name, Transform pedestal, float x)
+    {
+        GameObject vehicle = Child(name, pedestal);
+        vehicle.transform.localPosition = new Vector3(x, 0f, 0f);
+        VehiclePaintHandler painter = vehicle.AddComponent<VehiclePaintHandler>();
+        painter.bodyRenderer = Child("Body", vehicle.transform).AddComponent<MeshRenderer>();
+        painter.wheelRenderers = Enumerable.Range(1, 4).Select(i => Child("Wheel_" + i, vehicle.transform).AddComponent<MeshRenderer>()).ToArray();
+        return painter;
+    }
+
+    static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
     }
 
     /// <summary>The city panel's inspector lists that opening a city reads (its back button and the prize

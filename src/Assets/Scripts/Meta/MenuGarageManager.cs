@@ -93,6 +93,33 @@ public class MenuGarageManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Puts the skin on show on the player's vehicles. A skin the player doesn't own yet is theirs once all of its
+    /// parts are collected; until then it can't be equipped.
+    /// </summary>
+    public void EquipCurrentSkin()
+    {
+        string skinID = CurrentSkinID;
+        SprintPlayerProfile profile = SpeedwayGameManager.Instance.sprintPlayerProfile;
+        if (!profile.ownedVehicleSkinIDs.Contains(skinID))
+        {
+            if (!PartsComplete(skinID))
+            {
+                return;
+            }
+            profile.ReceiveNewVehicleSkin(skinID);
+        }
+
+        profile.EquipVehicleSkin(skinID);
+        allPedastals[currentIndex].ThisGarageEquipped();
+    }
+
+    public bool PartsComplete(string skinID)
+    {
+        SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinID);
+        return parts != null && parts.currentNumber >= parts.skinData.PartTotals;
+    }
+
     public void MoveLeft()
     {
         if (currentIndex > 0)

@@ -184,5 +184,12 @@ public class SprintPlayerProfile : MonoBehaviour
         }
     }
 
+    public void EquipVehicleSkin(string skinID)
+    {
+        currentVehicleSkinID = skinID;
+        StickPlayerPrefs.SetString("CurrentVehicleSkinID", skinID);
+        StickPlayerPrefs.Save();
+    }
+
     #endregion
 }
