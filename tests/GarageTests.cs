@@ -1,0 +1,285 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The onboarding (main map steps, extra sections, in-race layer) and the garage, played as the player does.</summary>
+public class GarageTests
+{
+    static OnBoardingManager OB { get { return SpeedwayGameManager.Instance.onBoardingMan; } }
+    static OnBoardingSection MapSection { get { return OB.obMapMan.activeOBSection; } }
+
+    /// <summary>A launch of the game whose save already holds what <paramref name="save"/> writes (a returning player).</summary>
+    static void LaunchWithSave(Action save)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
+        save();
+        StickPlayerPrefs.Save();
+        Host.Start();
+    }
+
+    /// <summary>A returning player at the main onboarding state given, with the first extra sections done.</summary>
+    static void LaunchAt(OnBoardingProgress progress, int sectionsDone = 0, Action save = null)
+    {
+        LaunchWithSave(() =>
+        {
+            StickPlayerPrefs.SetInt("OnBoardingProgress", (int)progress);
+            for (int i = 0; i < sectionsDone; i++) StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_" + i, i + 1);
+            save?.Invoke();
+        });
+        UntilMapReady();
+    }
+
+    /// <summary>A player past the onboarding.</summary>
+    static void LaunchPastOnboarding(Action save = null)
+    {
+        LaunchAt(OnBoardingProgress.OnBoarding_Completed, 10, save);
+    }
+
+    /// <summary>Runs the game until the map has loaded and shown its first step.</summary>
+    static void UntilMapReady()
+    {
+        Assert.True(Play.Until(() => MetaMapManager.Instance != null && !MetaMapManager.Instance.inLoading, 120f));
+        Host.Execute("wait 1");
+    }
+
+    static void UntilRace()
+    {
+        Assert.True(Play.Until(() => SprintGameplayManager.Instance != null, 20f));
+    }
+
+    /// <summary>Taps an object, then lets the game run a second (a step takes taps half a second after it shows).</summary>
+    static void Tap(string path)
+    {
+        Host.Execute("click " + path);
+        Host.Execute("wait 1");
+    }
+
+    static bool Active(string name)
+    {
+        return HostDevice.AllObjects().Any(go => go.name == name && go.activeInHierarchy);
+    }
+
+    // ------------------------------------------------------------------ main onboarding
+
+    [Fact]
+    public void NewPlayerTapsThroughTheMapStepsToTheFirstRace()
+    {
+        Play.Launch();
+        UntilMapReady();
+        Assert.Equal(OnBoardingProgress.Player_Profile_Setup, OB.progressOB_perm);
+        Assert.True(Active("Step_Player_Profile_Setup"));
+
+        Tap("Step_Player_Profile_Setup");
+        Assert.Equal(OnBoardingProgress.First_Map_Appearance, OB.progressOB_perm);
+        Assert.Equal((int)OnBoardingProgress.First_Map_Appearance, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.Equal("Rookie", StickPlayerPrefs.GetString("StickPlayerName"));
+        Assert.Equal("c_sc_1", MetaMapManager.Instance.baseClickHandler.cityBaseIDForOnlyAvailableCityToClickOn);
+
+        Tap("Step_First_Map_Appearance");
+        Assert.Equal("c_sc_1", MetaMapManager.Instance.mapUIMan.cityUIPanel.currentCityRef.cityBaseID);
+        Tap("Step_Focused_On_Level_1a");
+        Tap("Step_Focused_On_Level_1b");
+        Tap("Step_Focused_On_Level_1c");
+
+        Assert.Equal(OnBoardingProgress.Playing_Level_1_rookie, OB.progressOB_perm);
+        Assert.Equal(1, SpeedwayGameManager.Instance.eventsMan.currentSprintID);
+        UntilRace();
+        // the steps between are not saved: a relaunch would start again at the map's first step
+        Assert.Equal((int)OnBoardingProgress.First_Map_Appearance, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+    }
+
+    [Fact]
+    public void StepsNeedTheirHalfSecondBeforeATapFinishesThem()
+    {
+        Play.Launch();
+        UntilMapReady();
+        Tap("Step_Player_Profile_Setup");
+
+        Host.Execute("click Step_First_Map_Appearance");
+        Host.Execute("click Step_Focused_On_Level_1a");
+        Assert.Equal(OnBoardingProgress.Focused_On_Level_1a, OB.progressOB_perm);
+        Assert.True(Active("Step_Focused_On_Level_1a"));
+
+        Host.Execute("wait 1");
+        Host.Execute("click Step_Focused_On_Level_1a");
+        Assert.Equal(OnBoardingProgress.Focused_On_Level_1b, OB.progressOB_perm);
+        Assert.False(Active("Step_Focused_On_Level_1a"));
+    }
+
+    [Fact]
+    public void BootReadsTheSavedOnboardingState()
+    {
+        LaunchWithSave(() =>
+        {
+            StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.Finished_Level_1_pro);
+            StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_0", 1);
+            StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_1", 2);
+            StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_postOB_0", (int)ExtraOnBoardingSteps.Rookie_Bobby_Lake);
+        });
+        Assert.True(Play.Until(() => SpeedwayGameManager.Instance.loadingComplete));
+        Assert.Equal(OnBoardingProgress.Finished_Level_1_pro, OB.progressOB_perm);
+        Assert.True(OB.inOnBoarding_perm);
+        Assert.Equal(new[] { ExtraOnBoardingSteps.Rookie_Shortlands_Race, ExtraOnBoardingSteps.Pro_Shortlands_Race }, OB.shownSteps);
+        Assert.True(OB.HasRunOBState(ExtraOnBoardingSteps.Rookie_Bobby_Lake));
+
+        // the map carries on from there: the finished race's step moves on to the next map step
+        UntilMapReady();
+        Assert.Equal(OnBoardingProgress.Third_Map_Appearance, OB.progressOB_perm);
+        Assert.True(Active("Step_Third_Map_Appearance"));
+
+        // a save with the last section done is past the onboarding, whatever its main state
+        LaunchWithSave(() =>
+        {
+            StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.Fifth_Map_Appearance_3c);
+            StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", (int)ExtraOnBoardingSteps.Fast_Track_Box);
+        });
+        UntilMapReady();
+        Assert.Equal(OnBoardingProgress.OnBoarding_Completed, OB.progressOB_perm);
+        Assert.False(OB.inOnBoarding_perm);
+        Assert.True(OB.obMapMan == null);
+    }
+
+    [Fact]
+    public void ReturningDuringTheFirstRacesResumesAtTheFirstMapStep()
+    {
+        LaunchAt(OnBoardingProgress.First_Race_Finish_Win);
+
+        Assert.Equal(OnBoardingProgress.First_Map_Appearance, OB.progressOB_perm);
+        Assert.Equal((int)OnBoardingProgress.First_Map_Appearance, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.True(Active("Step_First_Map_Appearance"));
+    }
+
+    [Fact]
+    public void DevSkipToTheEndFakesTheSaveOfAFinishedOnboarding()
+    {
+        Play.Launch();
+        UntilMapReady();
+
+        Play.Spawn<DevOptions>("devOptions").SkipToEndOfOnBoarding();
+        Assert.True(Play.Until(() => !OB.inOnBoarding_perm && MetaMapManager.Instance != null && !MetaMapManager.Instance.inLoading));
+
+        Assert.Equal(OnBoardingProgress.OnBoarding_Completed, OB.progressOB_perm);
+        Assert.Equal((int)OnBoardingProgress.OnBoarding_Completed, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.Equal(10, OB.shownSteps.Count);
+        Assert.Equal(3, StickPlayerPrefs.GetInt("SprintTileLoc_Type_6_9"));
+        Assert.True(StickPlayerPrefs.GetBool("AchievementCollected_1_ach5"));
+        Assert.Equal(1, StickPlayerPrefs.GetInt("BestSprintPlacing_3"));
+    }
+
+    [Fact]
+    public void EnteringEditModeFinishesTheBoxStepAndShowsWhereTheTileGoes()
+    {
+        LaunchAt(OnBoardingProgress.Box_Earned_To_Edit);
+        Assert.True(Active("Step_Box_Earned_To_Edit"));
+
+        Tap("editModeButton");
+
+        Assert.Equal(OnBoardingProgress.Edit_Mode_1, OB.progressOB_perm);
+        GameObject indicator = HostDevice.AllObjects().First(go => go.name.StartsWith("tileIndicatorPREFAB") && go.activeInHierarchy);
+        Assert.Equal(new Vector3(-1f, 0.05f, 6f), indicator.transform.position);
+        Assert.False(MetaMapManager.Instance.mapUIMan.editUIPanel.saveButton.interactable);
+        Assert.False(MetaMapManager.Instance.playerClicker.canGrabTilesOnMap);
+    }
+
+    // ------------------------------------------------------------------ extra sections
+
+    [Fact]
+    public void SectionCompletionIsSavedAndResumed()
+    {
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 4);
+        Assert.Equal(ExtraOnBoardingSteps.Play_Wolf_Point, MapSection.extraOBStepState);
+
+        Tap("1_Race_Prompt");
+        Tap("2_Reward_Prompt");
+
+        Assert.Equal((int)ExtraOnBoardingSteps.Play_Wolf_Point, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_4"));
+        Assert.Equal(ExtraOnBoardingSteps.First_Revenge_Race, MapSection.extraOBStepState);
+        Assert.True(OB.inOnBoarding_perm);
+
+        // quit and come back: the next section is the one shown
+        string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        Host.Quit();
+        Host.Start();
+        UntilMapReady();
+        Assert.Equal(dir, Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+        Assert.Equal(5, OB.shownSteps.Count);
+        Assert.Equal(ExtraOnBoardingSteps.First_Revenge_Race, MapSection.extraOBStepState);
+        Assert.True(Active("1_Race_Prompt"));
+    }
+
+    [Fact]
+    public void BobbyLakeSectionWaitsForEditModeAndTheSavedEdit()
+    {
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 7);
+        Assert.Equal(ExtraOnBoardingSteps.Connect_Bobby_Lake, MapSection.extraOBStepState);
+        Assert.True(MetaMapManager.Instance.mapUIMan.mainMenuPanel.editModeButton.interactable);
+
+        Tap("editModeButton");
+        Assert.Equal(3, MapSection.currentIndex);
+        Assert.True(Active("3_Connect_BL"));
+        Assert.False(MetaMapManager.Instance.mapUIMan.editUIPanel.saveButton.interactable);
+        Assert.Equal(ExtraOnBoardingSteps.Connect_Bobby_Lake, OB.currentActiveStep);
+
+        // the edit saved (the save button, once the tile is on its place)
+        MetaMapManager.Instance.mapUIMan.editUIPanel.SaveEditChanges();
+        Host.Execute("wait 1");
+
+        Assert.Equal((int)ExtraOnBoardingSteps.Connect_Bobby_Lake, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_7"));
+        Assert.True(OB.inOnBoarding_perm);
+        Assert.Equal(ExtraOnBoardingSteps.Achievement_Collect, MapSection.extraOBStepState);
+    }
+
+    [Fact]
+    public void AchievementSectionCollectsTheFirstAchievement()
+    {
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 8, () => StickPlayerPrefs.SetFloat("TrackedStat_Rookie_Complete", 1f));
+        Assert.Equal(ExtraOnBoardingSteps.Achievement_Collect, MapSection.extraOBStepState);
+        int hard = SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal;
+
+        Tap("achievementsButton");
+        Assert.True(Active("2_Go_to_Profile"));
+        Tap("2_Go_to_Profile");
+        Host.Execute("wait 2");
+
+        Assert.True(StickPlayerPrefs.GetBool("AchievementCollected_1_ach5"));
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal > hard);
+        Assert.True(Active("3_Achievement_Collected"));
+
+        Tap("3_Achievement_Collected");
+        Assert.Equal((int)ExtraOnBoardingSteps.Achievement_Collect, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_8"));
+        Assert.Equal(ExtraOnBoardingSteps.Fast_Track_Box, MapSection.extraOBStepState);
+        Assert.False(MetaMapManager.Instance.mapUIMan.achievementPanel.isActiveAndEnabled);
+    }
+
+    [Fact]
+    public void FastTrackSectionOpensTheBoxAndEndsTheOnboarding()
+    {
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 9, () =>
+        {
+            StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_pro_01");
+            StickPlayerPrefs.SetDate("BoxSlot_OpenTime_0", DateTime.Now.AddHours(1));
+        });
+        Assert.Equal(ExtraOnBoardingSteps.Fast_Track_Box, MapSection.extraOBStepState);
+        int hard = SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal;
+
+        Tap("1_Map_Prompt");
+        Assert.True(MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI.boxPopup.gameObject.activeSelf);
+        Tap("2_Fast_Track_Popup");
+
+        // fast tracked for free, the box is opened: its contents show until the player closes them
+        Assert.False(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].hasBox);
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal >= hard);
+        Tap("closeGachaButton");
+        Assert.True(Active("3_End_OnBoarding"));
+        Tap("3_End_OnBoarding");
+
+        Assert.Equal(OnBoardingProgress.OnBoarding_Completed, OB.progressOB_perm);
+        Assert.False(OB.inOnBoarding_perm);
+        Assert.Equal((int)OnBoardingProgress.OnBoarding_Completed, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.Equal((int)ExtraOnBoardingSteps.Fast_Track_Box, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_9"));
+        Assert.True(MetaMapManager.Instance.playerClicker.canGrabTilesOnMap);
+        Assert.True(MetaMapManager.Instance.mapUIMan.editUIPanel.saveButton.interactable || MetaMapManager.Instance.grabTileMan.invalidBreakOccurred);
+    }
+}
