@@ -46,7 +46,7 @@ public class GarageTests
 
     static void UntilRace()
     {
-        Assert.True(Play.Until(() => SprintGameplayManager.Instance != null, 20f));
+        Assert.True(Play.Until(() => SprintGameplayManager.Instance != null && !SpeedwayGameManager.Instance.sceneMan.isAsyncLoading, 20f));
     }
 
     /// <summary>Taps an object, then lets the game run a second (a step takes taps half a second after it shows).</summary>
@@ -281,5 +281,73 @@ public class GarageTests
         Assert.Equal((int)ExtraOnBoardingSteps.Fast_Track_Box, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_9"));
         Assert.True(MetaMapManager.Instance.playerClicker.canGrabTilesOnMap);
         Assert.True(MetaMapManager.Instance.mapUIMan.editUIPanel.saveButton.interactable || MetaMapManager.Instance.grabTileMan.invalidBreakOccurred);
+    }
+
+    // ------------------------------------------------------------------ in-race onboarding
+
+    /// <summary>The race's onboarding layer, as the race scene's load spawns it for the sprint taken from the map.</summary>
+    static OnBoardingGameManager StartRaceOnboarding()
+    {
+        UntilRace();
+        SpeedwayGameManager.Instance.eventsMan.PassDataFromMapToGame();
+        OB.SpawnOBGamePanels();
+        OB.obGameMan.SetupGameOnBoarding();
+        return OB.obGameMan;
+    }
+
+    [Fact]
+    public void FirstRaceWonFinishesItsSectionAndTheMapMovesOn()
+    {
+        LaunchAt(OnBoardingProgress.First_Map_Appearance);
+        foreach (string step in new[] { "First_Map_Appearance", "Focused_On_Level_1a", "Focused_On_Level_1b", "Focused_On_Level_1c" })
+            Tap("Step_" + step);
+
+        OnBoardingGameManager game = StartRaceOnboarding();
+        Assert.Equal(ExtraOnBoardingSteps.Rookie_Shortlands_Race, game.activeOBSection.extraOBStepState);
+        Assert.True(Active("1_Swipe_Guide"));
+
+        game.CheckLossState();
+        Assert.False(StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_0"));
+        game.CheckWonState();
+        Assert.Equal((int)ExtraOnBoardingSteps.Rookie_Shortlands_Race, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_0"));
+        Assert.Equal((int)OnBoardingProgress.Finished_Level_1_rookie, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.False(Active("1_Swipe_Guide"));
+
+        // back on the map, the finished race moves on to the map's next step
+        SpeedwayGameManager.Instance.sceneMan.OpenMainMenu(false);
+        Assert.True(Play.Until(() => OB.progressOB_perm == OnBoardingProgress.Second_Map_Appearance, 20f));
+        Host.Execute("wait 1");
+        Assert.True(Active("Step_Second_Map_Appearance"));
+    }
+
+    [Fact]
+    public void EliteRaceSectionRestartsAfterACrashAndEndsOnTheWin()
+    {
+        LaunchAt(OnBoardingProgress.Map_Appearance_3b, 2);
+        SpeedwayGameManager.Instance.sceneMan.PlaySprint(3);
+        OnBoardingGameManager game = StartRaceOnboarding();
+        OnBoardingSection section = game.activeOBSection;
+        Assert.Equal(ExtraOnBoardingSteps.Elite_Shortlands_Race, section.extraOBStepState);
+        Assert.Equal(2, section.currentIndex); // loaded: waiting for the intro, the controls on
+
+        game.CheckDramaIntroState();
+        game.CheckStepToProgressOBSection(OBSectionCheckActions_Game.Rolling_Start);
+        Assert.False(SprintGameplayManager.Instance.pausePanelUI.menuButton.interactable);
+        game.CheckStepToProgressOBSection(OBSectionCheckActions_Game.Racing);
+        Assert.Equal(5, section.currentIndex);
+
+        game.CheckCrashedState("Wall");
+        Assert.True(Active("6_Crashed"));
+        Tap("6_Crashed");
+        Assert.False(Active("6_Crashed"));
+        Assert.False(StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_2"));
+
+        game.CheckWonState();
+        Assert.Equal((int)ExtraOnBoardingSteps.Elite_Shortlands_Race, StickPlayerPrefs.GetInt("ExtraOnBoardingSteps_2"));
+        Assert.Equal((int)OnBoardingProgress.Finished_Level_1_elite, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.True(OB.inOnBoarding_perm);
+
+        Tap("8_Victory");
+        Assert.True(Play.Until(() => OB.progressOB_perm == OnBoardingProgress.Fourth_Map_Appearance, 20f));
     }
 }
