@@ -350,4 +350,173 @@ public class GarageTests
         Tap("8_Victory");
         Assert.True(Play.Until(() => OB.progressOB_perm == OnBoardingProgress.Fourth_Map_Appearance, 20f));
     }
+
+    // ------------------------------------------------------------------ garage
+
+    static MenuGarageManager Garage { get { return MetaMapManager.Instance.garageMan; } }
+    static GarageMenuPanelUI GaragePanel { get { return MetaMapManager.Instance.mapUIMan.garagePanel; } }
+
+    static string Shown(string path)
+    {
+        return HostDevice.Texts(HostDevice.AllObjects().First(go => go.name == path && go.activeInHierarchy)).FirstOrDefault();
+    }
+
+    [Fact]
+    public void GarageShowsEverySkinOnAPedestalThatButtonsAndSwipesStepThrough()
+    {
+        LaunchPastOnboarding();
+        Tap("garageButton");
+
+        GaragePedastalSetup[] pedestals = Garage.pedastalParent.GetComponentsInChildren<GaragePedastalSetup>();
+        Assert.Equal(SpeedwayGameManager.Instance.rewardsMan.skinDisplayData.Select(x => x.itemRef.skinID), pedestals.Select(p => p.thisSkinID));
+        // each vehicle painted in its pedestal's skin, with the player's number and name on it
+        Assert.Equal("1_Rookie", pedestals[2].sprintTruckVehicle.bodyRenderer.sharedMaterial.mainTexture.name);
+        Assert.Equal("skin_car_1", Garage.CurrentSkinID);
+        Assert.Equal("Classic Car", Shown("skinNameText"));
+        Camera garageCamera = Garage.garageCamera.thisCamera;
+        Assert.True(garageCamera.enabled);
+
+        Tap("rightButton");
+        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+        Assert.Equal(Garage.xPerPedastal, garageCamera.transform.localPosition.x, 3);
+
+        Host.Execute("drag SwipePanel -300 0");
+        Assert.Equal("skin_car_3", Garage.CurrentSkinID);
+        Host.Execute("drag SwipePanel 300 0");
+        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+        // too short a swipe, or one that starts off the swipe area, moves nothing
+        Host.Execute("drag SwipePanel -50 0");
+        Host.Execute("drag skinNameText -300 0");
+        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+
+        Tap("leftButton");
+        Tap("leftButton");
+        Assert.Equal("skin_car_1", Garage.CurrentSkinID);
+        Assert.Equal(0f, garageCamera.transform.localPosition.x, 3);
+
+        MetaMapManager.Instance.mapUIMan.CloseGaragePanel();
+        Assert.False(garageCamera.enabled);
+    }
+
+    [Fact]
+    public void OwningASkinWhenItsPartsAreComplete()
+    {
+        LaunchPastOnboarding(() =>
+        {
+            StickPlayerPrefs.SetInt("VehicleParts_skin_car_2", 3);
+            StickPlayerPrefs.SetInt("VehicleParts_skin_car_3", 5);
+        });
+        Tap("garageButton");
+        Assert.Equal("Equipped", Shown("skinStatusText"));
+
+        Tap("rightButton");
+        Assert.Equal("3 / 5", Shown("skinStatusText"));
+        Tap("equipButton");
+        Garage.EquipCurrentSkin();
+        Assert.DoesNotContain("skin_car_2", SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs);
+
+        Tap("rightButton");
+        Assert.Equal("Equip", Shown("skinStatusText"));
+        Transform pedestal = Garage.pedastalParent.GetChild(2);
+        Quaternion before = pedestal.localRotation;
+        Host.Execute("click equipButton");
+        Host.Execute("frames 10");
+
+        Assert.Equal("Equipped", Shown("skinStatusText"));
+        Assert.Equal("skin_car_3", StickPlayerPrefs.GetString("OwnedVehicleSkin_1"));
+        Assert.Equal("skin_car_3", StickPlayerPrefs.GetString("CurrentVehicleSkinID"));
+        Assert.True(Quaternion.Angle(before, pedestal.localRotation) > 20f); // the equip spin
+
+        // the next launch races in it, and the garage opens on it
+        Host.Quit();
+        Host.Start();
+        UntilMapReady();
+        Assert.Equal("skin_car_3", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
+        Tap("garageButton");
+        Assert.Equal("skin_car_3", Garage.CurrentSkinID);
+    }
+
+    [Fact]
+    public void EquippingAnOwnedSkinNeedsNoParts()
+    {
+        LaunchPastOnboarding(() =>
+        {
+            StickPlayerPrefs.SetString("OwnedVehicleSkin_0", "skin_car_1");
+            StickPlayerPrefs.SetString("OwnedVehicleSkin_1", "skin_truck_1");
+        });
+        Tap("garageButton");
+        for (int i = 0; i < 5; i++) Host.Execute("click rightButton");
+        Assert.Equal("skin_truck_1", Garage.CurrentSkinID);
+
+        Tap("equipButton");
+        Assert.Equal("skin_truck_1", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
+        Assert.Equal(2, SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs.Count);
+    }
+
+    // ------------------------------------------------------------------ skin quests
+
+    [Fact]
+    public void SkinQuestIsReadyOnceItsThreeRequirementsAreMet()
+    {
+        LaunchPastOnboarding(() =>
+        {
+            StickPlayerPrefs.SetInt("BestSprintPlacing_2", 1);
+            StickPlayerPrefs.SetFloat("TrackedStat_Crashed_1", 6f);
+            StickPlayerPrefs.SetFloat("TrackedStat_Crashed_3", 4f);
+            StickPlayerPrefs.SetFloat("TrackedStat_XP_Level", 3f);
+        });
+        SkinQuestsManager quests = SpeedwayGameManager.Instance.skinQuestsManager;
+        SkinQuestReference shortlands = quests.allQuests.First(q => q.questDataRef.SkinID == 1);
+        SkinQuestReference burley = quests.allQuests.First(q => q.questDataRef.SkinID == 2);
+
+        Assert.True(shortlands.achieved_1 && shortlands.achieved_2 && shortlands.achieved_3);
+        Assert.Equal(10f, shortlands.questProgress_2);
+        Assert.True(shortlands.questReadyToCollect);
+        Assert.False(burley.achieved_2);
+        Assert.False(burley.questReadyToCollect);
+        Assert.True(quests.IsAQuestReadyToCollect());
+
+        // crashes at Burley, then back on the main menu: the quests are brought up to date
+        int burleyRookie = SpeedwayGameManager.Instance.eventsMan.GetSprintForCity("c_st_13", RacingLevel.Rookie).SprintID;
+        SpeedwayGameManager.Instance.sprintPlayerProfile.UpdateStatProgress(StatTrackingActionType.Crashed, 10f, VehicleType.None, burleyRookie);
+        Assert.False(burley.questReadyToCollect);
+        MetaMapManager.Instance.mapUIMan.OpenMainMenu();
+        Assert.Equal(10f, burley.questProgress_2);
+        Assert.True(burley.questReadyToCollect);
+    }
+
+    // ------------------------------------------------------------------ helmets
+
+    [Fact]
+    public void HelmetsRunAlongTheRoadOfAnEarningBase()
+    {
+        LaunchPastOnboarding(() =>
+        {
+            StickPlayerPrefs.SetInt("SprintTileLoc_Type_-1_6", 1);
+            StickPlayerPrefs.SetInt("SprintTileLoc_Surf_-1_6", 1);
+        });
+        IdleEarnManager idle = MetaMapManager.Instance.idleMan;
+        BaseIdleEarners earner = idle.allIdleEarners.Single(e => e.isEarning);
+        GameObject helmet = earner.associatedHelmetPrefab;
+        Assert.True(helmet.activeInHierarchy);
+
+        // every point it passes lies on the road: the base, the chain's tiles or the city it joins
+        var road = new[] { earner.thisBase.transform, earner.connectionRef.connectedBase.transform }
+            .Concat(earner.connectionRef.connectedChain.Select(c => c.thisTile.transform)).Select(t => new Vector2(t.position.x, t.position.z)).ToArray();
+        var seen = new System.Collections.Generic.HashSet<Vector3>();
+        for (int i = 0; i < 60; i++)
+        {
+            Host.Execute("frames 3");
+            Vector2 at = new Vector2(helmet.transform.position.x, helmet.transform.position.z);
+            Assert.Contains(road, p => Vector2.Distance(p, at) <= 1.01f);
+            seen.Add(helmet.transform.position);
+        }
+        Assert.True(seen.Count > 10);
+
+        // a new road layout: the helmets are made again
+        idle.SetupEarnersForConnections();
+        Host.Execute("frames 1");
+        Assert.True(helmet == null);
+        Assert.True(idle.allIdleEarners.Single(e => e.isEarning).associatedHelmetPrefab.activeInHierarchy);
+    }
 }
