@@ -210,6 +210,21 @@ public class GarageTests
     }
 
     [Fact]
+    public void DailyBoxSectionWaitsForLevelThreeThenPromptsTheStore()
+    {
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 6);
+        Assert.Equal(ExtraOnBoardingSteps.Open_Daily_Box, MapSection.extraOBStepState);
+        Assert.Equal(1, MapSection.currentIndex); // level 1: the level-up prompt waits for its tap
+        Assert.True(Active("1_Level_up_pending"));
+
+        LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 6, () => StickPlayerPrefs.SetInt("PlayerExperience", 300));
+        Assert.Equal(3, SpeedwayGameManager.Instance.sprintPlayerProfile.currentLevel);
+        Assert.Equal(2, MapSection.currentIndex);
+        Assert.True(Active("2_Store_Prompt"));
+        Assert.True(MetaMapManager.Instance.mapUIMan.mainMenuPanel.storeButton.interactable);
+    }
+
+    [Fact]
     public void BobbyLakeSectionWaitsForEditModeAndTheSavedEdit()
     {
         LaunchAt(OnBoardingProgress.Fifth_Map_Appearance_3c, 7);
