@@ -169,6 +169,23 @@ public class GarageTests
     }
 
     [Fact]
+    public void LastMapStepHandsTheMapBackToThePlayer()
+    {
+        LaunchAt(OnBoardingProgress.Final_Map_Appearance);
+        Assert.True(Active("Step_Final_Map_Appearance"));
+        Assert.True(MetaMapManager.Instance.playerClicker.canGrabTilesOnMap);
+
+        Tap("Step_Final_Map_Appearance");
+
+        Assert.Equal(OnBoardingProgress.OnBoarding_Completed, OB.progressOB_perm);
+        Assert.False(OB.inOnBoarding_perm);
+        Assert.False(OB.obMapMan.inOnBoarding);
+        Assert.Equal((int)OnBoardingProgress.OnBoarding_Completed, StickPlayerPrefs.GetInt("OnBoardingProgress"));
+        Assert.True(MetaMapManager.Instance.metaRewardsUI.hardCurrencyButton.interactable);
+        Assert.Equal(string.Empty, MetaMapManager.Instance.baseClickHandler.cityBaseIDForOnlyAvailableCityToClickOn);
+    }
+
+    [Fact]
     public void EnteringEditModeFinishesTheBoxStepAndShowsWhereTheTileGoes()
     {
         LaunchAt(OnBoardingProgress.Box_Earned_To_Edit);
