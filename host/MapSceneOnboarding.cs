@@ -36,10 +36,9 @@ public static partial class Scenes
         garage.pedastalParent = new GameObject("pedastalParent").transform;
         garage.pedastalParent.SetParent(garageObject.transform, false);
         garage.garageCamera = garageCamera;
-        garage.pedastalPrefab = Pedestal(garageObject.transform);
+        garage.pedastalPrefab = PedestalPrefab(garageObject.transform);
 
         garageCamera.thisCamera = garageCamera.GetComponent<Camera>();
-        garageCamera.thisCamera.enabled = false;
         garageCamera.xMovePerPedastal = garage.xPerPedastal;
         garageCamera.transform.localPosition = new Vector3(0f, 2f, -6f);
 
@@ -53,35 +52,35 @@ public static partial class Scenes
     }
 
     /// <summary>The pedestal prefab, kept inactive under the garage, which instantiates and activates it.</summary>
-    static GaragePedastalSetup Pedestal(Transform parent)
+    static GaragePedastalSetup PedestalPrefab(Transform parent)
     {
         var root = new GameObject("pedastalPrefab");
         root.SetActive(false);
         root.transform.SetParent(parent, false);
         GaragePedastalSetup pedestal = root.AddComponent<GaragePedastalSetup>();
         pedestal.minSwipeDist = 75f;
-        pedestal.sprintCarVehicle = Vehicle("SprintCar", root.transform, -3f);
-        pedestal.sprintRacerVehicle = Vehicle("SprintRacer", root.transform, 0f);
-        pedestal.sprintTruckVehicle = Vehicle("SprintTruck", root.transform, 3f);
+        pedestal.sprintCarVehicle = PedestalVehicle("SprintCar", root.transform, -3f);
+        pedestal.sprintRacerVehicle = PedestalVehicle("SprintRacer", root.transform, 0f);
+        pedestal.sprintTruckVehicle = PedestalVehicle("SprintTruck", root.transform, 3f);
         pedestal.allDrivers = new[] { pedestal.sprintCarVehicle, pedestal.sprintRacerVehicle, pedestal.sprintTruckVehicle }
-            .Select(v => Child("Driver", v.transform).AddComponent<CharacterDriver>()).ToArray();
-        pedestal.vehilcleFlames = new[] { Child("Flame_L", pedestal.sprintCarVehicle.transform).transform, Child("Flame_R", pedestal.sprintCarVehicle.transform).transform };
-        pedestal.equipPFX = new[] { Child("EquipPFX", root.transform).AddComponent<ParticleSystem>() };
+            .Select(v => GarageChild("Driver", v.transform).AddComponent<CharacterDriver>()).ToArray();
+        pedestal.vehilcleFlames = new[] { GarageChild("Flame_L", pedestal.sprintCarVehicle.transform).transform, GarageChild("Flame_R", pedestal.sprintCarVehicle.transform).transform };
+        pedestal.equipPFX = new[] { GarageChild("EquipPFX", root.transform).AddComponent<ParticleSystem>() };
         pedestal.allPFXToPause = new ParticleSystem[0];
         return pedestal;
     }
 
-    static VehiclePaintHandler Vehicle(string name, Transform pedestal, float x)
+    static VehiclePaintHandler PedestalVehicle(string name, Transform pedestal, float x)
     {
-        GameObject vehicle = Child(name, pedestal);
+        GameObject vehicle = GarageChild(name, pedestal);
         vehicle.transform.localPosition = new Vector3(x, 0f, 0f);
         VehiclePaintHandler painter = vehicle.AddComponent<VehiclePaintHandler>();
-        painter.bodyRenderer = Child("Body", vehicle.transform).AddComponent<MeshRenderer>();
-        painter.wheelRenderers = Enumerable.Range(1, 4).Select(i => Child("Wheel_" + i, vehicle.transform).AddComponent<MeshRenderer>()).ToArray();
+        painter.bodyRenderer = GarageChild("Body", vehicle.transform).AddComponent<MeshRenderer>();
+        painter.wheelRenderers = Enumerable.Range(1, 4).Select(i => GarageChild("Wheel_" + i, vehicle.transform).AddComponent<MeshRenderer>()).ToArray();
         return painter;
     }
 
-    static GameObject Child(string name, Transform parent)
+    static GameObject GarageChild(string name, Transform parent)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
@@ -106,7 +105,7 @@ public static partial class Scenes
     /// <summary>The sections and the map onboarding prefab's step objects, once per launch of the game.</summary>
     static void BuildOnBoardingPrefabs(OnBoardingManager onBoardingMan)
     {
-        var sections = (List<OnBoardingSection>)Get(onBoardingMan, "allOBSections");
+        var sections = (List<OnBoardingSection>)SerializedField(onBoardingMan, "allOBSections");
         if (sections.Count > 0) return;
 
         // Section prefabs, kept inactive beside the manager: the manager instantiates and activates them.
@@ -114,20 +113,20 @@ public static partial class Scenes
         holder.SetActive(false);
         holder.transform.SetParent(onBoardingMan.transform, false);
         for (int i = 1; i <= (int)ExtraOnBoardingSteps.Fast_Track_Box; i++)
-            sections.Add(Section((ExtraOnBoardingSteps)i, holder.transform));
-        ((List<OnBoardingSection>)Get(onBoardingMan, "allOBSections_postOB")).Add(Section(ExtraOnBoardingSteps.Rookie_Bobby_Lake, holder.transform));
+            sections.Add(SectionPrefab((ExtraOnBoardingSteps)i, holder.transform));
+        ((List<OnBoardingSection>)SerializedField(onBoardingMan, "allOBSections_postOB")).Add(SectionPrefab(ExtraOnBoardingSteps.Rookie_Bobby_Lake, holder.transform));
 
-        var mapPrefab = (OnBoardingMapManager)Get(onBoardingMan, "obMapManagerPrefab");
-        var gamePrefab = (OnBoardingGameManager)Get(onBoardingMan, "obGameManagerPrefab");
-        mapPrefab.activeOBSection = None<OnBoardingSection>();
-        gamePrefab.activeOBSection = None<OnBoardingSection>();
+        var mapPrefab = (OnBoardingMapManager)SerializedField(onBoardingMan, "obMapManagerPrefab");
+        var gamePrefab = (OnBoardingGameManager)SerializedField(onBoardingMan, "obGameManagerPrefab");
+        mapPrefab.activeOBSection = NoneReference<OnBoardingSection>();
+        gamePrefab.activeOBSection = NoneReference<OnBoardingSection>();
         BuildMapStepObjects(mapPrefab);
     }
 
     /// <summary>A section prefab: its class, and its step prompts by step index (0 is none). A prompt that the
     /// player taps to go on carries a Button (the section wires it to FinishStep); the others point at the UI
     /// whose use moves the section on.</summary>
-    static OnBoardingSection Section(ExtraOnBoardingSteps step, Transform parent)
+    static OnBoardingSection SectionPrefab(ExtraOnBoardingSteps step, Transform parent)
     {
         Type type = typeof(OnBoardingSection);
         string[] prompts;
@@ -171,7 +170,7 @@ public static partial class Scenes
         for (int i = 0; i < prompts.Length; i++)
         {
             string name = prompts[i].TrimEnd('*');
-            GameObject prompt = UIObject(i + 1 + "_" + name, root.transform, name.Replace('_', ' '));
+            GameObject prompt = PromptObject(i + 1 + "_" + name, root.transform, name.Replace('_', ' '));
             if (prompts[i].EndsWith("*")) prompt.AddComponent<Button>();
             section.stepObjects[i + 1] = prompt;
         }
@@ -203,8 +202,8 @@ public static partial class Scenes
                 continue;
 
             var objects = new OnBoardingTutorialObjects { thisProgress = progress };
-            objects.objForStep = UIObject("Step_" + progress, prefab.transform, progress.ToString().Replace('_', ' '));
-            objects.objAfterStep = UIObject("After_" + progress, prefab.transform, null);
+            objects.objForStep = PromptObject("Step_" + progress, prefab.transform, progress.ToString().Replace('_', ' '));
+            objects.objAfterStep = PromptObject("After_" + progress, prefab.transform, null);
             if (boxPreview.Contains(progress))
                 objects.objForStep.AddComponent<Button>().onClick.AddListener(prefab.CheckBoxPreview);
             else if (!finishedByMapUse.Contains(progress))
@@ -230,7 +229,7 @@ public static partial class Scenes
     }
 
     /// <summary>An inactive UI object with its prompt text (none when null).</summary>
-    static GameObject UIObject(string name, Transform parent, string text)
+    static GameObject PromptObject(string name, Transform parent, string text)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.SetActive(false);
@@ -246,7 +245,7 @@ public static partial class Scenes
 
     /// <summary>A reference left None in the prefab, which the code sets at run time. The engine stand-in fills the
     /// missing references of a copied prefab, so None is held as a destroyed object: null to the game, as in Unity.</summary>
-    static T None<T>() where T : Component
+    static T NoneReference<T>() where T : Component
     {
         var go = new GameObject("None");
         T none = go.AddComponent<T>();
@@ -255,7 +254,7 @@ public static partial class Scenes
     }
 
     /// <summary>A serialized private field's value.</summary>
-    static object Get(object target, string field)
+    static object SerializedField(object target, string field)
     {
         return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }

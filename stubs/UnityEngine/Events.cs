@@ -46,6 +46,7 @@ namespace UnityEngine.Events
             copy.m_listeners.AddRange(copy.m_persistent);
             return copy;
         }
+
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
 
@@ -74,6 +75,7 @@ namespace UnityEngine.Events
             copy.m_listeners.AddRange(copy.m_persistent);
             return copy;
         }
+
         public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
 
