@@ -363,7 +363,8 @@ public class GarageTests
         Assert.Equal(2, section.currentIndex); // loaded: waiting for the intro, the controls on
 
         game.CheckDramaIntroState();
-        game.CheckStepToProgressOBSection(OBSectionCheckActions_Game.Rolling_Start);
+        SprintGameplayManager.Instance.RaceStateManager.InPreRace(); // the rolling start
+        Assert.Equal(4, section.currentIndex);
         Assert.False(SprintGameplayManager.Instance.pausePanelUI.menuButton.interactable);
         game.CheckStepToProgressOBSection(OBSectionCheckActions_Game.Racing);
         Assert.Equal(5, section.currentIndex);
