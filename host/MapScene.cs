@@ -34,6 +34,7 @@ public static partial class Scenes
         StorePage();
         BuildMapCore();
         BuildMapTiles();
+        BuildMapOnboarding();
     }
 
     // ------------------------------------ { helpers }--------------------------------------------

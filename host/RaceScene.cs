@@ -33,5 +33,6 @@ public static partial class Scenes
         GarageManager garage = new GameObject("GarageManager").AddComponent<GarageManager>();
         Set(garage, "vehicleParentObj", body);
         BuildRaceEditorSettings();
+        BuildRaceOnboarding();
     }
 }

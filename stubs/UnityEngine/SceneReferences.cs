@@ -343,6 +343,8 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
+            if (value is Events.UnityEventBase unityEvent)
+                return unityEvent.CopyPersistent(o => { Object mapped; return map.TryGetValue(o, out mapped) ? mapped : o; });
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
@@ -357,26 +359,7 @@ namespace UnityEngine
             }
             object instance = Activator.CreateInstance(value.GetType(), true);
             CopyFields(value, instance, map);
-            FieldInfo persistent = PersistentCalls(value.GetType());
-            if (persistent != null)
-            {
-                // An event's inspector-set listeners: those on the copied object call the copy.
-                var copy = (IList)persistent.GetValue(instance);
-                foreach (Delegate call in (IList)persistent.GetValue(value))
-                {
-                    Object mapped;
-                    copy.Add(call.Target is Object target && map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call);
-                }
-            }
             return instance;
-        }
-
-        static FieldInfo PersistentCalls(Type type)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-                if (t == typeof(Events.UnityEvent) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Events.UnityEvent<>)))
-                    return t.GetField("m_persistent", BindingFlags.Instance | BindingFlags.NonPublic);
-            return null;
         }
     }
 }
