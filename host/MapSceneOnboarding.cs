@@ -11,23 +11,16 @@ public static partial class Scenes
 {
     static void BuildMapOnboarding()
     {
-        // The map UI's first child: the canvas outside the sliding panels that the onboarding layer goes under.
-        GameObject canvas = new GameObject("OnBoardingCanvas", typeof(RectTransform));
-        GameObject mapUI = Array.Find(canvas.scene.GetRootGameObjects(), go => go.GetComponent<MetaMapUIManager>() != null);
-        canvas.transform.SetParent(mapUI.transform, false);
-        canvas.transform.SetAsFirstSibling();
-
         BuildOnBoardingPrefabs(SpeedwayGameManager.Instance.onBoardingMan);
-        CityUIValues(mapUI);
-        BuildGarage(canvas.scene.GetRootGameObjects(), mapUI);
+        BuildGarage();
     }
 
     /// <summary>The map's garage: the manager with its pedestal prefab (the three vehicles of a skin, their drivers,
     /// exhaust flame points and the equip effect), the garage camera moving one pedestal's width per pedestal, and
     /// the garage panel with the swipe area over the pedestal and the equip button.</summary>
-    static void BuildGarage(GameObject[] roots, GameObject mapUI)
+    static void BuildGarage()
     {
-        GameObject mapManager = Array.Find(roots, go => go.GetComponent<MetaMapManager>() != null);
+        GameObject[] roots = mapManager.gameObject.scene.GetRootGameObjects();
         MenuGarageCamera garageCamera = Array.Find(roots, go => go.GetComponent<MenuGarageCamera>() != null).GetComponent<MenuGarageCamera>();
 
         var garageObject = new GameObject("garageMan");
@@ -85,21 +78,6 @@ public static partial class Scenes
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
         return go;
-    }
-
-    /// <summary>The city panel's inspector lists that opening a city reads (its back button and the prize
-    /// positions), which the onboarding's first steps need. (Map area's panel: drop this once the map scene's
-    /// builder creates the city panel.)</summary>
-    static void CityUIValues(GameObject mapUI)
-    {
-        var panel = new GameObject("cityUIPanel", typeof(RectTransform));
-        panel.transform.SetParent(mapUI.transform, false);
-        CityInfoUI cityUI = panel.AddComponent<CityInfoUI>();
-        var back = new GameObject("backButton", typeof(RectTransform));
-        back.transform.SetParent(panel.transform, false);
-        cityUI.backButtons = new[] { back };
-        cityUI.doublePrizeXValues = new[] { -150f, 150f };
-        cityUI.triplePrizeXValues = new[] { -300f, 0f, 300f };
     }
 
     /// <summary>The sections and the map onboarding prefab's step objects, once per launch of the game.</summary>
