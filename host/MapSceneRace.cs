@@ -1,21 +1,12 @@
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>The race area's part of the map scene: the box looks of the persistent manager and the startup prompt.</summary>
+    /// <summary>The race area's part of the map scene: the startup prompt.</summary>
     static void BuildMapRace()
     {
-        BuildBoxDisplays();
         BuildGamePrompt();
-    }
-
-    /// <summary>The persistent manager's box looks (RewardManager.boxDisplayData, an inspector list of BoxDisplayData
-    /// assets on its prefab): the look each box is shown with in the slots, the results, the upsells and the store.</summary>
-    static void BuildBoxDisplays()
-    {
-        SpeedwayGameManager.Instance.rewardsMan.boxDisplayData = new List<BoxDisplayData> { Resources.Load<BoxDisplayData>("Rewards/BoxDisplays/box_wood") };
     }
 
     /// <summary>The startup prompt over the map: what the remote config asks for (a compulsory update...), else it

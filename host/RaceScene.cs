@@ -31,5 +31,7 @@ public static partial class Scenes
         new GameObject("ReplayRecorder").AddComponent<ReplayRecorder>();
         GarageManager garage = new GameObject("GarageManager").AddComponent<GarageManager>();
         Set(garage, "vehicleParentObj", body);
+        BuildRaceEditorSettings();
+        BuildRaceOnboarding();
     }
 }

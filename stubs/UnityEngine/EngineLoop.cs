@@ -1,6 +1,6 @@
 // Stand-in only (no Unity counterpart): the Unity player's frame loop. It advances Time, runs scene loads,
 // sends the lifecycle messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy,
-// OnApplicationQuit) by reflection as Unity does, runs coroutines and destroys objects at the end of the frame.
+// OnApplicationFocus/Pause/Quit) by reflection as Unity does, runs coroutines and destroys objects at the end of the frame.
 // The host drives it; it reads no wall clock, so runs repeat exactly.
 using System;
 using System.Collections;
@@ -20,10 +20,15 @@ namespace UnityEngine
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         internal static readonly List<AsyncOperation> s_pendingOperations = new List<AsyncOperation>();
+        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_mainThreadActions = new System.Collections.Concurrent.ConcurrentQueue<Action>();
         static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
         /// <summary>Registers a scene of the build: its index, name and the builder that creates its root objects.</summary>
         public static void RegisterScene(int buildIndex, string name, Action build) { SceneManager.Register(buildIndex, name, build); }
+
+        /// <summary>A prefab asset, as a scene builder's inspector holds one: in no scene and inert, its serialized
+        /// references filled as a prefab's are; the builder may then set its inspector values.</summary>
+        public static GameObject NewPrefab(string name, params Type[] components) { return SceneReferences.NewPrefab(name, components, 0); }
 
         internal static SceneData SceneForNewObjects { get { return SceneManager.s_building ?? SceneManager.ActiveOrDefault; } }
 
@@ -51,6 +56,12 @@ namespace UnityEngine
             {
                 s_pendingOperations.Remove(op);
                 op.Complete();
+            }
+
+            for (int count = s_mainThreadActions.Count; count > 0 && s_mainThreadActions.TryDequeue(out Action action); count--)
+            {
+                try { action(); }
+                catch (Exception e) { Debug.LogException(e); }
             }
 
             while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
@@ -87,11 +98,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Runs an action on the main thread at the start of the next frame (for the Firebase task continuations).</summary>
+        internal static void RunOnMainThread(Action action) { s_mainThreadActions.Enqueue(action); }
+
         /// <summary>Stand-in only: the player process ends - every object of every scene, DontDestroyOnLoad included,
         /// is destroyed and nothing is left running, so the next load starts as a fresh launch.</summary>
         public static void Shutdown()
         {
             s_pendingOperations.Clear();
+            while (s_mainThreadActions.TryDequeue(out Action _)) { }
             s_destroyQueue.Clear();
             SceneManager.UnloadAll();
             s_coroutines.Clear();
@@ -103,6 +118,15 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
                 if (!mb.m_destroyed) Send(mb, "OnApplicationQuit");
+        }
+
+        /// <summary>The player leaves the app (false) or comes back to it (true): OnApplicationFocus and
+        /// OnApplicationPause go to every awake script, in the order an Android player sends them.</summary>
+        public static void Focus(bool hasFocus)
+        {
+            foreach (string message in hasFocus ? new[] { "OnApplicationPause", "OnApplicationFocus" } : new[] { "OnApplicationFocus", "OnApplicationPause" })
+                foreach (MonoBehaviour mb in s_behaviours.ToArray())
+                    if (!mb.m_destroyed) Send(mb, message, message == "OnApplicationFocus" ? hasFocus : !hasFocus);
         }
 
         static void SendToRunning(string message)
