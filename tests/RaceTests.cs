@@ -38,7 +38,7 @@ public class RaceTests : IDisposable
         foreach (string pair in savedInts) StickPlayerPrefs.SetInt(pair.Split('=')[0], int.Parse(pair.Split('=')[1]));
         StickPlayerPrefs.Save();
         Host.Start();
-        Assert.True(Play.Until(OnMap));
+        Assert.True(Play.Until(() => OnMap() && MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeSelf));
     }
 
     internal static bool OnMap()
@@ -130,7 +130,12 @@ public class RaceTests : IDisposable
     public void RaceButtonLoadsTheRaceThroughItsStatesToTheStart()
     {
         LaunchOnMap();
-        OpenRace();
+        Vector3 city = MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1").transform.position;
+        Vector3 screen = MetaMapManager.Instance.metaCam.cam.WorldToScreenPoint(city);
+        Host.Execute("tap " + (int)screen.x + " " + (int)screen.y);
+        EngineLoop.RunFor(1f);
+        Click("MenuRoot/MapUI/cityUIPanel/playPanel/raceButton");
+        Assert.True(Play.Until(() => PlayMan != null && State == RaceStates.ReadyToRace, 20f));
         Assert.Equal(1, Events.activeSprintData.SprintID);
         Assert.Equal("Track_1", PlayMan.TrackManager.transform.GetChild(0).name);
         Assert.False(Car.canMove);
@@ -325,6 +330,10 @@ public class RaceTests : IDisposable
         Assert.True(Play.Until(OnMap, 10f));
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(2).isLoaded);
         Assert.True(MetaMapManager.Instance.menuRoot.gameObject.activeSelf);
+        Assert.Equal(0, Events.currentSprintID);
+        OpenRace();
+        Assert.Equal(1, Events.activeSprintData.SprintID);
+        AssertNoErrors();
     }
 
     [Fact]
@@ -671,11 +680,10 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
-    public void TheTraderHelperOpensLargeOnceThenSmallAndFolds()
+    public void TheTraderHelperOpensLargeWithTheMapOnceThenSmallAndFolds()
     {
         LaunchOnMap("PlayerExperience=500");
         HelperPanelUI helper = MetaMapManager.Instance.mapUIMan.helperPanel;
-        helper.CheckHelperForActivatedScreen("map");
         Assert.True(helper.gameObject.activeSelf);
         Assert.True(helper.maxPanel.displayObj.activeSelf);
         Assert.False(helper.minPanel.displayObj.activeSelf);
