@@ -462,6 +462,13 @@ public class RaceTests : IDisposable
         Assert.Equal(panel.triplePrizeXValues[1], panel.softCurrencyPrizeObj.GetComponent<RectTransform>().anchoredPosition.x);
         Assert.Equal(Events.activeSprintData.OpponentDriver.DriverFirstName, panel.boxDriverUI.driverFirstNameText.text);
         Assert.True(PlayMan.ScoreMan.victoryJuice.victoryFireworksPFX.isPlaying);
+
+        int nuts = StickPlayerPrefs.GetInt("StickSprintTokenVal");
+        Click(GameOver + "VictoryPanel/DoubleRewards/doubleRewardsButton");
+        Assert.True(Play.Until(() => Events.doDoubleRewards, 5f));
+        Assert.Equal(2 * nuts, StickPlayerPrefs.GetInt("StickSprintTokenVal"));
+        Assert.True(panel.DoubleRewards.rewardsDoubledObj.activeSelf);
+        Assert.False(panel.DoubleRewards.doubleRewardsButton.gameObject.activeSelf);
         AssertNoErrors();
     }
 

@@ -32,10 +32,17 @@ public class DoubleRewards : MonoBehaviour
         SpeedwayGameManager.Instance.apisdkMan.RewardedVideoMan.ShowRewardedVideoButtonClicked(PlacementID);
     }
 
-    /// <summary>The video was watched: the rewards given on the map are doubled.</summary>
+    /// <summary>The video was watched: the race's nuts are doubled (the win already gave them once), and the map shows
+    /// the doubled amount.</summary>
     public void RewardVideoComplete()
     {
-        SpeedwayGameManager.Instance.eventsMan.doDoubleRewards = true;
+        EventsManager eventsMan = SpeedwayGameManager.Instance.eventsMan;
+        eventsMan.doDoubleRewards = true;
+        if (!string.IsNullOrEmpty(eventsMan.activeSprintData.NutsArray))
+        {
+            int nuts = SpeedwayGameManager.Instance.sprintPlayerProfile.GetNutsRewardForArrayID(eventsMan.activeSprintData.NutsArray);
+            SpeedwayGameManager.Instance.rewardsMan.AddReward(RewardType.Nuts, nuts, "DoubleRewards", eventsMan.activeSprintData.SprintID.ToString());
+        }
         doubleRewardsButton.gameObject.SetActive(false);
         rewardsDoubledObj.SetActive(true);
     }
