@@ -9,7 +9,7 @@ public class DataTests
         Assert.Equal("Shortlands", StickJsonData.Cities.GetData<ResourceCityData>("c_sc_1").CityName);
         Assert.Equal(1, StickJsonData.Sprints.GetData<ResourceSprintData>(0).SprintID);
         Assert.Equal("Burley Bowl", StickJsonData.Tracks.GetDataID<ResourceTrackData>(2).TrackName);
-        Assert.Equal(999, StickJsonData.Drivers.GetData<ResourceDriverData>(x => x.VehicleSkinID == "skin_car_1").DriverID);
+        Assert.Equal(999, StickJsonData.Drivers.GetData<ResourceDriverData>(x => x.VehicleSkinID == "1").DriverID);
         Assert.Null(StickJsonData.Cities.GetData<ResourceCityData>("no_such_city"));
     }
 

@@ -404,27 +404,27 @@ public class GarageTests
         Assert.Equal(SpeedwayGameManager.Instance.rewardsMan.skinDisplayData.Select(x => x.itemRef.skinID), pedestals.Select(p => p.thisSkinID));
         // each vehicle painted in its pedestal's skin, with the player's number and name on it
         Assert.Equal("1_Rookie", pedestals[2].sprintTruckVehicle.bodyRenderer.sharedMaterial.mainTexture.name);
-        Assert.Equal("skin_car_1", Garage.CurrentSkinID);
+        Assert.Equal("1", Garage.CurrentSkinID);
         Assert.Equal("Classic Car", Shown("skinNameText"));
         Camera garageCamera = Garage.garageCamera.thisCamera;
         Assert.True(garageCamera.enabled);
 
         Tap("rightButton");
-        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+        Assert.Equal("2", Garage.CurrentSkinID);
         Assert.Equal(Garage.xPerPedastal, garageCamera.transform.localPosition.x, 3);
 
         Host.Execute("drag SwipePanel -300 0");
-        Assert.Equal("skin_car_3", Garage.CurrentSkinID);
+        Assert.Equal("3", Garage.CurrentSkinID);
         Host.Execute("drag SwipePanel 300 0");
-        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+        Assert.Equal("2", Garage.CurrentSkinID);
         // too short a swipe, or one that starts off the swipe area, moves nothing
         Host.Execute("drag SwipePanel -50 0");
         Host.Execute("drag skinNameText -300 0");
-        Assert.Equal("skin_car_2", Garage.CurrentSkinID);
+        Assert.Equal("2", Garage.CurrentSkinID);
 
         Tap("leftButton");
         Tap("leftButton");
-        Assert.Equal("skin_car_1", Garage.CurrentSkinID);
+        Assert.Equal("1", Garage.CurrentSkinID);
         Assert.Equal(0f, garageCamera.transform.localPosition.x, 3);
 
         MetaMapManager.Instance.mapUIMan.CloseGaragePanel();
@@ -436,8 +436,8 @@ public class GarageTests
     {
         LaunchPastOnboarding(() =>
         {
-            StickPlayerPrefs.SetInt("VehicleParts_skin_car_2", 3);
-            StickPlayerPrefs.SetInt("VehicleParts_skin_car_3", 5);
+            StickPlayerPrefs.SetInt("VehicleParts_2", 3);
+            StickPlayerPrefs.SetInt("VehicleParts_3", 5);
         });
         Tap("garageButton");
         Assert.Equal("Equipped", Shown("skinStatusText"));
@@ -446,7 +446,7 @@ public class GarageTests
         Assert.Equal("3 / 5", Shown("skinStatusText"));
         Tap("equipButton");
         Garage.EquipCurrentSkin();
-        Assert.DoesNotContain("skin_car_2", SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs);
+        Assert.DoesNotContain("2", SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs);
 
         Tap("rightButton");
         Assert.Equal("Equip", Shown("skinStatusText"));
@@ -456,17 +456,17 @@ public class GarageTests
         Host.Execute("frames 10");
 
         Assert.Equal("Equipped", Shown("skinStatusText"));
-        Assert.Equal("skin_car_3", StickPlayerPrefs.GetString("OwnedVehicleSkin_1"));
-        Assert.Equal("skin_car_3", StickPlayerPrefs.GetString("CurrentVehicleSkinID"));
+        Assert.Equal("3", StickPlayerPrefs.GetString("OwnedVehicleSkin_1"));
+        Assert.Equal("3", StickPlayerPrefs.GetString("CurrentVehicleSkinID"));
         Assert.True(Quaternion.Angle(before, pedestal.localRotation) > 20f); // the equip spin
 
         // the next launch races in it, and the garage opens on it
         Host.Quit();
         Host.Start();
         UntilMapReady();
-        Assert.Equal("skin_car_3", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
+        Assert.Equal("3", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
         Tap("garageButton");
-        Assert.Equal("skin_car_3", Garage.CurrentSkinID);
+        Assert.Equal("3", Garage.CurrentSkinID);
     }
 
     [Fact]
@@ -474,15 +474,15 @@ public class GarageTests
     {
         LaunchPastOnboarding(() =>
         {
-            StickPlayerPrefs.SetString("OwnedVehicleSkin_0", "skin_car_1");
-            StickPlayerPrefs.SetString("OwnedVehicleSkin_1", "skin_truck_1");
+            StickPlayerPrefs.SetString("OwnedVehicleSkin_0", "1");
+            StickPlayerPrefs.SetString("OwnedVehicleSkin_1", "6");
         });
         Tap("garageButton");
         for (int i = 0; i < 5; i++) Host.Execute("click rightButton");
-        Assert.Equal("skin_truck_1", Garage.CurrentSkinID);
+        Assert.Equal("6", Garage.CurrentSkinID);
 
         Tap("equipButton");
-        Assert.Equal("skin_truck_1", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
+        Assert.Equal("6", SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
         Assert.Equal(2, SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs.Count);
     }
 
@@ -499,8 +499,8 @@ public class GarageTests
             StickPlayerPrefs.SetFloat("TrackedStat_XP_Level", 3f);
         });
         SkinQuestsManager quests = SpeedwayGameManager.Instance.skinQuestsManager;
-        SkinQuestReference shortlands = quests.allQuests.First(q => q.questDataRef.SkinID == 1);
-        SkinQuestReference burley = quests.allQuests.First(q => q.questDataRef.SkinID == 2);
+        SkinQuestReference shortlands = quests.allQuests.First(q => q.questDataRef.SkinID == 2);
+        SkinQuestReference burley = quests.allQuests.First(q => q.questDataRef.SkinID == 5);
 
         Assert.True(shortlands.achieved_1 && shortlands.achieved_2 && shortlands.achieved_3);
         Assert.Equal(10f, shortlands.questProgress_2);

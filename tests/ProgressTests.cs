@@ -29,7 +29,7 @@ public partial class CoreTests
             StickPlayerPrefs.SetDate("BoxSlot_OpenTime_0", DateTime.Now.AddMinutes(-1));
             StickPlayerPrefs.SetInt("BoxSlot_BoxType_1", 1);
             StickPlayerPrefs.SetString("StickSprintBoxAwards_0", "box_store_02");
-            StickPlayerPrefs.SetInt("VehicleParts_skin_car_3", 2);
+            StickPlayerPrefs.SetInt("VehicleParts_3", 2);
             StickPlayerPrefs.SetInt("StickSprintPresetTileVal", 1);
             StickPlayerPrefs.SetString("StickSprintPresetTileID_0", "d_s_e");
         });
@@ -41,7 +41,7 @@ public partial class CoreTests
         Assert.False(Rewards.boxSlots[1].isUnlocking);
         Assert.False(Rewards.boxSlots[2].hasBox);
         Assert.Equal(new[] { "box_store_02" }, Rewards.toBeAwardedBoxes);
-        Assert.Equal(2, Rewards.GetSkinDisplayaData("skin_car_3").currentNumber);
+        Assert.Equal(2, Rewards.GetSkinDisplayaData("3").currentNumber);
 
         MetaMapManager.Instance.ResetDataAndGame();
         Assert.True(Play.Until(() => gm.sceneMan.isAsyncLoading, 5f));
@@ -178,19 +178,19 @@ public partial class CoreTests
         BootOnMap();
         string starter = StickJsonData.Drivers.GetData<ResourceDriverData>(0).VehicleSkinID;
         Assert.Equal(5, Rewards.GetSkinDisplayaData(starter).currentNumber);
-        SpeedwayGameManager.Instance.sprintPlayerProfile.ReceiveNewVehicleSkin("skin_car_3");
+        SpeedwayGameManager.Instance.sprintPlayerProfile.ReceiveNewVehicleSkin("3");
         int soft = Rewards.softCurrencyVal;
 
-        Rewards.AddSkinPart("skin_racer_2", 3);
-        Assert.Equal(3, StickPlayerPrefs.GetInt("VehicleParts_skin_racer_2"));
-        Assert.True(Rewards.GetSkinDisplayaData("skin_racer_2").justReceivedFirstPart);
+        Rewards.AddSkinPart("5", 3);
+        Assert.Equal(3, StickPlayerPrefs.GetInt("VehicleParts_5"));
+        Assert.True(Rewards.GetSkinDisplayaData("5").justReceivedFirstPart);
         Assert.Equal(soft, Rewards.softCurrencyVal);
 
-        Rewards.AddSkinPart("skin_car_3", 2);
+        Rewards.AddSkinPart("3", 2);
         Assert.Equal(soft + 20, Rewards.softCurrencyVal);
         Rewards.AddSkinPart(starter, 1);
         Assert.Equal(soft + 30, Rewards.softCurrencyVal);
-        Assert.Equal(5, StickPlayerPrefs.GetInt("VehicleParts_skin_car_3"));
+        Assert.Equal(5, StickPlayerPrefs.GetInt("VehicleParts_3"));
     }
 
     [Fact]

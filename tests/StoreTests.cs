@@ -194,7 +194,7 @@ public class StoreTests
 
         Assert.Equal(35, Rewards.hardCurrencyVal);
         Assert.Equal(0, StickPlayerPrefs.GetInt("AvailableStore3"));
-        Assert.Equal(1, Rewards.skinDisplayData.Find(s => s.itemRef.skinID == "skin_car_2").currentNumber);
+        Assert.Equal(1, Rewards.skinDisplayData.Find(s => s.itemRef.skinID == "2").currentNumber);
         Assert.True(store.tileShopPopup.tilesUnavailableObj.activeSelf);
 
         Host.Execute("key Escape");
