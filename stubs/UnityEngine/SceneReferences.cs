@@ -2,6 +2,7 @@
 // prefab with every serialized field set; here the fields that are still null are filled by the rules of
 // DESIGN.md ("Scene references"), and Instantiate copies an object's serialized fields, re-pointing the references
 // that point inside the copied hierarchy.
+#pragma warning disable SYSLIB0050 // FieldAttributes.NotSerialized: how Unity reads [NonSerialized]
 using System;
 using System.Collections;
 using System.Collections.Generic;
