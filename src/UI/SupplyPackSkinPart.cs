@@ -1,4 +1,5 @@
 using System;
+using App.Audio;
 using Firebase.Analytics;
 using InventorySystem;
 using UnityEngine;

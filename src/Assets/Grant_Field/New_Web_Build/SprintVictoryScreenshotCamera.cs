@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Meldafen;
 
 public class SprintVictoryScreenshotCamera : MonoBehaviour
 {

@@ -1,4 +1,6 @@
 using UnityEngine;
+using Timeline;
+using Meldafen;
 using UnityEngine.UI;
 
 public class OBSection_BobbyLakeConnect : OnBoardingSection

@@ -1,4 +1,6 @@
 using UnityEngine;
+using Meldafen;
+using Timeline;
 using UnityEngine.UI;
 
 public class OBSection_FastTrackBox : OnBoardingSection
