@@ -59,7 +59,7 @@ public class StoreTests
         MapTests.LaunchMap();
 
         Assert.True(Advertisement.isInitialized);
-        Assert.Equal(180, RemoteConfig.InterstitialConfigData.TimeWithoutAd);
+        Assert.Equal(3, RemoteConfig.InterstitialConfigData.TimeWithoutAd);
         Assert.Equal(3, RemoteConfig.InterstitialConfigData.Crashes);
         Assert.Equal(15, RemoteConfig.InterstitialConfigData.DayMaxAds);
         SpecialOffersRemoteData starter = RemoteConfig.SpecialOfferConfigData.GetSpecialOffersRemoteData("starter");
