@@ -62,24 +62,6 @@ public static partial class Scenes
 
     static void Wire(Button button, UnityAction call) { UnityEventTools.AddPersistentListener(button.onClick, call); }
 
-    /// <summary>An object reference left empty (None) in the inspector: a reference that compares equal to null.</summary>
-    static T None<T>() where T : Object
-    {
-        Object missing;
-        if (typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
-        {
-            missing = ScriptableObject.CreateInstance(typeof(T));
-            Object.DestroyImmediate(missing);
-        }
-        else
-        {
-            var go = new GameObject("None");
-            missing = go.AddComponent(typeof(T));
-            Object.DestroyImmediate(go);
-        }
-        return (T)missing;
-    }
-
     /// <summary>A prefab asset with the component (a UI one when ui).</summary>
     static T Prefab<T>(string name, bool ui = false) where T : Component
     {
@@ -471,10 +453,5 @@ public static partial class Scenes
         ButtonTo(adBox.transform, "adButton", box.DailyRewardAdWatch);
         box.boxUnavailableObj = Child(box, "boxUnavailableObj", false);
         return box;
-    }
-
-    static object Get(object target, string field)
-    {
-        return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }

@@ -56,34 +56,28 @@ public static partial class Scenes
         pedestal.sprintRacerVehicle = PedestalVehicle("SprintRacer", root.transform, 0f);
         pedestal.sprintTruckVehicle = PedestalVehicle("SprintTruck", root.transform, 3f);
         pedestal.allDrivers = new[] { pedestal.sprintCarVehicle, pedestal.sprintRacerVehicle, pedestal.sprintTruckVehicle }
-            .Select(v => GarageChild("Driver", v.transform).AddComponent<CharacterDriver>()).ToArray();
-        pedestal.vehilcleFlames = new[] { GarageChild("Flame_L", pedestal.sprintCarVehicle.transform).transform, GarageChild("Flame_R", pedestal.sprintCarVehicle.transform).transform };
-        pedestal.equipPFX = new[] { GarageChild("EquipPFX", root.transform).AddComponent<ParticleSystem>() };
+            .Select(v => Child(v.transform, "Driver").AddComponent<CharacterDriver>()).ToArray();
+        pedestal.vehilcleFlames = new[] { Child(pedestal.sprintCarVehicle.transform, "Flame_L").transform, Child(pedestal.sprintCarVehicle.transform, "Flame_R").transform };
+        pedestal.equipPFX = new[] { Child(root.transform, "EquipPFX").AddComponent<ParticleSystem>() };
         pedestal.allPFXToPause = new ParticleSystem[0];
         return pedestal;
     }
 
     static VehiclePaintHandler PedestalVehicle(string name, Transform pedestal, float x)
     {
-        GameObject vehicle = GarageChild(name, pedestal);
+        GameObject vehicle = Child(pedestal, name);
         vehicle.transform.localPosition = new Vector3(x, 0f, 0f);
         VehiclePaintHandler painter = vehicle.AddComponent<VehiclePaintHandler>();
-        painter.bodyRenderer = GarageChild("Body", vehicle.transform).AddComponent<MeshRenderer>();
-        painter.wheelRenderers = Enumerable.Range(1, 4).Select(i => GarageChild("Wheel_" + i, vehicle.transform).AddComponent<MeshRenderer>()).ToArray();
+        painter.bodyRenderer = Child(vehicle.transform, "Body").AddComponent<MeshRenderer>();
+        painter.wheelRenderers = Enumerable.Range(1, 4).Select(i => Child(vehicle.transform, "Wheel_" + i).AddComponent<MeshRenderer>()).ToArray();
         return painter;
     }
 
-    static GameObject GarageChild(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
 
     /// <summary>The sections and the map onboarding prefab's step objects, once per launch of the game.</summary>
     static void BuildOnBoardingPrefabs(OnBoardingManager onBoardingMan)
     {
-        var sections = (List<OnBoardingSection>)SerializedField(onBoardingMan, "allOBSections");
+        var sections = (List<OnBoardingSection>)Get(onBoardingMan, "allOBSections");
         if (sections.Count > 0) return;
 
         // Section prefabs, kept inactive beside the manager: the manager instantiates and activates them.
@@ -92,12 +86,12 @@ public static partial class Scenes
         holder.transform.SetParent(onBoardingMan.transform, false);
         for (int i = 1; i <= (int)ExtraOnBoardingSteps.Fast_Track_Box; i++)
             sections.Add(SectionPrefab((ExtraOnBoardingSteps)i, holder.transform));
-        ((List<OnBoardingSection>)SerializedField(onBoardingMan, "allOBSections_postOB")).Add(SectionPrefab(ExtraOnBoardingSteps.Rookie_Bobby_Lake, holder.transform));
+        ((List<OnBoardingSection>)Get(onBoardingMan, "allOBSections_postOB")).Add(SectionPrefab(ExtraOnBoardingSteps.Rookie_Bobby_Lake, holder.transform));
 
-        var mapPrefab = (OnBoardingMapManager)SerializedField(onBoardingMan, "obMapManagerPrefab");
-        var gamePrefab = (OnBoardingGameManager)SerializedField(onBoardingMan, "obGameManagerPrefab");
-        mapPrefab.activeOBSection = NoneReference<OnBoardingSection>();
-        gamePrefab.activeOBSection = NoneReference<OnBoardingSection>();
+        var mapPrefab = (OnBoardingMapManager)Get(onBoardingMan, "obMapManagerPrefab");
+        var gamePrefab = (OnBoardingGameManager)Get(onBoardingMan, "obGameManagerPrefab");
+        mapPrefab.activeOBSection = None<OnBoardingSection>();
+        gamePrefab.activeOBSection = None<OnBoardingSection>();
         BuildMapStepObjects(mapPrefab);
     }
 
@@ -221,19 +215,5 @@ public static partial class Scenes
         return go;
     }
 
-    /// <summary>A reference left None in the prefab, which the code sets at run time. The engine stand-in fills the
-    /// missing references of a copied prefab, so None is held as a destroyed object: null to the game, as in Unity.</summary>
-    static T NoneReference<T>() where T : Component
-    {
-        var go = new GameObject("None");
-        T none = go.AddComponent<T>();
-        UnityEngine.Object.DestroyImmediate(go);
-        return none;
-    }
 
-    /// <summary>A serialized private field's value.</summary>
-    static object SerializedField(object target, string field)
-    {
-        return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
-    }
 }

@@ -231,10 +231,10 @@ public static partial class Scenes
         // the results
         VictoryPanelUI victory = BuildVictoryPanel(gameOver.transform);
         Set(gameOver, "victoryPanel", victory.gameObject);
-        GameObject defeat = (GameObject)RaceField(victory, "trackDefeatObject");
+        GameObject defeat = (GameObject)Get(victory, "trackDefeatObject");
         Button defeatRestart = RaceButton("RestartButton", defeat.transform, "RESTART");
         Button defeatMenu = RaceButton("MenuButton", defeat.transform, "MAP");
-        Button collect = (Button)RaceField(victory, "_collectButton");
+        Button collect = (Button)Get(victory, "_collectButton");
         SprintUIAnimationScript collectAni = collect.gameObject.AddComponent<SprintUIAnimationScript>();
         collectAni.thisRectTransform = (RectTransform)collect.transform;
         collectAni.doScale = true;
@@ -242,7 +242,7 @@ public static partial class Scenes
         collectAni.toScale = Vector3.one * 0.8f;
         collectAni.animationTimer = 0.5f;
         collectAni.ignoreTimeScale = true;
-        collectAni.animationOnComplete = RaceNone<SprintUIAnimationScript>();
+        collectAni.animationOnComplete = None<SprintUIAnimationScript>();
         gameOver.gachaCollectButtonAni = collectAni;
 
         gameOver.allRestartButtons = new[] { crashRestart, sharingRestart, defeatRestart };
@@ -261,7 +261,7 @@ public static partial class Scenes
         preview.screenshotPreviewImage = RaceUI("ScreenshotImage", preview.ssPreviewObj.transform, typeof(RawImage)).GetComponent<RawImage>();
         RaceButton("ShareButton", preview.ssPreviewObj.transform, "SHARE").onClick.AddListener(preview.ShareScreenshot);
         RaceButton("DoubleRewardButton", preview.ssPreviewObj.transform, "DOUBLE").onClick.AddListener(preview.OfferDoubleRewardPanel);
-        ((Button)RaceField(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
+        ((Button)Get(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
         preview.gameObject.SetActive(false);
     }
 
@@ -289,17 +289,5 @@ public static partial class Scenes
         return victory;
     }
 
-    /// <summary>A reference left empty (None) in the inspector: an object that compares equal to null.</summary>
-    static T RaceNone<T>() where T : Component
-    {
-        var go = new GameObject("None");
-        T missing = go.AddComponent<T>();
-        Object.DestroyImmediate(go);
-        return missing;
-    }
 
-    static object RaceField(object target, string field)
-    {
-        return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
-    }
 }
