@@ -22,12 +22,7 @@ public partial class CoreTests
     /// <summary>A player past onboarding (with any other saved keys), launched and run until the map is shown.</summary>
     static SpeedwayGameManager BootOnMap(Action savedKeys = null)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
-        StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.OnBoarding_Completed);
-        for (int i = 0; i < 10; i++) StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_" + i, i + 1);
-        savedKeys?.Invoke();
-        StickPlayerPrefs.Save();
-        Host.Start();
+        Play.LaunchPastOnboarding(savedKeys);
         SpeedwayGameManager gm = SpeedwayGameManager.Instance;
         Assert.True(Play.Until(() => OnMap(gm), 30f));
         return gm;

@@ -15,16 +15,14 @@ public class MapTests
     /// sector joined to the main base through b_1), launched until the map's main menu is open.</summary>
     internal static MetaMapManager LaunchMap(Action presets = null)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
-        StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.OnBoarding_Completed);
-        for (int i = 0; i < 10; i++) StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_" + i, i + 1);
-        Road(-1, 6, GrabTileRoadTypes.Straight_East, GrabTileSurfaceTypes.Dirt);
-        Road(0, 8, GrabTileRoadTypes.Corner_West, GrabTileSurfaceTypes.Asphalt);
-        Road(4, 8, GrabTileRoadTypes.Branch_East_Right, GrabTileSurfaceTypes.Asphalt);
-        Road(6, 9, GrabTileRoadTypes.Corner_North, GrabTileSurfaceTypes.Dirt);
-        presets?.Invoke();
-        StickPlayerPrefs.Save();
-        Host.Start();
+        Play.LaunchPastOnboarding(() =>
+        {
+            Road(-1, 6, GrabTileRoadTypes.Straight_East, GrabTileSurfaceTypes.Dirt);
+            Road(0, 8, GrabTileRoadTypes.Corner_West, GrabTileSurfaceTypes.Asphalt);
+            Road(4, 8, GrabTileRoadTypes.Branch_East_Right, GrabTileSurfaceTypes.Asphalt);
+            Road(6, 9, GrabTileRoadTypes.Corner_North, GrabTileSurfaceTypes.Dirt);
+            presets?.Invoke();
+        });
         Assert.True(Play.Until(() => MetaMapManager.Instance != null && !MetaMapManager.Instance.inLoading && MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeSelf, 30f));
         return MetaMapManager.Instance;
     }

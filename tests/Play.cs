@@ -30,6 +30,18 @@ static class Play
         Host.Start();
     }
 
+    /// <summary>A fresh install whose save already holds a player past the onboarding (the main steps and the ten extra
+    /// sections done) and what <paramref name="save"/> writes, launched in this process.</summary>
+    public static void LaunchPastOnboarding(Action save = null)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", NewDataDir());
+        StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.OnBoarding_Completed);
+        for (int i = 0; i < 10; i++) StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_" + i, i + 1);
+        save?.Invoke();
+        StickPlayerPrefs.Save();
+        Host.Start();
+    }
+
     /// <summary>Runs frames until the condition holds, at most the given seconds of game time; true if it held.</summary>
     public static bool Until(Func<bool> condition, float maxSeconds = 60f)
     {

@@ -31,13 +31,11 @@ public class RaceTests : IDisposable
     /// unlocked, launched and on the map.</summary>
     internal static void LaunchOnMap(params string[] savedInts)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
-        StickPlayerPrefs.SetInt("OnBoardingProgress", (int)OnBoardingProgress.OnBoarding_Completed);
-        for (int i = 0; i < 10; i++) StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_" + i, i + 1);
-        StickPlayerPrefs.SetInt("SprintUnlocked_1", 1);
-        foreach (string pair in savedInts) StickPlayerPrefs.SetInt(pair.Split('=')[0], int.Parse(pair.Split('=')[1]));
-        StickPlayerPrefs.Save();
-        Host.Start();
+        Play.LaunchPastOnboarding(() =>
+        {
+            StickPlayerPrefs.SetInt("SprintUnlocked_1", 1);
+            foreach (string pair in savedInts) StickPlayerPrefs.SetInt(pair.Split('=')[0], int.Parse(pair.Split('=')[1]));
+        });
         Assert.True(Play.Until(() => OnMap() && MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeSelf));
     }
 
