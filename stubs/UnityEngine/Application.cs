@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application, Debug and Screen: the game runs as its Android player (DESIGN.md), logs go
-// to standard output, and the screen is the host's portrait display.
+// to standard output, and the screen is the host's portrait display. It is a release build unless
+// $GAME_DEVELOPMENT_BUILD is 1 (Unity's "Development Build" setting).
 using System;
 using System.IO;
 
@@ -65,7 +66,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
+        public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("GAME_DEVELOPMENT_BUILD") == "1"; } }
 
         public static void Log(object message) { Application.Log(message?.ToString() ?? "Null", "", LogType.Log); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
