@@ -292,6 +292,21 @@ public partial class CoreTests
     }
 
     [Fact]
+    public void ADevelopmentBuildShowsTheDevPanelWhoseButtonsGiveTokensAndSkipTheOnboarding()
+    {
+        Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            string output = Play.Process(Play.NewDataDir(), "wait 5", "click OpenDevButton", "click GiveTokensButton", "prefs",
+                "click SkipOnBoardingButton", "wait 10", "prefs", "quit");
+
+            Assert.Contains("HardCurrencyVal = 1050", output);
+            Assert.Contains("OnBoardingProgress = " + (int)OnBoardingProgress.OnBoarding_Completed, output);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", null); }
+    }
+
+    [Fact]
     public void TheRaceLevelPickerListsTheSprintsFiltersThemAndRacesThePickedOne()
     {
         SpeedwayGameManager gm = BootOnMap();

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 public class StartTests
@@ -9,5 +11,20 @@ public class StartTests
 
         Assert.Contains("SprintAndroidLauncher", output);
         Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
+    public void AMinimumVersionFromTheServersRemoteConfigOpensTheCompulsoryUpdateAtStart()
+    {
+        string server = Play.NewDataDir();
+        File.WriteAllText(Path.Combine(server, "remote-config.json"), "{\"MinimumVersion\": 2}");
+        Environment.SetEnvironmentVariable("GAME_SERVER_DIR", server);
+        try
+        {
+            string output = Play.Process(Play.NewDataDir(), "wait 5", "show GamePrompt", "quit");
+
+            Assert.Contains("CompulsoryUpdatePrompt(Clone)", output);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER_DIR", null); }
     }
 }
