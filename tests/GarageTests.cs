@@ -315,6 +315,20 @@ public class GarageTests
         Assert.True(MetaMapManager.Instance.mapUIMan.editUIPanel.saveButton.interactable || MetaMapManager.Instance.grabTileMan.invalidBreakOccurred);
     }
 
+    [Theory]
+    [InlineData(OnBoardingProgress.Box_Unlock_Waiting)]
+    [InlineData(OnBoardingProgress.Fourth_Map_Appearance_box)]
+    public void ARelaunchAtABoxUnlockStepOpensTheMenuWithTheUnlockRunning(OnBoardingProgress step)
+    {
+        LaunchAt(step, 0, () => StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_rookie_01"));
+        BoxSlotsUI slots = MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI;
+
+        Assert.False(SpeedwayGameManager.Instance.sceneMan.loadSceneScript.gameObject.activeSelf);
+        Assert.True(MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeSelf);
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].isUnlocking);
+        Assert.True(slots.allBoxSlots[0].unlockingObj.activeSelf);
+    }
+
     // ------------------------------------------------------------------ in-race onboarding
 
     /// <summary>The race's onboarding layer, as the race scene's load spawns it for the sprint taken from the map.</summary>

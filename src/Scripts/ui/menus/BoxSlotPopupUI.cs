@@ -15,7 +15,7 @@ public class BoxSlotPopupUI : MonoBehaviour
     public Button fastTrackButton;
     public Button closeButton;
 
-    BoxSlotUIElement currentSlot;
+    [System.NonSerialized] public BoxSlotUIElement currentSlot;
 
     void Awake()
     {

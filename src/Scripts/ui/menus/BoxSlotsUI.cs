@@ -44,6 +44,8 @@ public class BoxSlotsUI : MonoBehaviour
             slot.Setup(this, i);
             allBoxSlots[i] = slot;
         }
+        // The popup's slot until the player opens one: on a relaunch the onboarding unlocks slot 0's box unopened.
+        boxPopup.currentSlot = allBoxSlots[0];
     }
 
     public void OpenBoxSlots()
