@@ -561,6 +561,27 @@ public class MapTests
         Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void ASlotWhoseUnlockTimeRunsOutShowsItsBoxReady()
+    {
+        DateTime unlocked = DateTime.Now.AddSeconds(3);
+        MetaMapManager map = LaunchMap(() =>
+        {
+            StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_rookie_01");
+            StickPlayerPrefs.SetDate("BoxSlot_OpenTime_0", unlocked);
+        });
+        BoxSlotUIElement slot = map.mapUIMan.mainMenuPanel.boxSlotUI.allBoxSlots[0];
+        Assert.True(slot.unlockingObj.activeSelf);
+
+        System.Threading.Thread.Sleep(unlocked - DateTime.Now + TimeSpan.FromMilliseconds(100));
+        EngineLoop.RunFrames(2);
+
+        Assert.True(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].readyToOpen);
+        Assert.True(slot.readyObj.activeSelf);
+        Assert.False(slot.unlockingObj.activeSelf);
+        Assert.Equal("", slot.unlockTimeText.text);
+    }
+
     /// <summary>Races the city's current sprint from its panel and comes back to the map with that result, as
     /// the race's end does (the race scene passes the sprint, the result is saved, the map is opened).</summary>
     static void RaceAndReturn(CityBaseTileHandler city, bool win)

@@ -61,6 +61,10 @@ public class BoxSlotUIElement : MonoBehaviour
             {
                 unlockTimeText.text = SpeedwayTime.SecondsToHMSString((int)(slot.boxData.UnlockTimer * 60f));
             }
+            else
+            {
+                unlockTimeText.text = string.Empty;
+            }
         }
         else
         {
@@ -72,9 +76,9 @@ public class BoxSlotUIElement : MonoBehaviour
     void Update()
     {
         BoxSlot slot = ThisSlot;
-        if (slot.hasBox && slot.isUnlocking && !slot.readyToOpen)
+        // RewardManager marks the box ready when its time comes; it stays unlocking until opened.
+        if (slot.hasBox && slot.isUnlocking)
         {
-            SpeedwayGameManager.Instance.rewardsMan.UpdateCheckSlotState_New(slotIndex);
             UpdateSlot();
         }
     }
