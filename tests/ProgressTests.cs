@@ -353,6 +353,20 @@ public partial class CoreTests
         Assert.Null(HeadToHead.CurrentActiveSE);
     }
 
+    [Fact]
+    public void TheMapLoadPicksTheEventAndShowsItInItsCityWithAnEventHistorySaved()
+    {
+        BootOnMap(() =>
+        {
+            ShortlandsWon()();
+            StickPlayerPrefs.SetString("LastIDs_se1_0", "se_h2h_0");
+        });
+
+        Assert.Equal("se_h2h_1", HeadToHead.CurrentActiveSE.SprintEventID);
+        Assert.True(MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1").activeSpecialEventObj_H2H.activeSelf);
+        Assert.True(Play.Until(() => MetaMapManager.Instance.mapUIMan.mainMenuPanel.gameObject.activeSelf, 5f));
+    }
+
     /// <summary>The head to head event saved to become available at the given time, loaded as the boot and the map load it.</summary>
     static void ReloadHeadToHead(DateTime available)
     {

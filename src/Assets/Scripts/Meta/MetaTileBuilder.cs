@@ -371,7 +371,8 @@ public class MetaTileBuilder : MonoBehaviour
     /// <summary>
     /// Keeps the build as it is now: the cities and bases joined to the main base count as joined from here on
     /// (a rookie race unlocks at a newly joined city), the joined counts go to the player's stats, and every city
-    /// and base shows its state. firstBuild: the build was just loaded (or set by a dev button), nothing to show yet.
+    /// and base shows its state (the map's load picks the special events from the races the cities read here).
+    /// firstBuild: the build was just loaded (or set by a dev button).
     /// </summary>
     public void SaveBuild(bool firstBuild)
     {
@@ -404,10 +405,7 @@ public class MetaTileBuilder : MonoBehaviour
         SpeedwayGameManager.Instance.sprintPlayerProfile.UpdateStatProgress_IfGreater(StatTrackingActionType.City_Unlocked, citiesJoined);
         SpeedwayGameManager.Instance.sprintPlayerProfile.UpdateStatProgress_IfGreater(StatTrackingActionType.Base_Unlocked, basesJoined);
 
-        if (!firstBuild || !metaMapMan.inLoading)
-        {
-            UpdateCityDataForEvents();
-        }
+        UpdateCityDataForEvents();
     }
 
     // ------------------------------------ { HELPERS }--------------------------------------------
