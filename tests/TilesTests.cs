@@ -431,6 +431,20 @@ public class TilesTests
         Assert.NotNull(earner.associatedHelmetPrefab);
     }
 
+    [Fact]
+    public void AfterAPickUpARoadReachingOnlyAnUnjoinedCityKeepsItsLook()
+    {
+        LaunchOnMap(JoinFirstBase);
+        EnterEditMode(5f, 9f);
+
+        HoldAndSlide(TileAt(5, 9), FingerFor(7, 8));
+
+        IdleEarnIndicator towardsBurley = TileAt(-1, 8).idleEarnIndicators[0];
+        Assert.Equal(LineConnectionState.Unconnected, towardsBurley.earningState);
+        Assert.Same(Map.playerClicker.unconnectedMat, towardsBurley.lineMeshRendererForConnection.material);
+        Assert.Equal(LineConnectionState.Connected, TileAt(2, 6).idleEarnIndicators[0].earningState);
+    }
+
     // ------------------------------------ { cloud save }--------------------------------------------
 
     /// <summary>A second device of the same player: a new install that the server's saves are shared with.</summary>
