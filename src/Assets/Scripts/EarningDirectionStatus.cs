@@ -1,7 +1,7 @@
 public enum EarningDirectionStatus
 {
-    None,
     Unconnected,
+    None = Unconnected, // the idle earnings' reset state: a tile no earning runs through, as the line look tests it
     Possible,
     Earning
 }

@@ -379,12 +379,12 @@ public class IdleEarnManager : MonoBehaviour
             {
                 for (int k = 0; k < mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain.Count; k++)
                 {
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_North = EarningDirectionStatus.Unconnected;
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_South = EarningDirectionStatus.Unconnected;
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_West = EarningDirectionStatus.Unconnected;
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_North_To_South = EarningDirectionStatus.Unconnected;
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_West_To_North = EarningDirectionStatus.Unconnected;
-                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_West_To_South = EarningDirectionStatus.Unconnected;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_North = EarningDirectionStatus.None;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_South = EarningDirectionStatus.None;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_East_To_West = EarningDirectionStatus.None;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_North_To_South = EarningDirectionStatus.None;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_West_To_North = EarningDirectionStatus.None;
+                    mtBuilder.allCitySpawns[i].cityBaseConnections[j].connectedChain[k].thisTile.tileEarnsFrom_West_To_South = EarningDirectionStatus.None;
                 }
             }
         }
