@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>The race scene's cameras and UI, as the Unity scene holds them: the race, intro, crash, victory and dev
-/// cameras, the HUD, the results and crash panels with their buttons, and the victory screenshot.</summary>
+/// cameras, the HUD, the results and crash panels with their buttons, the victory screenshot and the hot lap damage.</summary>
 public static partial class Scenes
 {
     static void BuildRaceStage(SprintGameplayManager playMan, VehicleMovement vm)
@@ -20,7 +20,7 @@ public static partial class Scenes
         BuildRaceCameras(playMan, vm, out intro, out topDown, out firstPerson);
         BuildVehicleFeel(vm);
         BuildCollisionParticles(playMan, vm);
-        BuildRaceUI(playMan, intro, topDown, firstPerson);
+        BuildRaceUI(playMan, vm, intro, topDown, firstPerson);
     }
 
     /// <summary>The vehicle's handling on each track surface (gear speeds, turn rates, shift times), and the curves of its
@@ -185,9 +185,10 @@ public static partial class Scenes
         return images;
     }
 
-    static void BuildRaceUI(SprintGameplayManager playMan, IntroCameraManager intro, TopDownCamera topDown, FirstPersonCamera firstPerson)
+    static void BuildRaceUI(SprintGameplayManager playMan, VehicleMovement vm, IntroCameraManager intro, TopDownCamera topDown, FirstPersonCamera firstPerson)
     {
         Transform canvas = new GameObject("RaceCanvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
+        BuildHotLapDamage(canvas, vm);
 
         GameHUDDisplay hud = RaceUI("GameHUD", canvas, typeof(GameHUDDisplay)).GetComponent<GameHUDDisplay>();
         playMan.gameHudObj = hud.gameObject;
@@ -263,6 +264,23 @@ public static partial class Scenes
         RaceButton("DoubleRewardButton", preview.ssPreviewObj.transform, "DOUBLE").onClick.AddListener(preview.OfferDoubleRewardPanel);
         ((Button)Get(victory, "_shareButton")).onClick.AddListener(preview.EnableSSCameraMode);
         preview.gameObject.SetActive(false);
+    }
+
+    /// <summary>What the track's hot lap zones act on: the car's own collider, tagged as the player (a child of its body, so
+    /// the ghosts' copies lose it with the player's vehicle); the damage shown over the screen; and the wall dropped in
+    /// front of the car when the damage is full.</summary>
+    static void BuildHotLapDamage(Transform canvas, VehicleMovement vm)
+    {
+        GameObject carCollider = new GameObject("PlayerCollider", typeof(BoxCollider)) { tag = "Player", layer = LayerMask.NameToLayer("Ignore Raycast") };
+        carCollider.transform.SetParent(vm.vehicleAnimatorController.transform, false);
+        carCollider.GetComponent<BoxCollider>().isTrigger = true;
+
+        HotLapCrashHandler hotLap = RaceUI("HotLapDamage", canvas, typeof(HotLapCrashHandler)).GetComponent<HotLapCrashHandler>();
+        hotLap.damageSpriteObj = RaceUI("DamageImage", hotLap.transform, typeof(Image)).GetComponent<Image>();
+        hotLap.tempForcedCrashObj = new GameObject("ForcedCrashWall", typeof(BoxCollider)) { tag = "CrashColliders" };
+        hotLap.tempForcedCrashObj.transform.SetParent(vm.transform, false);
+        hotLap.tempForcedCrashObj.transform.localPosition = new Vector3(0f, 0f, 3f);
+        hotLap.tempForcedCrashObj.GetComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
     }
 
     static VictoryPanelUI BuildVictoryPanel(Transform parent)

@@ -756,52 +756,38 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
-    public void APropOnTheTrackIsSmashedAwayByTheCar()
+    public void ThePropOnTheTrackIsSmashedByTheCarAndGoneSoonAfter()
     {
         LaunchOnMap();
         OpenRace();
-        var prop = new GameObject("Cone", typeof(BoxCollider), typeof(PointsOnCollision)) { tag = "SmashColliders" };
-        prop.transform.position = new Vector3(18.5f, 0.5f, 100f);
+        GameObject prop = PlayMan.TrackManager.GetComponentInChildren<PointsOnCollision>().gameObject;
         StartRace();
 
         Drive(until: () => Car.transform.position.z > prop.transform.position.z + 5f);
         Assert.True(prop != null);
         Assert.Equal(RaceStates.Racing, State);
-        Assert.True(Play.Until(() => prop == null, 10f));
+        Assert.True(Play.Until(() => prop == null, 6f));
         AssertNoErrors();
     }
 
     [Fact]
-    public void StayingInAHotLapZoneDamagesTheCarUntilItIsForcedToCrash()
+    public void ACarHeldBackInTheHotLapZoneShowsTheDamageUntilItCrashes()
     {
         LaunchOnMap();
         OpenRace();
-        HotLapCrashHandler handler = new GameObject("HotLapCrash", typeof(RectTransform)).AddComponent<HotLapCrashHandler>();
-        handler.damageSpriteObj = new GameObject("Damage", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
-        handler.tempForcedCrashObj = new GameObject("ForcedCrash");
-        handler.tempForcedCrashObj.transform.SetParent(handler.transform, false);
-        var zone = new GameObject("HotLapZone", typeof(BoxCollider)).AddComponent<HotLapDamager>();
-        zone.GetComponent<BoxCollider>().isTrigger = true;
-        zone.GetComponent<BoxCollider>().size = new Vector3(40f, 4f, 80f);
-        zone.transform.position = new Vector3(20f, 1f, 140f);
-        zone.hotLapManager = handler;
-        zone.timeToDestruction = 1f;
-        // the zones look for the car's own collider (tagged as the player), not its body's
-        Car.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        EngineLoop.RunFrame();
-        Assert.False(handler.damageSpriteObj.gameObject.activeSelf);
+        HotLapDamager zone = PlayMan.TrackManager.GetComponentInChildren<HotLapDamager>();
         StartRace();
+        Swipe(0, -300);
+        Swipe(0, -300);
+        Assert.Equal(1, Car.currentGearLevel);
 
-        Drive(until: () => Car.transform.position.z > 95f);
-        Assert.False(handler.damageSpriteObj.gameObject.activeSelf);
-        EngineLoop.RunFor(0.5f);
+        Drive(shift: false, until: () => zone.playerInside);
+        EngineLoop.RunFor(1f);
+        Assert.True(Shown("RaceCanvas/HotLapDamage/DamageImage"));
+        Assert.InRange(zone.hotLapManager.damageSpriteObj.material.color.a, 0.1f, 0.25f);
+        Assert.Equal(RaceStates.Racing, State);
+        Assert.True(Play.Until(() => State == RaceStates.Crashed, 2f));
         Assert.True(zone.playerInside);
-        Assert.True(handler.damageSpriteObj.gameObject.activeSelf);
-        Assert.InRange(handler.damageSpriteObj.material.color.a, 0.05f, 0.25f);
-        Assert.False(handler.tempForcedCrashObj.activeSelf);
-        EngineLoop.RunFor(0.6f);
-        Assert.True(handler.tempForcedCrashObj.activeSelf);
-        Assert.Null(handler.tempForcedCrashObj.transform.parent);
         AssertNoErrors();
     }
 

@@ -11,6 +11,7 @@ public class TrackManager : MonoBehaviour
     public GarageManager GarageMan;
     public VehicleMovement VehicleMovement;
     public TrackRouteManager RouteMan;
+    public HotLapCrashHandler HotLapMan;
 
     [Header("Track Grid")]
     [Tooltip("Width and length of a track tile")]
@@ -29,7 +30,8 @@ public class TrackManager : MonoBehaviour
     private bool trackingPlayer;
 
     /// <summary>
-    /// Lays the tiles of the track's route with their grounds and barriers; the start is near the back of the first tile.
+    /// Lays the tiles of the track's route with their grounds, barriers, props and hot lap zones; the start is near the
+    /// back of the first tile.
     /// </summary>
     public void LoadTrack(int trackID)
     {
@@ -61,6 +63,7 @@ public class TrackManager : MonoBehaviour
             //open where the route comes in and where it leaves
             Direction entrySide = Opposite(RouteMan.GetEntryDirection(i));
             piece.BuildPiece(route[i].hAxis, route[i].vAxis, tileSize, entrySide, route[i].Direction);
+            piece.PlaceTrackObjects(route[i], tileSize, HotLapMan);
             trackPieces.Add(piece);
 
             maxH = Mathf.Max(maxH, route[i].hAxis);

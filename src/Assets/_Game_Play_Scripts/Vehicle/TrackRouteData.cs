@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// One tile of a track's route: its place on the track grid, the compass direction the route leaves it by
-/// and its surface.
+/// One tile of a track's route: its place on the track grid, the compass direction the route leaves it by,
+/// its surface, and whether a smashable prop stands in its middle or a hot lap zone lies over it.
 /// </summary>
 [Serializable]
 public class TrackRouteData
@@ -12,6 +12,8 @@ public class TrackRouteData
     public int vAxis;
     public Direction Direction;
     public TrackSurfaceTypes surfaceType;
+    public bool smashableProp;
+    public bool hotLapZone;
 
     /// <summary>The world direction of a compass direction (Up is +z, Right is +x).</summary>
     public static Vector3 GetUnityDirection(Direction direction)
