@@ -759,7 +759,7 @@ public class RaceTests : IDisposable
     public void ThePropOnTheTrackIsSmashedByTheCarAndGoneSoonAfter()
     {
         LaunchOnMap();
-        OpenRace();
+        OpenRace(52);
         GameObject prop = PlayMan.TrackManager.GetComponentInChildren<PointsOnCollision>().gameObject;
         StartRace();
 
@@ -774,7 +774,7 @@ public class RaceTests : IDisposable
     public void ACarHeldBackInTheHotLapZoneShowsTheDamageUntilItCrashes()
     {
         LaunchOnMap();
-        OpenRace();
+        OpenRace(52);
         HotLapDamager zone = PlayMan.TrackManager.GetComponentInChildren<HotLapDamager>();
         StartRace();
         Swipe(0, -300);
