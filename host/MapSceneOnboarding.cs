@@ -188,9 +188,8 @@ public static partial class Scenes
             {
                 // the profile popup: the name and number the player types (the profile's defaults until then), the flag and the driver
                 ResourceDriverData driver = StickJsonData.Drivers.GetData<ResourceDriverData>(0);
-                prefab.playerNameText.text = driver.DriverNickname;
                 prefab.playerNumText.text = driver.RaceNumber;
-                prefab.playerNameText.transform.SetParent(objects.objForStep.transform, false);
+                ProfileNameField(prefab.playerNameText, objects.objForStep.transform).text = driver.DriverNickname;
                 prefab.playerNumText.transform.SetParent(objects.objForStep.transform, false);
                 prefab.playerFlag.transform.SetParent(objects.objForStep.transform, false);
                 var driverObject = new GameObject("driverAni", typeof(RectTransform));
@@ -198,6 +197,22 @@ public static partial class Scenes
                 prefab.driverAni = driverObject.AddComponent<DriverUIElement>();
             }
         }
+    }
+
+    /// <summary>The profile popup's name field, showing its text in the name text; its validation keeps the name it had
+    /// when the player selected it if the edit ends with the field empty.</summary>
+    static TMPro.TMP_InputField ProfileNameField(TMPro.TextMeshProUGUI nameText, Transform popup)
+    {
+        var fieldObject = new GameObject("playerNameField", typeof(RectTransform));
+        fieldObject.transform.SetParent(popup, false);
+        nameText.transform.SetParent(fieldObject.transform, false);
+        var field = fieldObject.AddComponent<TMPro.TMP_InputField>();
+        field.textComponent = nameText;
+        var validation = fieldObject.AddComponent<InputFieldValidation>();
+        Set(validation, "thisInputField", field);
+        UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(field.onSelect, validation.PreEditCheck);
+        UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(field.onEndEdit, validation.PostEditCheck);
+        return field;
     }
 
     /// <summary>An inactive UI object with its prompt text (none when null).</summary>

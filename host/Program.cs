@@ -45,13 +45,16 @@ public static class Host
         {
             case "frames": EngineLoop.RunFrames(int.Parse(words[1])); break;
             case "wait": EngineLoop.RunFor(Number(words[1])); break;
-            case "click": Click(Find(words[1])); break;
-            case "drag": Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3]))); break;
+            case "click": Click(Find(string.Join(" ", words, 1, words.Length - 1))); break;
+            case "drag": Drag(Find(string.Join(" ", words, 1, words.Length - 3)), new Vector2(Number(words[words.Length - 2]), Number(words[words.Length - 1]))); break;
             case "tap": Tap(new Vector2(Number(words[1]), Number(words[2]))); break;
             case "pinch": HostDevice.Pinch(Number(words[1]), Number(words[2])); break;
             case "hold": HostDevice.Hold(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), words.Length > 5 ? new Vector2(Number(words[4]), Number(words[5])) : Vector2.zero); break;
             case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
-            case "show": Show(words.Length > 1 ? Find(words[1]) : null); break;
+            case "show": Show(words.Length > 1 ? Find(string.Join(" ", words, 1, words.Length - 1)) : null); break;
+            case "type": Type(words); break;
+            case "pick": Pick(Find(string.Join(" ", words, 1, words.Length - 2)), int.Parse(words[words.Length - 1])); break;
+            case "answer": Answer(string.Join(" ", words, 1, words.Length - 1)); break;
             case "focus": EngineLoop.Focus(words[1] == "on"); EngineLoop.RunFrame(); break;
             case "prefs": Prefs(); break;
             case "quit": return false;
@@ -72,13 +75,30 @@ public static class Host
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
 
-    /// <summary>An object by hierarchy path from its root ("Root/Child"), else by name; active objects first.</summary>
-    static GameObject Find(string path)
+    /// <summary>An object by hierarchy path from its root ("Root/Child"), else by name; active objects first. A name
+    /// may end in [N]: the Nth (from 0) of the siblings of that name.</summary>
+    static GameObject Find(string path, bool report = true)
     {
+        string[] names = path.Split('/');
         GameObject found = HostDevice.AllObjects().OrderBy(go => go.activeInHierarchy ? 0 : 1)
-            .FirstOrDefault(go => HostDevice.PathOf(go) == path || (path.IndexOf('/') < 0 && go.name == path));
-        if (found == null) Console.WriteLine("Not found: " + path);
+            .FirstOrDefault(go => Matches(go.transform, names));
+        if (found == null && report) Console.WriteLine("Not found: " + path);
         return found;
+    }
+
+    /// <summary>True when the object and its parents have these names, from the last up to a root (a single name: the object's).</summary>
+    static bool Matches(Transform t, string[] names)
+    {
+        for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+            if (t == null || (t.name != names[i] && !(names[i].StartsWith(t.name + "[") && names[i] == t.name + SiblingIndex(t.gameObject)))) return false;
+        return names.Length == 1 || t == null;
+    }
+
+    /// <summary>"[N]" when the object shares its name with siblings: its place among them, from 0; else "".</summary>
+    static string SiblingIndex(GameObject go)
+    {
+        List<GameObject> named = HostDevice.SameNamedSiblings(go);
+        return named.Count > 1 ? "[" + named.IndexOf(go) + "]" : "";
     }
 
     static void Click(GameObject target)
@@ -92,6 +112,37 @@ public static class Host
     {
         if (target == null) return;
         HostDevice.Drag(target, delta);
+    }
+
+    /// <summary>`type PATH TEXT`: the longest start of the words that finds an object is its path, the rest is the text.</summary>
+    static void Type(string[] words)
+    {
+        for (int n = words.Length - 1; n >= 1; n--)
+        {
+            GameObject field = Find(string.Join(" ", words, 1, n), false);
+            if (field == null) continue;
+            HostDevice.Type(field, string.Join(" ", words, n + 1, words.Length - n - 1));
+            EngineLoop.RunFrame();
+            return;
+        }
+        Console.WriteLine("Not found: " + string.Join(" ", words, 1, words.Length - 1));
+    }
+
+    static void Pick(GameObject target, int index)
+    {
+        if (target == null) return;
+        HostDevice.Pick(target, index);
+        EngineLoop.RunFrame();
+    }
+
+    /// <summary>The player presses the button with this title on the dialog shown last.</summary>
+    static void Answer(string title)
+    {
+        MNPopup popup;
+        lock (MNPopup.OpenPopups) popup = MNPopup.OpenPopups.LastOrDefault();
+        if (popup == null) Console.WriteLine("No dialog open");
+        else popup.Press(title);
+        EngineLoop.RunFrame();
     }
 
     static void Tap(Vector2 position)
@@ -111,8 +162,10 @@ public static class Host
     static void Print(GameObject go, int depth)
     {
         string pad = new string(' ', depth * 2);
-        Console.WriteLine(pad + go.name + (go.activeInHierarchy ? "" : " [inactive]"));
+        Console.WriteLine(pad + go.name + SiblingIndex(go) + (go.activeInHierarchy ? "" : " [inactive]"));
         foreach (string text in HostDevice.Texts(go)) Console.WriteLine(pad + "  \"" + text + "\"");
+        UnityEngine.UI.Dropdown dropdown = go.GetComponent<UnityEngine.UI.Dropdown>();
+        if (dropdown != null) Console.WriteLine(pad + "  options: " + string.Join(" | ", dropdown.options));
         foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);
     }
 }

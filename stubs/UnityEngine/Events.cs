@@ -57,23 +57,26 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         internal List<UnityAction<T0>> m_persistent = new List<UnityAction<T0>>();
+        internal List<UnityAction> m_persistentVoid = new List<UnityAction>();
         readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { (Building ? m_persistent : m_listeners).Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
-        public int GetPersistentEventCount() { return m_persistent.Count; }
+        public int GetPersistentEventCount() { return m_persistent.Count + m_persistentVoid.Count; }
 
         internal override UnityEventBase CopyPersistent(Func<Object, Object> remap)
         {
             var copy = (UnityEvent<T0>)Activator.CreateInstance(GetType(), true);
             copy.m_persistent = Remap(m_persistent, remap);
+            copy.m_persistentVoid = Remap(m_persistentVoid, remap);
             return copy;
         }
 
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> listener in m_persistent.ToArray()) listener(arg0);
+            foreach (UnityAction listener in m_persistentVoid.ToArray()) listener();
             foreach (UnityAction<T0> listener in m_listeners.ToArray()) listener(arg0);
         }
     }
@@ -89,5 +92,7 @@ namespace UnityEditor.Events
     {
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { unityEvent.m_persistent.Add(call); }
         public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { unityEvent.m_persistent.Add(call); }
+        /// <summary>A method with no parameter, called by an event with an argument (which it does not take).</summary>
+        public static void AddVoidPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction call) { unityEvent.m_persistentVoid.Add(call); }
     }
 }

@@ -41,7 +41,14 @@ namespace UnityEngine
             return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
         }
 
-        /// <summary>The texts that the object's own components show.</summary>
+        /// <summary>The object and its siblings of the same name, in their order (the roots of the scenes for a root).</summary>
+        public static List<GameObject> SameNamedSiblings(GameObject go)
+        {
+            IEnumerable<GameObject> siblings = go.transform.parent == null ? Roots() : go.transform.parent.Cast<Transform>().Select(t => t.gameObject);
+            return siblings.Where(s => s.name == go.name).ToList();
+        }
+
+        /// <summary>The texts that the object's own components show (a dropdown's: its chosen option).</summary>
         public static IEnumerable<string> Texts(GameObject go)
         {
             foreach (Component c in go.m_components)
@@ -50,6 +57,7 @@ namespace UnityEngine
                 MemberInfo member = c.GetType().GetMember("text").FirstOrDefault();
                 object text = (member as FieldInfo)?.GetValue(c) ?? (member as PropertyInfo)?.GetValue(c);
                 if (text is string s) yield return s;
+                if (c is UI.Dropdown dropdown && dropdown.value >= 0 && dropdown.value < dropdown.options.Count) yield return dropdown.options[dropdown.value];
             }
         }
 
@@ -70,6 +78,28 @@ namespace UnityEngine
             Handler<IPointerDownHandler>(target)?.OnPointerDown(data);
             Handler<IPointerUpHandler>(target)?.OnPointerUp(data);
             Handler<IPointerClickHandler>(target)?.OnPointerClick(data);
+        }
+
+        /// <summary>The player types into a text field: selects it, replaces its text and ends the edit (the keyboard's done).</summary>
+        public static void Type(GameObject target, string text)
+        {
+            if (!target.activeInHierarchy) { Debug.Log("Inactive: " + PathOf(target)); return; }
+            TMPro.TMP_InputField field = target.GetComponent<TMPro.TMP_InputField>();
+            if (field == null)
+            {
+                target.GetComponent<UI.InputField>().text = text;
+                return;
+            }
+            field.onSelect.Invoke(field.text);
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+        }
+
+        /// <summary>The player opens the dropdown and taps its option at this index.</summary>
+        public static void Pick(GameObject target, int index)
+        {
+            if (!target.activeInHierarchy) { Debug.Log("Inactive: " + PathOf(target)); return; }
+            target.GetComponent<UI.Dropdown>().value = index;
         }
 
         /// <summary>A drag from the object over a few frames: touches for Input, and the pointer and drag events.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Graphic, Image, Selectable, Button): UI components that hold their values; the
+// Stand-in for UnityEngine.UI (Graphic, Image, Selectable, Button, Dropdown, InputField): UI components that hold their values; the
 // host reads them, and its click invokes a Button's onClick.
 using UnityEngine.Events;
 
@@ -66,6 +66,19 @@ namespace UnityEngine.UI
         public class OnChangeEvent : UnityEvent<string> { }
 
         public OnChangeEvent onValueChanged = new OnChangeEvent();
+        [SerializeField] string m_text = "";
+
+        /// <summary>The field's text; a change raises onValueChanged.</summary>
+        public string text
+        {
+            get { return m_text; }
+            set
+            {
+                if (m_text == value) return;
+                m_text = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class ScrollRect : Behaviour
