@@ -51,7 +51,7 @@ public static class Host
             case "pinch": HostDevice.Pinch(Number(words[1]), Number(words[2])); break;
             case "hold": HostDevice.Hold(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), words.Length > 5 ? new Vector2(Number(words[4]), Number(words[5])) : Vector2.zero); break;
             case "key": HostDevice.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); EngineLoop.RunFrame(); break;
-            case "show": Show(words.Length > 1 ? Find(string.Join(" ", words, 1, words.Length - 1)) : null); break;
+            case "show": Show(words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : null); break;
             case "type": Type(words); break;
             case "pick": Pick(Find(string.Join(" ", words, 1, words.Length - 2)), int.Parse(words[words.Length - 1])); break;
             case "answer": Answer(string.Join(" ", words, 1, words.Length - 1)); break;
@@ -153,8 +153,10 @@ public static class Host
         EngineLoop.RunFrame();
     }
 
-    static void Show(GameObject target)
+    static void Show(string path)
     {
+        GameObject target = path != null ? Find(path) : null;
+        if (path != null && target == null) return;
         IEnumerable<GameObject> roots = target != null ? new[] { target } : HostDevice.Roots();
         foreach (GameObject root in roots) Print(root, 0);
     }

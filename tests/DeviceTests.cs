@@ -1,5 +1,4 @@
 using Spine.Unity;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -24,20 +23,6 @@ public class DeviceTests
         Assert.False(launcher.hasData);
         launcher.LaunchFromUrl("sticksprint://level/3");
         Assert.True(launcher.hasData);
-    }
-
-    [Fact]
-    public void EmptiedInputFieldGetsItsPreviousTextBack()
-    {
-        var validation = Play.Scene(typeof(InputFieldValidation))[0].GetComponent<InputFieldValidation>();
-        var field = validation.GetComponentInChildren<TMP_InputField>();
-        field.text = "Bobby";
-
-        validation.PreEditCheck();
-        field.text = "";
-        validation.PostEditCheck();
-
-        Assert.Equal("Bobby", field.text);
     }
 
     [Fact]

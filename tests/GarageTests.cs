@@ -91,6 +91,19 @@ public class GarageTests
     }
 
     [Fact]
+    public void TheNameTypedAtTheProfileStepIsSavedAndAnEmptiedFieldKeepsIt()
+    {
+        Play.Launch();
+        UntilMapReady();
+        Host.Execute("type playerNameField Speedy Bob");
+        Host.Execute("type playerNameField");
+        Assert.Equal("Speedy Bob", OB.obMapMan.playerNameText.text);
+
+        Tap("Step_Player_Profile_Setup");
+        Assert.Equal("Speedy Bob", StickPlayerPrefs.GetString("StickPlayerName"));
+    }
+
+    [Fact]
     public void StepsNeedTheirHalfSecondBeforeATapFinishesThem()
     {
         Play.Launch();

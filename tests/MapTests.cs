@@ -271,7 +271,7 @@ public class MapTests
         MetaMapManager map = LaunchMap();
         SingleBaseUIObject page = OpenBase(map);
 
-        HostDevice.Click(page.baseConUIElements[4].m_unlockButton.gameObject);
+        Click("MenuRoot/MapUI/cityUIPanel/baseActivatedObj/scrollSnapRectSetup/Container/baseUIObjPrefab(Clone)/baseObjectsParent/baseElementPrefab(Clone)[4]/m_unlockButton");
         Assert.Equal("<sprite=0>500", ((TMPro.TextMeshProUGUI)typeof(SingleBaseUIObject).GetField("_unlockCostText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).text);
         Click("unlockButton");
         EngineLoop.RunFor(2f);
@@ -536,28 +536,29 @@ public class MapTests
     [Fact]
     public void ABoxInASlotIsUnlockedFastTrackedAndOpenedFromTheMainMenu()
     {
-        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_rookie_01"));
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetString("BoxSlot_BoxID_1", "box_rookie_01"));
         BoxSlotsUI slots = map.mapUIMan.mainMenuPanel.boxSlotUI;
-        BoxSlotUIElement slot = slots.allBoxSlots[0];
+        BoxSlotUIElement slot = slots.allBoxSlots[1];
         Assert.Equal(4, slots.allBoxSlots.Length);
         Assert.True(slot.lockedObj.activeSelf);
         Assert.Equal("00:15:00", slot.unlockTimeText.text);
+        const string boxes = "MenuRoot/MapUI/mainMenuPanel/boxSlotUI/";
 
-        HostDevice.Click(slot.slotButton.gameObject);
+        Click(boxes + "slotParent/BoxSlot 1/slotButton");
         Assert.True(slots.boxPopup.gameObject.activeSelf);
-        HostDevice.Click(slots.boxPopup.unlockButton.gameObject);
+        Click(boxes + "boxPopup/unlockButton");
         Assert.True(slot.unlockingObj.activeSelf);
-        Assert.True(StickPlayerPrefs.HasKey("BoxSlot_OpenTime_0"));
+        Assert.True(StickPlayerPrefs.HasKey("BoxSlot_OpenTime_1"));
 
-        HostDevice.Click(slot.slotButton.gameObject);
+        Click(boxes + "slotParent/BoxSlot 1/slotButton");
         Assert.False(slots.boxPopup.unlockButton.gameObject.activeSelf);
         int tokens = SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal;
-        HostDevice.Click(slots.boxPopup.fastTrackButton.gameObject);
+        Click(boxes + "boxPopup/fastTrackButton");
         EngineLoop.RunFor(1f);
 
         Assert.True(SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal < tokens);
         Assert.True(slot.emptyObj.activeSelf);
-        Assert.False(SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].hasBox);
+        Assert.False(SpeedwayGameManager.Instance.rewardsMan.boxSlots[1].hasBox);
         Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
     }
 

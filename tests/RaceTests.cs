@@ -125,6 +125,22 @@ public class RaceTests : IDisposable
     internal const string GameOver = "RaceCanvas/GameOverUI/";
 
     [Fact]
+    public void TheLevelPickersSearchFiltersItsSprintsAndAPickedSprintIsRaced()
+    {
+        LaunchOnMap();
+        OpenRace();
+        var sprints = Find("InGameEditorSettings/sprintDropDown").GetComponent<UnityEngine.UI.Dropdown>();
+
+        Host.Execute("type InGameEditorSettings/sprintSearchText wolf");
+        Assert.Equal(new[] { "Shortlands - Rookie", "Wolf Point - Rookie", "Wolf Point - Pro", "Wolf Point - Elite" }, sprints.options);
+        Assert.True(Play.Until(() => !SpeedwayGameManager.Instance.sceneMan.isAsyncLoading));
+        Host.Execute("pick InGameEditorSettings/sprintDropDown 2");
+
+        Assert.Equal(53, Events.currentSprintID);
+        Assert.Equal(53, PlayerPrefs.GetInt("EditorLevelSelected"));
+    }
+
+    [Fact]
     public void RaceButtonLoadsTheRaceThroughItsStatesToTheStart()
     {
         LaunchOnMap();

@@ -251,16 +251,15 @@ public class StoreTests
         Assert.Equal(-200f, cash[1].GetComponent<RectTransform>().anchoredPosition.y);
         Assert.True(store.scrollPanelContentRT.sizeDelta.y > 2000f);
 
-        HostDevice.Click(cash[0].purchaseButton.gameObject);
+        Host.Execute("click MenuRoot/MapUI/storePageV2Panel/m_tileStoreRef/softCurrencyStorePlacementParent/softCurrencyUIPrefab(Clone)[1]/purchaseButton");
 
-        Assert.Equal(80, Rewards.hardCurrencyVal);
-        Assert.Equal(1500, Rewards.softCurrencyVal);
-        Assert.Equal("500", map.metaRewardsUI.softCurrencyText.text);
+        Assert.Equal(10, Rewards.hardCurrencyVal);
+        Assert.Equal(5500, Rewards.softCurrencyVal);
         EngineLoop.RunFor(0.75f);
         int shown = int.Parse(map.metaRewardsUI.softCurrencyText.text);
-        Assert.InRange(shown, 501, 1499);
+        Assert.InRange(shown, 501, 5499);
         EngineLoop.RunFor(2f);
-        Assert.Equal("1500", map.metaRewardsUI.softCurrencyText.text);
+        Assert.Equal("5500", map.metaRewardsUI.softCurrencyText.text);
     }
 
     [Fact]

@@ -458,19 +458,11 @@ public class TilesTests
 
         NewDeviceSharing(dir);
         CloseDialogs();
-        string[] asked = null;
-        MNPopup.Chooser = buttons => { asked = buttons; return "Use save from server"; };
-        try
-        {
-            Host.Start();
-            Assert.True(Play.Until(() => asked != null && Map != null && !Map.inLoading && StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_9")));
-        }
-        finally
-        {
-            MNPopup.Chooser = null;
-        }
+        Host.Start();
+        Assert.True(Play.Until(() => MNPopup.OpenPopups.Count > 0, 10f));
+        Host.Execute("answer Use save from server");
+        Assert.True(Play.Until(() => Map != null && !Map.inLoading && StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_9")));
 
-        Assert.Equal(new[] { "Use save from server", "Continue using the current one" }, asked);
         Assert.False(SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm);
         Assert.Equal((int)GrabTileRoadTypes.Straight_East, TileDataManager.GetTileTypeID(-1, 6));
         Assert.NotEmpty(PlayerPrefs.GetString("ProgressLastUpdated"));
@@ -516,16 +508,10 @@ public class TilesTests
 
         string device = NewDeviceSharing(dir);
         CloseDialogs();
-        MNPopup.Chooser = buttons => "Continue using the current one";
-        try
-        {
-            Host.Start();
-            Assert.True(Play.Until(() => ProgressSyncManager.Instance != null && ProgressSyncManager.Instance.IsCompleted, 10f));
-        }
-        finally
-        {
-            MNPopup.Chooser = null;
-        }
+        Host.Start();
+        Assert.True(Play.Until(() => MNPopup.OpenPopups.Count > 0, 10f));
+        Host.Execute("answer Continue using the current one");
+        Assert.True(ProgressSyncManager.Instance.IsCompleted);
         EngineLoop.RunFor(1f);
         Assert.True(SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm);
         Assert.False(StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_9"));

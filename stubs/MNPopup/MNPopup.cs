@@ -1,13 +1,10 @@
-// Stand-in for Stan's Assets Mobile Native Popups (MNPopup): the phone's dialog. Show prints it; the button that
-// is pressed is the one a test or the host chooses, through MNPopup.Chooser when it shows or through Press and
-// Dismiss later. With no answer the dialog stays open and nothing is called.
+// Stand-in for Stan's Assets Mobile Native Popups (MNPopup): the phone's dialog. Show prints it and it stays open
+// until the host or a test presses one of its buttons (Press) or closes it (Dismiss); until then nothing is called.
 using System;
 using System.Collections.Generic;
 
 public class MNPopup
 {
-    /// <summary>Stand-in only: picks the button to press when a dialog shows (from the button titles), or null to leave it open.</summary>
-    public static Func<string[], string> Chooser;
     /// <summary>Stand-in only: the dialogs shown and not answered yet.</summary>
     public static readonly List<MNPopup> OpenPopups = new List<MNPopup>();
 
@@ -30,12 +27,6 @@ public class MNPopup
     {
         string[] titles = m_actions.ConvertAll(a => a.Key).ToArray();
         Console.WriteLine("Dialog: " + Title + " - " + Message + " [" + string.Join("] [", titles) + "]");
-        string choice = Chooser?.Invoke(titles);
-        if (choice != null)
-        {
-            Press(choice);
-            return;
-        }
         lock (OpenPopups) OpenPopups.Add(this);
     }
 
