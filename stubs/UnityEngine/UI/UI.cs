@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI (Graphic, Image, Selectable, Button, Dropdown, InputField): UI components that hold their values; the
-// host reads them, and its click invokes a Button's onClick.
+// Stand-in for UnityEngine.UI (Graphic, Image, Selectable, Button, Dropdown, InputField, ...): UI components that
+// hold their values; the host reads them, and its click invokes a Button's onClick.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
