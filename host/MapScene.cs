@@ -107,6 +107,10 @@ public static partial class Scenes
         city.touchCollider.transform.localScale = new Vector3(1.5f, 2f, 1.5f);
         city.cameraHoldPos.localPosition = new Vector3(0f, 10.6f, -12.6f);
         city.cameraHoldPos.localEulerAngles = new Vector3(45f, 0f, 0f);
+        // The special event markers show under their parent, which a city turns on while it holds an event.
+        city.specialEventParentObj.SetActive(false);
+        foreach (GameObject marker in new[] { city.activeSpecialEventObj_H2H, city.activeSpecialEventObj_SC, city.activeSpecialEventObj_RR, city.activeSpecialEventObj_CT })
+            marker.transform.SetParent(city.specialEventParentObj.transform, false);
         return city;
     }
 
@@ -159,6 +163,11 @@ public static partial class Scenes
         rewards.softCurrencySpawner = FlyIn(rewards, "softCurrencySpawner");
         rewards.hardCurrencySpawner = FlyIn(rewards, "hardCurrencySpawner");
         rewards.xpSpawner = FlyIn(rewards, "xpSpawner");
+        // The persistent manager prefab's values (set on its instance, as the onboarding's): each currency's icon in
+        // the text sprite asset, shown before a price.
+        Set(SpeedwayGameManager.Instance.rewardsMan, "_softCurrencySpriteIndex", 0);
+        Set(SpeedwayGameManager.Instance.rewardsMan, "_hardCurrencySpriteIndex", 1);
+        Set(SpeedwayGameManager.Instance.rewardsMan, "_nutsCurrencySpriteIndex", 2);
 
         var helper = Child<HelperPanelUI>(mapUI, "helperPanel", false);
         mapUI.helperPanel = helper;
@@ -223,12 +232,15 @@ public static partial class Scenes
         panel.doublePrizeXValues = new[] { -110f, 110f };
         panel.triplePrizeXValues = new[] { -220f, 0f, 220f };
 
-        // Shown only for a special event in the city, or while one waits.
+        // Shown only for a special event in the city, or while one waits (in the opponent's or the personal best's
+        // panel, both turned off when it opens).
         panel.specialEventUIObj = Child(panel, "specialEventUIObj", false);
-        panel.sePendingPanel_opp = Child(panel, "sePendingPanel_opp", false);
-        panel.sePendingPanel_opp_video = Child(panel, "sePendingPanel_opp_video", false);
-        panel.sePendingPanel_pb = Child(panel, "sePendingPanel_pb", false);
-        panel.sePendingPanel_pb_video = Child(panel, "sePendingPanel_pb_video", false);
+        panel.oppPanel = Child(panel, "oppPanel");
+        panel.pbRacePanel = Child(panel, "pbRacePanel");
+        panel.sePendingPanel_opp = Child(panel.oppPanel.transform, "sePendingPanel_opp", false);
+        panel.sePendingPanel_opp_video = Child(panel.oppPanel.transform, "sePendingPanel_opp_video", false);
+        panel.sePendingPanel_pb = Child(panel.pbRacePanel.transform, "sePendingPanel_pb", false);
+        panel.sePendingPanel_pb_video = Child(panel.pbRacePanel.transform, "sePendingPanel_pb_video", false);
         panel.pbFirstRevealPanel = Child(panel, "pbFirstRevealPanel", false);
 
         panel.playPanel = Child(panel, "playPanel");
@@ -266,6 +278,10 @@ public static partial class Scenes
         BaseConnectionUIElement dock = Prefab<BaseConnectionUIElement>("baseElementPrefab", true);
         page.baseElementPrefab = dock;
         Set(dock, "currentState", BaseStates.NotConnected);
+        // The upgrade buttons show only on a dock that can be upgraded, the unlock button only on one that can be unlocked.
+        dock.m_upgradeButton.transform.SetParent(dock.connectWUpgrades.transform, false);
+        dock.m_openUpgradeCanvas.transform.SetParent(dock.connectWUpgrades.transform, false);
+        dock.m_unlockButton.transform.SetParent(dock.lockedCanUnlock.transform, false);
         Wire(dock.m_openUpgradeCanvas, dock.OpenUpgradePanel);
         Wire(dock.m_upgradeButton, dock.OpenUpgradePanel);
         Wire(dock.m_unlockButton, dock.CheckUnlockPurchase);
@@ -378,6 +394,7 @@ public static partial class Scenes
             var deal = Child<SingleDailyDealItemUI>(store.tileStorePlacementParent, "dailyDeal_" + (i + 1));
             deal.storeUI = store;
             deal.thisButton = ButtonTo(deal, "thisButton", deal.DailyDealItemClicked);
+            Set(deal, "tile", Child<Tile>(deal, "tile"));
             store.dailyDealItemUIs[i] = deal;
         }
         store.tileShopPopup = Child<SingleTilePopupStoreUI>(store, "tileShopPopup", false);
@@ -390,7 +407,10 @@ public static partial class Scenes
         store.tileShopPopup.skinPopupImages = new Image[3];
         for (int i = 0; i < 3; i++)
             store.tileShopPopup.skinPopupImages[i] = Child<Image>(Child(store.tileShopPopup.skinItemObj.transform, "skinPart_" + (i + 1)).transform, "image");
-        store.tileShopPopup.purchaseButton = ButtonTo(store.tileShopPopup, "purchaseButton", store.tileShopPopup.PurchaseTile);
+        // The buy button shows only while the deal has stock; a bought tile flies from the popup to its inventory button.
+        store.tileShopPopup.tilesAvailableObj = Child(store.tileShopPopup, "tilesAvailableObj");
+        store.tileShopPopup.purchaseButton = ButtonTo(store.tileShopPopup.tilesAvailableObj.transform, "purchaseButton", store.tileShopPopup.PurchaseTile);
+        store.tileShopPopup.movingTile = MovingTile(store.tileShopPopup);
         ButtonTo(store.tileShopPopup, "closeButton", store.tileShopPopup.CloseTilePopup);
 
         store.boxesStorePlacementParent = Child<RectTransform>(store, "boxesStorePlacementParent");
@@ -438,6 +458,18 @@ public static partial class Scenes
             store.tileStorePlacementParent, store.boxesStorePlacementParent, store.packsStorePlacementParent,
             store.softCurrencyStorePlacementParent, store.hardCurrencyStorePlacementParent,
         });
+    }
+
+    /// <summary>A tile that flies to the inventory strip: its own tile picture, moved by its own animation.</summary>
+    static SingleStoreTileMoveStuff MovingTile(Component parent)
+    {
+        var moving = Child<SingleStoreTileMoveStuff>(parent, "movingTile", false);
+        Set(moving, "tile", Child<Tile>(moving, "tile"));
+        moving.collectTileAnimation = moving.gameObject.AddComponent<SprintUIAnimationScript>();
+        moving.collectTileAnimation.doMove = true;
+        moving.collectTileAnimation.thisRectTransform = (RectTransform)moving.transform;
+        moving.collectTileAnimation.animationTimer = 0.5f;
+        return moving;
     }
 
     /// <summary>A store box: its box button shown while it can be had, the daily box's video button while a video

@@ -30,7 +30,7 @@ public static partial class Scenes
         Set(dev, "_inEditorVideoEncodingLabel", DevChild(video, "Label").AddComponent<TextMeshProUGUI>());
     }
 
-    /// <summary>The main menu's notices: the one shown after an update changed the player's map (version 3).</summary>
+    /// <summary>The main menu's notices: the one shown after an update changed the player's map (version 3), closed by its button.</summary>
     static void BuildMapNotifications()
     {
         NotificationsUI notices = new GameObject("NotificationsUI", typeof(RectTransform)).AddComponent<NotificationsUI>();
@@ -40,6 +40,7 @@ public static partial class Scenes
         notice.notificationID = "map_changed";
         notice.versionUpdatedTo = 3;
         DevChild(mapChanged, "Message").AddComponent<TextMeshProUGUI>().text = "The map has changed: tiles that no longer fit are back in your inventory.";
+        ButtonTo(mapChanged.transform, "CloseButton", notice.DeactivateThisNotificationUI);
         notices.allNotifications = new[] { notice };
     }
 
