@@ -508,6 +508,8 @@ public class GarageTests
         Assert.False(burley.achieved_2);
         Assert.False(burley.questReadyToCollect);
         Assert.True(quests.IsAQuestReadyToCollect());
+        Assert.True(MetaMapManager.Instance.mapUIMan.helperPanel.gameObject.activeSelf);
+        Assert.Equal("A skin quest is complete!", MetaMapManager.Instance.mapUIMan.helperPanel.minPanel.helperText.text);
 
         // crashes at Burley, then back on the main menu: the quests are brought up to date
         int burleyRookie = SpeedwayGameManager.Instance.eventsMan.GetSprintForCity("c_st_13", RacingLevel.Rookie).SprintID;

@@ -282,6 +282,19 @@ public class MapTests
     }
 
     [Fact]
+    public void AMaxedDockShowsNoUpgradeButtonAndALockedOneNoUnlockItCannotTake()
+    {
+        MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetInt("b_1_dock_unlocks_1", 3));
+        SingleBaseUIObject page = OpenBase(map);
+
+        Assert.Equal(BaseStates.ConnectedMaxUpgrades, page.baseConUIElements[0].CurrentState);
+        Assert.False(page.baseConUIElements[0].m_upgradeButton.gameObject.activeInHierarchy);
+        Assert.Equal(BaseStates.LockedCantUpgrade, page.baseConUIElements[5].CurrentState);
+        Assert.False(page.baseConUIElements[5].m_unlockButton.gameObject.activeInHierarchy);
+        Assert.True(page.baseConUIElements[4].m_unlockButton.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
     public void ADockThePlayerCannotAffordOffersTheStore()
     {
         MetaMapManager map = LaunchMap(() => StickPlayerPrefs.SetInt("SoftCurrencyVal", 100));
@@ -363,11 +376,11 @@ public class MapTests
         Assert.True(Shown("MenuRoot/MapUI/cityUIPanel/_leaderboardbutton"));
     }
 
-    /// <summary>Rookie races won at three cities (what the revenge race event asks) and Burley's revenge race
-    /// chosen, opening in twenty minutes.</summary>
+    /// <summary>Rookie races won at three cities (what the revenge race event asks), Burley won at every tier, and
+    /// Burley's revenge race chosen, opening in twenty minutes.</summary>
     static void RevengeRaceWaitingAtBurley()
     {
-        foreach (int sprint in new[] { 1, 127, 52 })
+        foreach (int sprint in new[] { 1, 127, 128, 129, 52 })
         {
             StickPlayerPrefs.SetInt("SprintUnlocked_" + sprint, 1);
             StickPlayerPrefs.SetInt("BestSprintPlacing_" + sprint, 1);
@@ -385,11 +398,13 @@ public class MapTests
         CityInfoUI panel = map.mapUIMan.cityUIPanel;
         SpecialEventCategoryBase revenge = SpeedwayGameManager.Instance.eventsMan.specialEventsMan.GetSpecialEventCategoryForFormat(RaceFormats.Revenge_Race);
         Assert.Equal(SpecialEventStatus.Waiting, revenge.CurrentStatus);
-        Assert.True(burley.activeSpecialEventObj_RR.activeSelf);
+        Assert.True(burley.activeSpecialEventObj_RR.activeInHierarchy);
+        CityBaseTileHandler b1 = City("b_1");
+        Assert.DoesNotContain(new[] { b1.activeSpecialEventObj_H2H, b1.activeSpecialEventObj_SC, b1.activeSpecialEventObj_RR, b1.activeSpecialEventObj_CT }, m => m.activeInHierarchy);
 
         TapOnMap(burley.transform.position);
         Assert.False(panel.specialEventUIObj.activeSelf);
-        Assert.True(panel.sePendingPanel_pb_video.activeSelf);
+        Assert.True(panel.sePendingPanel_pb_video.activeInHierarchy);
         Assert.True(panel.sePendingIcon_se3_pb_video.activeSelf);
         Assert.StartsWith("00:19:", panel.seWaitingTimeText_pb_video.text);
         Assert.True(map.mapUIMan.helperPanel.gameObject.activeSelf);
@@ -399,10 +414,11 @@ public class MapTests
         Assert.True(map.mapUIMan.helperPanel.maxPanel.displayObj.activeSelf);
         Assert.Equal("Race it before the timer runs out.", map.mapUIMan.helperPanel.maxPanel.helperText.text);
 
-        Click("MenuRoot/MapUI/cityUIPanel/sePendingPanel_pb_video/speedUpButton");
+        Click("MenuRoot/MapUI/cityUIPanel/pbRacePanel/sePendingPanel_pb_video/speedUpButton");
         EngineLoop.RunFor(2f);
 
         Assert.Equal(SpecialEventStatus.Unlocked, revenge.CurrentStatus);
+        Assert.False(panel.sePendingPanel_pb_video.activeInHierarchy);
         Assert.True(panel.specialEventUIObj.activeSelf);
         Assert.True(panel.rrObj.activeSelf);
         Assert.True(panel.rrObj_rookie.activeSelf);

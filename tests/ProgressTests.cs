@@ -401,6 +401,16 @@ public partial class CoreTests
     }
 
     [Fact]
+    public void AnOpenHeadToHeadShowsItsHelperOnTheMap()
+    {
+        BootOnMap(ShortlandsWon("se_h2h_1", -1));
+        HelperPanelUI helper = MetaMapManager.Instance.mapUIMan.helperPanel;
+
+        Assert.True(Play.Until(() => helper.gameObject.activeSelf, 5f));
+        Assert.Equal("A head to head race is on!", helper.minPanel.helperText.text);
+    }
+
+    [Fact]
     public void WinningASpecialEventEndsItAndCountsIt()
     {
         SpeedwayGameManager gm = BootOnMap(ShortlandsWon("se_h2h_1", -1));
@@ -478,7 +488,7 @@ public partial class CoreTests
     }
 
     [Fact]
-    public void AnUpdateThatTookTilesOffTheMapShowsTheMapChangedNotice()
+    public void AnUpdateThatTookTilesOffTheMapShowsTheMapChangedNoticeUntilItsButtonClosesIt()
     {
         BootOnMap(() =>
         {
@@ -494,7 +504,7 @@ public partial class CoreTests
         SingleNotificationUI shown = notices.GetComponentsInChildren<SingleNotificationUI>().Single(n => n.gameObject.activeSelf);
         Assert.Equal("map_changed", shown.notificationID);
 
-        shown.DeactivateThisNotificationUI();
+        HostDevice.Click(shown.transform.Find("CloseButton").gameObject);
         Host.Execute("frames 1");
         Assert.DoesNotContain(notices.GetComponentsInChildren<SingleNotificationUI>(), n => n.gameObject.activeSelf);
     }

@@ -183,6 +183,8 @@ public class StoreTests
         StoreUIV2 store = OpenStore(map);
         SingleDailyDealItemUI deal = store.dailyDealItemUIs[2];
         Assert.Equal("skin", Rewards.activeDailyDeals[2].DealType);
+        Assert.Equal("<sprite=1>15", deal.itemCostText.text);
+        Assert.Equal("<sprite=0>50", store.dailyDealItemUIs[0].itemCostText.text);
         Assert.True(store.dailyDealItemUIs[3].dealLevelLockedObj.activeSelf);
 
         HostDevice.Click(deal.thisButton.gameObject);
@@ -196,10 +198,33 @@ public class StoreTests
         Assert.Equal(0, StickPlayerPrefs.GetInt("AvailableStore3"));
         Assert.Equal(1, Rewards.skinDisplayData.Find(s => s.itemRef.skinID == "2").currentNumber);
         Assert.True(store.tileShopPopup.tilesUnavailableObj.activeSelf);
+        HostDevice.Click(store.tileShopPopup.purchaseButton.gameObject);
+        Assert.Equal(35, Rewards.hardCurrencyVal);
+        Assert.Equal(0, StickPlayerPrefs.GetInt("AvailableStore3"));
 
         Host.Execute("key Escape");
         Assert.False(store.tileShopPopup.gameObject.activeSelf);
         Assert.True(store.dailyDealItemUIs[2].unavailableObj.activeSelf);
+    }
+
+    [Fact]
+    public void ATileDealShowsItsStockAndTheBoughtTileFliesIntoTheInventoryStrip()
+    {
+        MetaMapManager map = MapTests.LaunchMap();
+        StoreUIV2 store = OpenStore(map);
+        GrabTilePieceItem item = SpeedwayGameManager.Instance.roadTileMan.GetGrabTilePieceForID(Rewards.activeDailyDeals[0].ItemID);
+        Func<string> inStrip = () => map.mapUIMan.editUIPanel.GetButtonOfTypes(item.thisSurfType, item.thisRoadType).transform.Find("numText").GetComponent<TMPro.TextMeshProUGUI>().text;
+
+        HostDevice.Click(store.dailyDealItemUIs[0].thisButton.gameObject);
+        Assert.Equal(3, store.tileShopPopup.transform.Find("tilesContainer").GetComponentsInChildren<Tile>(true).Count(t => t.gameObject.activeSelf));
+        HostDevice.Click(store.tileShopPopup.purchaseButton.gameObject);
+        Assert.True(store.tileShopPopup.movingTile.gameObject.activeInHierarchy);
+        Assert.Equal("0", inStrip());
+        EngineLoop.RunFor(1f);
+
+        Assert.False(store.tileShopPopup.movingTile.gameObject.activeSelf);
+        Assert.Equal("1", inStrip());
+        Assert.Equal(2, StickPlayerPrefs.GetInt("AvailableStore1"));
     }
 
     [Fact]
