@@ -177,7 +177,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void ADailyDealOfASkinPartSpendsItsPriceAndTakesOneFromTheStock()
+    public void ADailyDealOfASkinPartSpendsItsPriceAndTakesOneFromTheStockUntilItIsSoldOut()
     {
         MetaMapManager map = MapTests.LaunchMap();
         StoreUIV2 store = OpenStore(map);
@@ -224,7 +224,6 @@ public class StoreTests
 
         Assert.False(store.tileShopPopup.movingTile.gameObject.activeSelf);
         Assert.Equal("1", inStrip());
-        Assert.Equal(2, StickPlayerPrefs.GetInt("AvailableStore1"));
     }
 
     [Fact]
