@@ -271,7 +271,7 @@ public class MapTests
         MetaMapManager map = LaunchMap();
         SingleBaseUIObject page = OpenBase(map);
 
-        Click("MenuRoot/MapUI/cityUIPanel/baseActivatedObj/scrollSnapRectSetup/Container/baseUIObjPrefab(Clone)/baseObjectsParent/baseElementPrefab(Clone)[4]/m_unlockButton");
+        Click("MenuRoot/MapUI/cityUIPanel/baseActivatedObj/scrollSnapRectSetup/Container/baseUIObjPrefab(Clone)/baseObjectsParent/baseElementPrefab(Clone)[4]/lockedCanUnlock/m_unlockButton");
         Assert.Equal("<sprite=0>500", ((TMPro.TextMeshProUGUI)typeof(SingleBaseUIObject).GetField("_unlockCostText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).text);
         Click("unlockButton");
         EngineLoop.RunFor(2f);
