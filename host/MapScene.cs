@@ -175,6 +175,9 @@ public static partial class Scenes
         helper.maxPanel = HelperPanel(helper, "maxPanel", HelperSizeType.Max, helper.LongHelperClicked);
         ButtonTo(helper, "closeButton", helper.HideHelper);
         ButtonTo(helper.maxPanel.displayObj.transform, "minimiseButton", helper.MinimiseHelper);
+        // The special event's speed-up, shown by the go_to_special helper for its event.
+        foreach (string speedUp in new[] { "h2hSpeedUpObj", "meSpeedUpObj", "rrSpeedUpObj", "se4SpeedUpObj" })
+            Set(helper, speedUp, Child(helper, speedUp, false));
 
         var dev = Child(mapUI, "devParentOBJ");
         mapUI.devParentOBJ = dev;
@@ -241,6 +244,18 @@ public static partial class Scenes
         panel.sePendingPanel_opp_video = Child(panel.oppPanel.transform, "sePendingPanel_opp_video", false);
         panel.sePendingPanel_pb = Child(panel.pbRacePanel.transform, "sePendingPanel_pb", false);
         panel.sePendingPanel_pb_video = Child(panel.pbRacePanel.transform, "sePendingPanel_pb_video", false);
+        // Each event's objects in the special event's, the revenge race's levels in its own; each pending panel's
+        // event icons and waiting time in that panel.
+        foreach (string format in new[] { "h2hObj", "socialObj", "rrObj", "ctObj" })
+            Set(panel, format, Child(panel.specialEventUIObj.transform, format));
+        foreach (string level in new[] { "rrObj_rookie", "rrObj_pro", "rrObj_elite" })
+            Set(panel, level, Child(panel.rrObj.transform, level));
+        foreach (string pending in new[] { "opp", "opp_video", "pb", "pb_video" })
+        {
+            Transform pendingPanel = ((GameObject)Get(panel, "sePendingPanel_" + pending)).transform;
+            for (int se = 1; se <= 4; se++) Set(panel, "sePendingIcon_se" + se + "_" + pending, Child(pendingPanel, "sePendingIcon_se" + se + "_" + pending));
+            Set(panel, "seWaitingTimeText_" + pending, Child<TMPro.TextMeshProUGUI>(pendingPanel, "seWaitingTimeText_" + pending));
+        }
         panel.pbFirstRevealPanel = Child(panel, "pbFirstRevealPanel", false);
 
         panel.playPanel = Child(panel, "playPanel");
@@ -273,6 +288,7 @@ public static partial class Scenes
         page.startY = 250f;
         page.yPerItem = 100f;
         Wire(page.upgradeButton, panel.PurchaseDockUpgrade);
+        page.upgradeButton.transform.SetParent(page.upgradePanel.transform, false);
         Wire(Child<Button>((RectTransform)Get(page, "_unlockPanel"), "unlockButton"), panel.PurchaseDockUnlock);
 
         BaseConnectionUIElement dock = Prefab<BaseConnectionUIElement>("baseElementPrefab", true);

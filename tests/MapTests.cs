@@ -253,6 +253,7 @@ public class MapTests
         SingleBaseUIObject page = OpenBase(map);
         BaseConnectionUIElement dock = page.baseConUIElements[0];
 
+        Assert.False(page.upgradeButton.gameObject.activeInHierarchy);
         HostDevice.Click(dock.m_upgradeButton.gameObject);
         Assert.True(page.upgradePanel.activeSelf);
         HostDevice.Click(page.upgradeButton.gameObject);
@@ -404,12 +405,15 @@ public class MapTests
 
         TapOnMap(burley.transform.position);
         Assert.False(panel.specialEventUIObj.activeSelf);
+        Assert.False(panel.rrObj.activeInHierarchy);
         Assert.True(panel.sePendingPanel_pb_video.activeInHierarchy);
         Assert.True(panel.sePendingIcon_se3_pb_video.activeSelf);
+        Assert.False(panel.sePendingIcon_se3_opp.activeInHierarchy);
         Assert.StartsWith("00:19:", panel.seWaitingTimeText_pb_video.text);
         Assert.True(map.mapUIMan.helperPanel.gameObject.activeSelf);
         Assert.Equal("A special event is on!", map.mapUIMan.helperPanel.minPanel.helperText.text);
         Assert.True(map.mapUIMan.helperPanel.rrSpeedUpObj.activeSelf);
+        Assert.False(map.mapUIMan.helperPanel.h2hSpeedUpObj.activeSelf);
         Click("minPanel");
         Assert.True(map.mapUIMan.helperPanel.maxPanel.displayObj.activeSelf);
         Assert.Equal("Race it before the timer runs out.", map.mapUIMan.helperPanel.maxPanel.helperText.text);
