@@ -808,6 +808,32 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void ARestartAfterAHotLapCrashRunsWithoutTheWallAndTheZoneCrashesTheCarAgain()
+    {
+        LaunchOnMap();
+        OpenRace(52);
+        StartRace();
+        Swipe(0, -300);
+        Swipe(0, -300);
+        Drive(shift: false);
+        Assert.Equal(RaceStates.Crashed, State);
+
+        Click(GameOver + "CrashPanels/CrashPanel/CrashRestartPanel/RestartButton");
+        Assert.True(Play.Until(() => State == RaceStates.Racing, 8f));
+        GameObject wall = Find("RaceCanvas/HotLapDamage").GetComponent<HotLapCrashHandler>().tempForcedCrashObj;
+        Assert.Same(Car.transform, wall.transform.parent);
+        Assert.False(wall.activeSelf);
+        Assert.False(Shown("RaceCanvas/HotLapDamage/DamageImage"));
+
+        Swipe(0, -300);
+        Swipe(0, -300);
+        Drive(shift: false);
+        Assert.Equal(RaceStates.Crashed, State);
+        Assert.True(wall.activeSelf);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void TheRouteIsFollowedTileByTileAndFinishesPastTheLastTilesFarSide()
     {
         LaunchOnMap();

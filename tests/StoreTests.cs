@@ -89,6 +89,32 @@ public class StoreTests
     }
 
     [Fact]
+    public void AdLimitsServedByRemoteConfigSetTheCrashesBeforeAnAdAndTheDailyCap()
+    {
+        string server = Play.NewDataDir(), config = System.IO.Path.Combine(server, "remote-config.json");
+        System.IO.File.WriteAllText(config, "{\"interstitial_crashes\": 1, \"interstitial_max_day\": 2}");
+        Environment.SetEnvironmentVariable("GAME_SERVER_DIR", server);
+        try
+        {
+            MapTests.LaunchMap(() => StickPlayerPrefs.SetInt("AdsShownToday", 1));
+            InterstitialHandler ads = SpeedwayGameManager.Instance.apisdkMan.InterstitalHandler;
+
+            Assert.True(ads.CanShowInterstitial(InterstitialType.CameraCrash));
+            ads.ShowInterstitial("crash");
+            Assert.Equal(2, StickPlayerPrefs.GetInt("AdsShownToday"));
+            Assert.False(ads.CanShowInterstitial(InterstitialType.CameraCrash));
+        }
+        finally
+        {
+            // the server serves nothing again, and the next fetch takes the values back to the game's defaults
+            System.IO.File.WriteAllText(config, "{}");
+            Firebase.RemoteConfig.FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
+            Firebase.RemoteConfig.FirebaseRemoteConfig.ActivateFetched();
+            Environment.SetEnvironmentVariable("GAME_SERVER_DIR", null);
+        }
+    }
+
+    [Fact]
     public void TheDailyBoxIsFreeOnceThenAVideoGivesItOnceMore()
     {
         MetaMapManager map = MapTests.LaunchMap();

@@ -18,6 +18,7 @@ public class SprintGameplayManager : MonoBehaviour
     public TimeManager TimeManager;
     public ParticleCollisionSettings ParticleCollisionSettings;
     public PlayerInput PlayerInput;
+    public HotLapCrashHandler HotLapCrashHandler;
 
     [Header("Cameras")]
     public Camera GameCamera;
@@ -46,10 +47,20 @@ public class SprintGameplayManager : MonoBehaviour
 
     private bool raceResolved;
 
+    //where the hot lap's forced crash wall sits on the vehicle, before a crash drops it
+    private Transform forcedCrashParent;
+    private Vector3 forcedCrashPosition;
+    private Quaternion forcedCrashRotation;
+
     private void Awake()
     {
         instance = this;
         DevParentOBJ.SetActive(SpeedwayGameManager.Instance.doDevBuild);
+
+        Transform wall = HotLapCrashHandler.tempForcedCrashObj.transform;
+        forcedCrashParent = wall.parent;
+        forcedCrashPosition = wall.localPosition;
+        forcedCrashRotation = wall.localRotation;
     }
 
     private void OnEnable()
@@ -122,10 +133,26 @@ public class SprintGameplayManager : MonoBehaviour
         StartCoroutine(ShowRaceIntro());
     }
 
+    /// <summary>
+    /// The hot lap's forced crash wall goes back in its place on the vehicle, hidden, and its damage is no longer shown.
+    /// </summary>
+    void ResetHotLapCrash()
+    {
+        Transform wall = HotLapCrashHandler.tempForcedCrashObj.transform;
+        wall.SetParent(forcedCrashParent, false);
+        wall.localPosition = forcedCrashPosition;
+        wall.localRotation = forcedCrashRotation;
+        wall.gameObject.SetActive(false);
+        HotLapCrashHandler.damageSpriteObj.gameObject.SetActive(false);
+    }
+
     IEnumerator ShowRaceIntro()
     {
         while (TrackManager.VehicleMovement.vehicleArrangement == null)
             yield return null;
+
+        //the vehicle is on the start, out of a hot lap zone that the last run crashed in
+        ResetHotLapCrash();
 
         RaceStateManager.InReadyToRace();
         SpeedwayGameManager.Instance.sceneMan.loadSceneScript.HideLoader();

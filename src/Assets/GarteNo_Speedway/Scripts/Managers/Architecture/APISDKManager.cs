@@ -23,10 +23,8 @@ public class APISDKManager : MonoBehaviour
             return;
 
         DeviceCapabilities.Initialise();
-        StartCoroutine(RemoteConfig.Initialise(Application.internetReachability != NetworkReachability.NotReachable));
+        StartCoroutine(SetupRemoteConfigThenInterstitials());
 
-        InterstitalHandler = new InterstitialHandler();
-        InterstitalHandler.Initialise();
         RewardedVideoMan = new RewardedVideoHandler();
         RewardedVideoMan.Initialise();
         purchaseHandler.SetupPurchasing();
@@ -34,6 +32,17 @@ public class APISDKManager : MonoBehaviour
         // the social platform signs the player in first (and sets the analytics platform), then Firebase signs in as that player
         socialHandler.SetupSocial();
         StartCoroutine(SignInAndSync());
+    }
+
+    /// <summary>
+    /// The interstitials' rules read their limits once, when made: so they are made once Remote Config has its values.
+    /// </summary>
+    IEnumerator SetupRemoteConfigThenInterstitials()
+    {
+        yield return RemoteConfig.Initialise(Application.internetReachability != NetworkReachability.NotReachable);
+
+        InterstitalHandler = new InterstitialHandler();
+        InterstitalHandler.Initialise();
     }
 
     /// <summary>
