@@ -36,8 +36,14 @@ public static class Host
         PlayerPrefs.Save();
     }
 
-    /// <summary>Runs one typed command; false when it is quit.</summary>
+    /// <summary>Runs one typed command; false when it is quit. An exception is logged, as the engine loop logs one.</summary>
     public static bool Execute(string line)
+    {
+        try { return Run(line); }
+        catch (Exception e) { Debug.LogException(e); return true; }
+    }
+
+    static bool Run(string line)
     {
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return true;

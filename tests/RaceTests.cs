@@ -141,6 +141,28 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void AWrongAnswerAnOptionPastTheListAndAThrowingTapAreLoggedAndTheNextCommandRuns()
+    {
+        LaunchOnMap();
+        OpenRace();
+        var dialog = new MNPopup("Save file found", "A different save is on the server.");
+        dialog.AddAction("Use save from server", null);
+        dialog.Show();
+        Play.Spawn<UnityEngine.UI.Button>("BrokenButton").onClick.AddListener(() => throw new InvalidOperationException("The handler broke"));
+        Host.Execute("type InGameEditorSettings/sprintSearchText wolf");
+
+        Host.Execute("answer Maybe later");
+        Host.Execute("pick InGameEditorSettings/sprintDropDown 9");
+        Host.Execute("click BrokenButton");
+        Host.Execute("prefs");
+        dialog.Dismiss();
+
+        Assert.Contains("ArgumentException: The dialog has no button Maybe later", log.ToString());
+        Assert.Contains("InvalidOperationException: The handler broke", log.ToString());
+        Assert.Contains("EditorLevelSelected = 54", log.ToString());
+    }
+
+    [Fact]
     public void RaceButtonLoadsTheRaceThroughItsStatesToTheStart()
     {
         LaunchOnMap();

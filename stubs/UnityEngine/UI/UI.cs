@@ -49,6 +49,7 @@ namespace UnityEngine.UI
             get { return m_value; }
             set
             {
+                value = Mathf.Clamp(value, 0, options.Count - 1);
                 if (m_value == value) return;
                 m_value = value;
                 onValueChanged.Invoke(value);
