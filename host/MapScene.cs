@@ -229,6 +229,7 @@ public static partial class Scenes
         mapUI.cityUIPanel = panel;
         panel.screenID = "city";
         panel.currentCityRef = None<CityBaseTileHandler>();
+        panel.currentBaseUI = None<SingleBaseUIObject>();
         panel.backButtons = new[] { ButtonTo(panel, "backButton", panel.CloseCity).gameObject };
 
         panel.singlePrizeXValue = 0f;
@@ -257,6 +258,18 @@ public static partial class Scenes
             Set(panel, "seWaitingTimeText_" + pending, Child<TMPro.TextMeshProUGUI>(pendingPanel, "seWaitingTimeText_" + pending));
         }
         panel.pbFirstRevealPanel = Child(panel, "pbFirstRevealPanel", false);
+        // Each driver display in its own object, under the panel or event object that the code shows for it; the
+        // tiers' panels under the opponent's.
+        foreach (string tier in new[] { "rookie", "pro", "champ" })
+            Set(panel, tier + "Panel", Child(panel.oppPanel.transform, tier + "Panel"));
+        var drivers = new[] { (panel.rookiePanel, "rookieDriverUI"), (panel.proPanel, "proDriverUI"), (panel.champPanel, "champDriverUI"),
+            (panel.pbRacePanel, "pbDriverUI"), (panel.pbFirstRevealPanel, "pbDriverUI_first"), (panel.h2hObj, "h2hDriverUI"),
+            (panel.h2hObj, "h2hDriverUI_player"), (panel.socialObj, "socialDriverUI"), (panel.socialObj, "socialDriverUI_player"), (panel.rrObj, "rrDriverUI") };
+        foreach ((GameObject group, string driver) in drivers) Set(panel, driver, Child<DriverUIElement>(group.transform, driver));
+        panel.socialPBTime_Opp = Child<TMPro.TextMeshProUGUI>(panel.socialObj.transform, "socialPBTime_Opp");
+        panel.socialPBTime_player = Child<TMPro.TextMeshProUGUI>(panel.socialObj.transform, "socialPBTime_player");
+        panel.playerFlag = Child<Image>(panel.socialObj.transform, "playerFlag");
+        panel.opponentFlag = Child<Image>(panel.socialObj.transform, "opponentFlag");
 
         panel.playPanel = Child(panel, "playPanel");
         ButtonTo(panel.playPanel.transform, "raceButton", panel.RaceCity);

@@ -142,6 +142,11 @@ public class GarageTests
         Assert.Equal(OnBoardingProgress.Third_Map_Appearance, OB.progressOB_perm);
         Assert.True(Active("Step_Third_Map_Appearance"));
 
+        // at the step after the first dock's upgrade, no dock's page is open: it moves on and buys nothing
+        LaunchAt(OnBoardingProgress.Return_To_Map_3a3b, 2, () => StickPlayerPrefs.SetInt("SoftCurrencyVal", 500));
+        Assert.Equal(OnBoardingProgress.Map_Appearance_3b, OB.progressOB_perm);
+        Assert.Equal(500, StickPlayerPrefs.GetInt("SoftCurrencyVal"));
+
         // a save with the last section done is past the onboarding, whatever its main state
         LaunchWithSave(() =>
         {

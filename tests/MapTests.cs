@@ -36,7 +36,7 @@ public class MapTests
     static CityBaseTileHandler City(string id) { return MetaMapManager.Instance.metaTileBuilder.GetCityWithID(id); }
 
     /// <summary>The player's finger on a place of the map: a tap at its screen point, then the camera's move.</summary>
-    static void TapOnMap(Vector3 world)
+    internal static void TapOnMap(Vector3 world)
     {
         Vector3 screen = MetaMapManager.Instance.metaCam.cam.WorldToScreenPoint(world);
         Host.Execute("tap " + (int)screen.x + " " + (int)screen.y);
@@ -403,6 +403,14 @@ public class MapTests
         CityBaseTileHandler b1 = City("b_1");
         Assert.DoesNotContain(new[] { b1.activeSpecialEventObj_H2H, b1.activeSpecialEventObj_SC, b1.activeSpecialEventObj_RR, b1.activeSpecialEventObj_CT }, m => m.activeInHierarchy);
 
+        // a city with no event shows its current tier's panel only, with that tier's opponent
+        CityBaseTileHandler shortlands = City("c_sc_1");
+        TapOnMap(shortlands.transform.position);
+        Assert.Equal(new[] { true, false, false }, new[] { panel.rookiePanel, panel.proPanel, panel.champPanel }.Select(tier => tier.activeInHierarchy));
+        Assert.Equal(shortlands.rookieSprint.OpponentDriver.DriverFirstName, panel.rookieDriverUI.driverFirstNameText.text);
+        Click("MenuRoot/MapUI/cityUIPanel/backButton");
+        EngineLoop.RunFor(1f);
+
         TapOnMap(burley.transform.position);
         Assert.False(panel.specialEventUIObj.activeSelf);
         Assert.False(panel.rrObj.activeInHierarchy);
@@ -426,6 +434,8 @@ public class MapTests
         Assert.True(panel.specialEventUIObj.activeSelf);
         Assert.True(panel.rrObj.activeSelf);
         Assert.True(panel.rrObj_rookie.activeSelf);
+        Assert.Equal(burley.activeSpecialEvent.OpponentDriver.DriverFirstName, panel.rrDriverUI.driverFirstNameText.text);
+        Assert.DoesNotContain(new[] { panel.rookiePanel, panel.proPanel, panel.champPanel }, tier => tier.activeInHierarchy);
         Assert.StartsWith("00:59:", panel.seExpiringTimerText.text);
         Assert.True(burley.specialEventUnlocked);
 

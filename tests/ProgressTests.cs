@@ -422,6 +422,15 @@ public partial class CoreTests
 
         Assert.True(Play.Until(() => helper.gameObject.activeSelf, 5f));
         Assert.Equal("A head to head race is on!", helper.minPanel.helperText.text);
+
+        // its city's panel shows the event's opponent and the player, each in its own display, and no tier's panel
+        CityInfoUI panel = MetaMapManager.Instance.mapUIMan.cityUIPanel;
+        MapTests.TapOnMap(MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1").transform.position);
+        Assert.True(panel.h2hObj.activeInHierarchy);
+        Assert.Equal(HeadToHead.CurrentActiveSE.OpponentDriver.DriverFirstName, panel.h2hDriverUI.driverFirstNameText.text);
+        Assert.Equal("Player", panel.h2hDriverUI_player.driverFirstNameText.text);
+        Assert.Same(panel.h2hObj.transform, panel.h2hDriverUI_player.transform.parent);
+        Assert.DoesNotContain(new[] { panel.rookiePanel, panel.proPanel, panel.champPanel }, tier => tier.activeInHierarchy);
     }
 
     [Fact]
