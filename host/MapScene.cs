@@ -47,7 +47,7 @@ public static partial class Scenes
         if (parent.transform is RectTransform) go.AddComponent<RectTransform>();
         go.transform.SetParent(parent.transform, false);
         go.SetActive(active);
-        return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
+        return go.transform is T ? go.GetComponent<T>() : go.AddComponent<T>();
     }
 
     static GameObject Child(Component parent, string name, bool active = true) { return Child<Transform>(parent, name, active).gameObject; }
@@ -468,7 +468,7 @@ public static partial class Scenes
         {
             store.tilePackPopup.storeTileParents[i] = Child(store.tilePackPopup, "tilePlace_" + (i + 1));
             packTileList[i] = Child<Tile>(store.tilePackPopup.storeTileParents[i].transform, "tile");
-            store.tilePackPopup.movingTiles[i] = Child<SingleStoreTileMoveStuff>(store.tilePackPopup, "movingTile_" + (i + 1), false);
+            store.tilePackPopup.movingTiles[i] = MovingTile(store.tilePackPopup, "movingTile_" + (i + 1));
         }
         Set(store.tilePackPopup, "tiles", packTileList);
         store.tilePackPopup.inbetweenTileAni = 0.1f;
@@ -490,9 +490,9 @@ public static partial class Scenes
     }
 
     /// <summary>A tile that flies to the inventory strip: its own tile picture, moved by its own animation.</summary>
-    static SingleStoreTileMoveStuff MovingTile(Component parent)
+    static SingleStoreTileMoveStuff MovingTile(Component parent, string name = "movingTile")
     {
-        var moving = Child<SingleStoreTileMoveStuff>(parent, "movingTile", false);
+        var moving = Child<SingleStoreTileMoveStuff>(parent, name, false);
         Set(moving, "tile", Child<Tile>(moving, "tile"));
         moving.collectTileAnimation = moving.gameObject.AddComponent<SprintUIAnimationScript>();
         moving.collectTileAnimation.doMove = true;

@@ -360,6 +360,19 @@ public partial class CoreTests
     }
 
     [Fact]
+    public void ThePlayersIdAloneDoesNotSignInToTheirFirebaseAccount()
+    {
+        Boot();
+        Assert.True(Play.Until(() => Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser != null, 5f));
+        string player = Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser.UserId;
+        string id = Social.localUser.id;
+
+        var signIn = Firebase.Auth.FirebaseAuth.DefaultInstance.SignInWithEmailAndPasswordAsync(id + "@players.example", id);
+
+        Assert.False(signIn.IsCompletedSuccessfully && Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser.UserId == player);
+    }
+
+    [Fact]
     public void PlayGamesGetsTheFirstTierAchievementStepsAndShowsACityLeaderboard()
     {
         SpeedwayGameManager gm = BootOnMap();

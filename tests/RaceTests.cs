@@ -141,6 +141,39 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void TheLevelPickerRacesAPickedSpecialEventAndSavesItsOwnID()
+    {
+        LaunchOnMap();
+        OpenRace();
+        Assert.True(Play.Until(() => !SpeedwayGameManager.Instance.sceneMan.isAsyncLoading));
+
+        Host.Execute("pick InGameEditorSettings/specialEventDropDown 2");
+
+        Assert.False(string.IsNullOrEmpty(Events.currentSpecialEventID));
+        Assert.Equal(Events.currentSpecialEventID, PlayerPrefs.GetString("EditorLevelSelected"));
+        Assert.True(Play.Until(() => PlayMan != null && State == RaceStates.ReadyToRace && Events.activeSprintData.SprintEventID == Events.currentSpecialEventID, 20f));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ATrackPickedWithNoSprintOrSpecialEventDropdownIsLoaded()
+    {
+        LaunchOnMap();
+        OpenRace();
+        Component picker = Find("InGameEditorSettings").GetComponent(Type.GetType("UI.InGameEditorSettings, Game"));
+        foreach (string field in new[] { "sprintDropDown", "specialEventDropDown" })
+            picker.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(picker, null);
+        int track = StickJsonData.Tracks.GetData<ResourceTrackData>(1).TrackID;
+        Assert.True(Play.Until(() => !SpeedwayGameManager.Instance.sceneMan.isAsyncLoading));
+
+        Host.Execute("pick InGameEditorSettings/levelDropDown 1");
+
+        Assert.Equal(track, Events.currentTrackID);
+        Assert.Equal(track, PlayerPrefs.GetInt("EditorLevelSelected"));
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void AWrongAnswerAnOptionPastTheListAndAThrowingTapAreLoggedAndTheNextCommandRuns()
     {
         LaunchOnMap();

@@ -13,11 +13,13 @@ public class StartTests
         Assert.DoesNotContain("Exception", output);
     }
 
-    [Fact]
-    public void AMinimumVersionFromTheServersRemoteConfigOpensTheCompulsoryUpdateAtStart()
+    [Theory]
+    [InlineData("2")]
+    [InlineData("0.5")]
+    public void AMinimumVersionFromTheServersRemoteConfigOpensTheCompulsoryUpdateAtStart(string minimumVersion)
     {
         string server = Play.NewDataDir();
-        File.WriteAllText(Path.Combine(server, "remote-config.json"), "{\"MinimumVersion\": 2}");
+        File.WriteAllText(Path.Combine(server, "remote-config.json"), "{\"MinimumVersion\": " + minimumVersion + "}");
         Environment.SetEnvironmentVariable("GAME_SERVER_DIR", server);
         try
         {

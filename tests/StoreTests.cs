@@ -291,6 +291,25 @@ public class StoreTests
     }
 
     [Fact]
+    public void ATilePacksTilesEachFlyOffShowingTheirOwnTileAndLeaveTheDailyDealsAsTheyWere()
+    {
+        MetaMapManager map = MapTests.LaunchMap();
+        StoreUIV2 store = OpenStore(map);
+        string deal = store.dailyDealItemUIs[0].GetComponentInChildren<Tile>().tileID;
+        Press(store.packsStorePlacementParent.GetComponentsInChildren<StorePackUIElement>().Single(), "packButton");
+        string firstTile = store.tilePackPopup.storeTileParents[0].GetComponentInChildren<Tile>().tileID;
+
+        Press(store.tilePackPopup, "buyButton");
+        EngineLoop.RunFor(0.2f);
+
+        SingleStoreTileMoveStuff flying = store.tilePackPopup.movingTiles[0];
+        Assert.True(flying.gameObject.activeInHierarchy);
+        Assert.Equal(firstTile, flying.GetComponentInChildren<Tile>().tileID);
+        Assert.NotEqual(Vector2.zero, ((RectTransform)flying.transform).anchoredPosition);
+        Assert.Equal(deal, store.dailyDealItemUIs[0].GetComponentInChildren<Tile>().tileID);
+    }
+
+    [Fact]
     public void TheCurrencyListsShowEveryStoreItemAndCashIsBoughtWithTokensAndFliesIn()
     {
         MetaMapManager map = MapTests.LaunchMap(() => StickPlayerPrefs.SetInt("HardCurrencyVal", 100));

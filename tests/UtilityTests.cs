@@ -57,4 +57,30 @@ public class UtilityTests
         steps.Add("inner");
         yield return null;
     }
+
+    [Fact]
+    public void CoroutineRunsSynchronouslyPastAYieldedWaitToItsEnd()
+    {
+        var steps = new List<string>();
+
+        CoroutineUtility.RunCoroutineSynchronously(Waiting(steps));
+
+        Assert.Equal(new[] { "before", "after" }, steps);
+    }
+
+    static IEnumerator Waiting(List<string> steps)
+    {
+        steps.Add("before");
+        yield return new WaitForSeconds(1f);
+        steps.Add("after");
+    }
+
+    [Fact]
+    public void AFileNameWithSeveralDotsKeepsTheLastAsItsExtension()
+    {
+        IxroTec.Core.FileSystem.File file = IxroTec.Core.FileSystem.File.CreateFromSystemPath("/game/Assets/Car.prefab.meta");
+
+        Assert.Equal("Car.prefab", file.FileName);
+        Assert.Equal("meta", file.Extension);
+    }
 }

@@ -45,13 +45,13 @@ namespace UI
 
         private void CloseList()
         {
-            Transform item = sprintDropDown.transform.Find("Dropdown List");
+            Transform item = sprintDropDown != null ? sprintDropDown.transform.Find("Dropdown List") : null;
             if (item != null)
             {
                 Destroy(item.gameObject);
             }
             
-            item = specialEventDropDown.transform.Find("Dropdown List");
+            item = specialEventDropDown != null ? specialEventDropDown.transform.Find("Dropdown List") : null;
             if (item != null)
             {
                 Destroy(item.gameObject);
@@ -325,7 +325,7 @@ namespace UI
 
                 specialEventID[i] = track.SprintEventID;
                 
-                if (SpeedwayGameManager.Instance.eventsMan.currentSprintID == track.SprintID)
+                if (SpeedwayGameManager.Instance.eventsMan.currentSpecialEventID == track.SprintEventID)
                     selectedValue = i;
             }
             
@@ -340,7 +340,7 @@ namespace UI
         {
             CloseList();
             SpeedwayGameManager.Instance.sceneMan.PlaySpecialEvent(specialEventID[id]);
-            PlayerPrefs.SetInt("EditorLevelSelected", sprintID[id]);
+            PlayerPrefs.SetString("EditorLevelSelected", specialEventID[id]);
         }
     }
 }

@@ -46,7 +46,7 @@ public class AuthenticationGameInit : MonoBehaviour
 
     // When set, the game signs in on Firebase with a Google credential instead of the
     // email/password account derived from the social user id.
-    private static bool UseCredentialsOnAndroid = false;
+    private static bool UseCredentialsOnAndroid = true;
 
     // Used only if UseCredentialsOnAndroid = true - forces a timeout around the authentication
     // attempt.

@@ -116,7 +116,7 @@ public class FirebaseRemoteConfig : IRemoteConfig
 			result = FetchResult.Canceled;
 
 		}
-		else if (fetchTask.IsCompleted)
+		else if (fetchTask.IsCompleted && !fetchTask.IsFaulted)
 		{
 			result = FetchResult.Completed;
 		}

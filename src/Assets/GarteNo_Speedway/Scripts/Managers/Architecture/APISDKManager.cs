@@ -73,6 +73,9 @@ public class APISDKManager : MonoBehaviour
         if (InterstitalHandler != null)
         {
             InterstitalHandler.GamePaused(isPaused);
+        }
+        if (RewardedVideoMan != null)
+        {
             RewardedVideoMan.OnApplicationPause(isPaused);
         }
     }

@@ -159,6 +159,7 @@ public class SpeedwaySceneManager : MonoBehaviour
         if(MetaMapManager.Instance == null)
         {
             yield return LoadSceneDelay_TileScene(true);
+            isAsyncLoading = true;
             MetaMapManager.Instance.inLoading = true;
             while (MetaMapManager.Instance.inLoading == true)
             {

@@ -30,6 +30,8 @@ public class SprintAndroidLauncher : MonoBehaviour
 
     void Start()
     {
+        if (Application.platform != RuntimePlatform.Android)
+            return;
         string returnString = string.Empty;
 
         //Get the intent

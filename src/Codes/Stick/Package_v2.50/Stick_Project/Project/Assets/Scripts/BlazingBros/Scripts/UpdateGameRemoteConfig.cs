@@ -9,7 +9,7 @@ public class UpdateGameRemoteConfig : IConfigData
     private const string _showCrossPromo = "ShowCrossPromo";
     private const string _showFeature = "ShowFeature";
 
-    public double MinimumVersion { get { return RemoteConfig.GetInt(_minimumVersion); } }
+    public double MinimumVersion { get { return RemoteConfig.GetDouble(_minimumVersion); } }
     public bool ShowUpdate { get { return RemoteConfig.GetBoolean(_showUpdate); } }
     public bool ShowUpsell { get { return RemoteConfig.GetBoolean(_showUpsell); } }
     public bool ShowCrossPromo { get { return RemoteConfig.GetBoolean(_showCrossPromo); } }

@@ -22,7 +22,7 @@ public static class CoroutineUtility
                 }
 				catch( InvalidCastException )
 				{
-					break;
+					continue;
                 }
 
                 RunCoroutineSynchronously( childEnumerator );

@@ -26,7 +26,7 @@ public class UnityProxyObject : MonoBehaviour
         }
         else
         {
-            Destroy( _instance );
+            Destroy( this );
         }
     }
 }
