@@ -426,6 +426,23 @@ public class RaceTests : IDisposable
         AssertNoErrors();
     }
 
+    [Fact]
+    public void ARestartAfterADefeatKeepsTheBetterPlacingWhenTheNextFinishIsWorse()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(19f);
+        Assert.Equal(2, Events.currentActiveSprintResult);
+
+        Click(GameOver + "VictoryPanel/TrackDefeat/RestartButton");
+        Assert.True(Play.Until(() => State == RaceStates.Racing, 8f));
+        Car.canMove = false;
+        FinishIn(21.6f);
+        Assert.Equal(2, PlayMan.ScoreMan.currentBestPlacing);
+        Assert.Equal(2, Events.currentActiveSprintResult);
+        AssertNoErrors();
+    }
+
     [Theory]
     [InlineData(17.9f, false, 1)]
     [InlineData(18.5f, true, 1)]

@@ -77,7 +77,6 @@ public class ScoreManager : MonoBehaviour
 			currentTime = 0;
 			finishTime = 0;
 			runningTimer = 0;
-			currentBestPlacing = 0;
 			isScoring = false;
 			hudDisplayScript.ResetHUD();
 		}
