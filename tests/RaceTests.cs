@@ -774,8 +774,10 @@ public class RaceTests : IDisposable
         Assert.False(Find("GamePrompt").activeSelf);
     }
 
-    [Fact]
-    public void AMinimumVersionFromTheServerShowsTheCompulsoryUpdate()
+    [Theory]
+    [InlineData(2, true)]
+    [InlineData(1, false)]
+    public void AMinimumVersionFromTheServerAboveTheInstalledOneShowsTheCompulsoryUpdate(int minimumVersion, bool shown)
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
         UpdateGameRemoteConfig lastLaunch = RemoteConfig.UpdateGameConfigData;
@@ -783,10 +785,10 @@ public class RaceTests : IDisposable
         Assert.True(Play.Until(() => RemoteConfig.UpdateGameConfigData != lastLaunch, 10f));
         try
         {
-            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", 2 } });
+            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", minimumVersion } });
             Assert.True(Play.Until(() => Find("GamePrompt") != null, 20f));
-            Assert.True(Find("GamePrompt").activeSelf);
-            Assert.True(Shown("GamePrompt/CompulsoryUpdatePrompt(Clone)"));
+            Assert.Equal(shown, Find("GamePrompt").activeSelf);
+            Assert.Equal(shown, Shown("GamePrompt/CompulsoryUpdatePrompt(Clone)"));
         }
         finally
         {

@@ -94,7 +94,8 @@ public class UpdateGamePromptConditions
 
     bool haveCompulsaryUpdate()
     {
-        if (RemoteConfig.UpdateGameConfigData.MinimumVersion > 0)
+        //the installed version (its major number) is below the minimum the server asks for
+        if (RemoteConfig.UpdateGameConfigData.MinimumVersion > 0 && new System.Version(Application.version).Major < RemoteConfig.UpdateGameConfigData.MinimumVersion)
         {
             return true;
         }
