@@ -89,6 +89,8 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
 
+        public static RenderTexture active { get; set; }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(); }
 
         public static void ReleaseTemporary(RenderTexture temp) { }

@@ -35,6 +35,7 @@ public class ScreenshotTakerHandler
         renderTexture.name = "ScreenshotTakerhandler";
         _screenShotCamera.targetTexture = renderTexture;
         _screenShotCamera.Render();
+        RenderTexture.active = renderTexture;
 
         const float targetRatio = 0.4864865f;
         const float targetBaseRatio = 0.5625f;
@@ -71,6 +72,7 @@ public class ScreenshotTakerHandler
         _screenshot.ReadPixels(new Rect(xCord, yCord, xOffset, yOffset), 0, 0);
         _screenshot.Apply();
         
+        RenderTexture.active = null;
         _screenShotCamera.targetTexture = null;
         RenderTexture.ReleaseTemporary(renderTexture);
 
