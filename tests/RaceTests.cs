@@ -841,7 +841,8 @@ public class RaceTests : IDisposable
         Drive(shift: false, until: () => zone.playerInside);
         EngineLoop.RunFor(1f);
         Assert.True(Shown("RaceCanvas/HotLapDamage/DamageImage"));
-        Assert.InRange(zone.hotLapManager.damageSpriteObj.material.color.a, 0.1f, 0.25f);
+        Assert.Equal(1f, PlayMan.gameHudObj.GetComponent<GameHUDDisplay>().speedFillImage.material.color.a);
+        Assert.InRange(zone.hotLapManager.damageSpriteObj.color.a, 0.1f, 0.25f);
         Assert.Equal(RaceStates.Racing, State);
         Assert.True(Play.Until(() => State == RaceStates.Crashed, 2f));
         Assert.True(zone.playerInside);

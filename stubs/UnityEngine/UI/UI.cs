@@ -7,8 +7,13 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Graphic : Behaviour
     {
+        /// <summary>Unity's default UI material, shared by every graphic that has no material of its own.</summary>
+        static readonly Material defaultGraphicMaterial = new Material();
+
         public Color color = Color.white;
-        public Material material = new Material();
+        Material m_Material;
+
+        public Material material { get { return m_Material != null ? m_Material : defaultGraphicMaterial; } set { m_Material = value; } }
     }
 
     public class Image : Graphic

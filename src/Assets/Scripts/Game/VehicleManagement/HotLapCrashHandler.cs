@@ -20,9 +20,9 @@ public class HotLapCrashHandler : MonoBehaviour
 		}
 		else
 		{
-			Color newC = damageSpriteObj.material.color;
+			Color newC = damageSpriteObj.color;
 			newC.a = damageMag * 0.25f;
-			damageSpriteObj.material.color = newC;
+			damageSpriteObj.color = newC;
 			damageSpriteObj.gameObject.SetActive(true);
 		}
 	}
