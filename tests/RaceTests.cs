@@ -333,6 +333,29 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void AGhostPlayedToItsEndAndPlayedAgainDrivesItsRunFromTheStart()
+    {
+        LaunchOnMap();
+        OpenRace();
+        GhostCarReplayer replayer = PlayMan.GhostCarMan.ghost1Replayer;
+        VehicleMovement ghost = PlayMan.TrackManager.GarageMan.GhostVehicleController_1;
+        replayer.SetupGhost(new[]
+        {
+            new SimpleReplayDataPoint { timePoint = 0f, changedVehicleState = VehicleState.Accelerating, pointPos = new Vector3(18.5f, 0.5f, 42.8f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 1f, changedVehicleState = VehicleState.None, pointPos = new Vector3(18.5f, 0.5f, 80f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 1.5f, changedVehicleState = VehicleState.Finished, pointPos = new Vector3(18.5f, 0.5f, 100f), pointRotation = Quaternion.identity },
+        });
+        replayer.PlayGhost();
+        EngineLoop.RunFor(2.5f);
+        Assert.Equal(100f, ghost.transform.position.z, 0);
+
+        replayer.PlayGhost();
+        EngineLoop.RunFor(0.5f);
+        Assert.InRange(ghost.transform.position.z, 50f, 75f);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void CrashPanelsOfferARestartThatRunsTheRaceAgain()
     {
         LaunchOnMap();

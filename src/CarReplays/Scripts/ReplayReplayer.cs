@@ -80,7 +80,6 @@ public class ReplayReplayer : MonoBehaviour
 
 				currentDataPointIndex = GetClosestDataPoint(currentGhostTime);
 				UpdateDataPoint(currentDataPointIndex);
-				SendEventToGhostMover(currentDataPoint.changedVehicleState);
 				t = Mathf.InverseLerp(currentDataPoint.timePoint, targetDataPoint.timePoint, currentGhostTime);
 			}
 
@@ -257,6 +256,7 @@ public class ReplayReplayer : MonoBehaviour
 		if (!doingCurrentRound)
 		{
 			ghostCarReplayer.BeginRacing();
+			currentGhostTime = 0;
 			playGhostReplay = true;
 			UpdateDataPoint(0);
 		}
