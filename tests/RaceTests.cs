@@ -762,6 +762,54 @@ public class RaceTests : IDisposable
         Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -500f, -400f);
     }
 
+    /// <summary>A panel in a loaded scene, whose animation slides it up from below in half a second.</summary>
+    static SprintUIAnimationScript SlidingPanel()
+    {
+        Play.Scene();
+        var panel = new GameObject("Panel", typeof(RectTransform));
+        SprintUIAnimationScript slide = panel.AddComponent<SprintUIAnimationScript>();
+        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        slide.doMove = true;
+        slide.thisRectTransform = (RectTransform)panel.transform;
+        slide.fromPos = new Vector2(0f, -500f);
+        slide.toPos = Vector2.zero;
+        slide.animationTimer = 0.5f;
+        EngineLoop.RunFrame();
+        return slide;
+    }
+
+    [Fact]
+    public void AHiddenAnimationBegunForItsWakeUpActivatesAndPlays()
+    {
+        SprintUIAnimationScript slide = SlidingPanel();
+        slide.activateOnBegin = true;
+        slide.gameObject.SetActive(false);
+
+        slide.BeginAnimation(true);
+        Assert.True(slide.gameObject.activeSelf);
+        EngineLoop.RunFor(0.25f);
+        Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -400f, -100f);
+        EngineLoop.RunFor(0.3f);
+        Assert.Equal(0f, slide.thisRectTransform.anchoredPosition.y, 3);
+    }
+
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void AnAnimationWithAnEmptySlotInItsCompletionListStillCompletes(bool pingPong, bool passFinalValues)
+    {
+        SprintUIAnimationScript slide = SlidingPanel();
+        slide.doPingPong = pingPong;
+        slide.passFinalValues = passFinalValues;
+        slide.disableOnComplete = true;
+        slide.animationsOnComplete.Add(null);
+
+        slide.BeginAnimation();
+        EngineLoop.RunFor(pingPong ? 1.2f : 0.6f);
+        Assert.False(slide.gameObject.activeSelf);
+        AssertNoErrors();
+    }
+
     [Fact]
     public void TheTraderHelperOpensLargeWithTheMapOnceThenSmallAndFolds()
     {

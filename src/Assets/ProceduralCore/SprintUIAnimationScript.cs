@@ -291,6 +291,9 @@ public class SprintUIAnimationScript : MonoBehaviour
         }
         else
         {
+            //set before the activation below, whose enable handler starts the animation
+            playOnWakeUpTemp = true;
+
             if ( activateOnBegin == true )
             {
                 gameObject.SetActive(true);
@@ -305,8 +308,6 @@ public class SprintUIAnimationScript : MonoBehaviour
             }
 
             SetStartingValues();         
-
-            playOnWakeUpTemp = true;
         }
     }
 
@@ -396,8 +397,6 @@ public class SprintUIAnimationScript : MonoBehaviour
             nowDelay = true;
 
             SetStartingValues();
-
-            PlayUIAudio();
         }
     }
 
@@ -659,7 +658,7 @@ public class SprintUIAnimationScript : MonoBehaviour
 
                     for ( int i = 0; i < animationsOnComplete.Count; ++i )
                     {
-                        if (passFinalValues == true )
+                        if (passFinalValues == true && animationsOnComplete[ i ] != null )
                         {
                             if ( doMove == true )
                             {
@@ -722,7 +721,7 @@ public class SprintUIAnimationScript : MonoBehaviour
 
                     for ( int i = 0; i < animationsOnComplete.Count; ++i )
                     {
-                        if (passFinalValues == true )
+                        if (passFinalValues == true && animationsOnComplete[ i ] != null )
                         {
                             if ( doMove == true )
                             {
@@ -743,7 +742,10 @@ public class SprintUIAnimationScript : MonoBehaviour
 
                         }
 
-                        animationsOnComplete[ i ].BeginAnimation();
+                        if ( animationsOnComplete[ i ] != null )
+                        {
+                            animationsOnComplete[ i ].BeginAnimation();
+                        }
                     }
 
                     if ( disableOnComplete == true )

@@ -63,6 +63,8 @@ public class SprintUIScreen : MonoBehaviour {
                 }
             }
 
+            screenDisabling = false;
+
             for ( int i = 0; i < allButtonsToDisableDuringAnimations.Length; ++i )
             {
                 Button thisButton = allButtonsToDisableDuringAnimations[ i ];
