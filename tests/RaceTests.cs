@@ -609,6 +609,18 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void ADriverGivenWhileHiddenIsShownWhenItsDisplayIsShownAgain()
+    {
+        DriverUIElement display = Play.Scene(typeof(DriverUIElement))[0].GetComponent<DriverUIElement>();
+        ResourceDriverData driver = StickJsonData.Drivers.GetData<ResourceDriverData>(1);
+        display.gameObject.SetActive(false);
+
+        display.DisplayDriverUI(driver, DriverPositions.City);
+        display.gameObject.SetActive(true);
+        Assert.Equal(driver.DriverFirstName, display.driverFirstNameText.text);
+    }
+
+    [Fact]
     public void IntroCamerasTakeTurnsUntilTheTapThenTheFlyByLeadsIntoTheCountdown()
     {
         LaunchOnMap();

@@ -23,15 +23,26 @@ public class DriverUIElement : MonoBehaviour
     private DriverPositions currentPos;
 
     private bool displayOnStart;
+    private bool hasStarted;
 
     [SerializeField]
     private SkeletonGraphic skeletonAnimation;
 
     private void Start()
     {
+        hasStarted = true;
         if (displayOnStart && currentDriverData != null)
         {
             DisplayDriverUI(currentDriverData, currentPos);
+        }
+    }
+
+    //shown again after Start ran: the driver it was given while hidden is displayed as Start does
+    private void OnEnable()
+    {
+        if (hasStarted)
+        {
+            Start();
         }
     }
 
