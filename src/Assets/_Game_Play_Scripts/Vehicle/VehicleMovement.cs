@@ -1171,7 +1171,7 @@ public class VehicleMovement : MonoBehaviour
                     {
                         if (isPlayerCar)
                         {
-                            juiceSpeedScript.SpeedUp(currentGearLevel, false);
+                            juiceSpeedScript.SlowDown(currentGearLevel, false);
                         }
                     }
 

@@ -68,6 +68,10 @@ public class VehicleCollision : MonoBehaviour
         {
             return;
         }
+        if (continousCrashTimer > 0)
+        {
+            continousCrashTimer -= Time.deltaTime;
+        }
         if (slowDownCollision)
         {
             collisionSlowDownTimer -= Time.deltaTime;
@@ -365,6 +369,8 @@ public class VehicleCollision : MonoBehaviour
         canCollide = false;
         hasCrashed = false;
         inRewind = false;
+        bounceCount = 1;
+        continousCrashTimer = 0;
     }
 
    const float CrashRecordTime=5f;
