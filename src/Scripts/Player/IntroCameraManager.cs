@@ -124,7 +124,11 @@ public class IntroCameraManager : MonoBehaviour
             currentIndex++;
         }
         currentCamera = allIntroCameras[currentIndex];
-        lastCamera.DeactivateCamera();
+        //with one intro camera it is the last and the next one: it stays on
+        if (lastCamera != currentCamera)
+        {
+            lastCamera.DeactivateCamera();
+        }
         lastLeft = !lastLeft;
     }
 

@@ -183,10 +183,11 @@ public class TrackManager : MonoBehaviour
         UpdateGhostTilePos(Mathf.FloorToInt(pos.x / tileSize), Mathf.FloorToInt(pos.z / tileSize), ghostNum);
     }
 
-    /// <summary>The ghost (1 to 3) is on the tile at these grid coordinates.</summary>
+    /// <summary>The ghost (1 to 3) is on the tile at these grid coordinates: the route's first such tile from the
+    /// ghost's last one on, as a route may pass over a tile twice.</summary>
     public void UpdateGhostTilePos(int hAxis, int vAxis, int ghostNum)
     {
-        int index = RouteMan.GetRouteIndex(hAxis, vAxis);
+        int index = RouteMan.GetRouteIndex(hAxis, vAxis, ghostPosIndex[ghostNum]);
         if (index >= 0)
             ghostPosIndex[ghostNum] = index;
     }

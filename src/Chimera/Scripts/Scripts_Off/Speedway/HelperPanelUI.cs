@@ -108,6 +108,7 @@ public class HelperPanelUI : MonoBehaviour
 				{
 					if (MetaMapManager.Instance.idleMan.IdleEarnBasesInfo.CheckBasesAreAllFull())
 					{
+						_helperFound = allHelpers[i];
 						break;
 					}
 				}

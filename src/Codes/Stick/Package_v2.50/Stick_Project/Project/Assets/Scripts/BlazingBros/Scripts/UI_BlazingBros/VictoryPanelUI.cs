@@ -514,7 +514,7 @@ public class VictoryPanelUI : MonoBehaviour
         VehicleSkins currentSkin = SprintGameplayManager.Instance.TrackManager.GarageMan.GarageVehData.GetVehicleSkin(SpeedwayGameManager.Instance.sprintPlayerProfile.currentVehicleSkinID);
         currentSkin.GetSkin(currentVehicle.currentVehicleType);
 
-        ResourceDriverData theDriverData = ScriptableObject.CreateInstance<ResourceDriverData>();
+        ResourceDriverData theDriverData = null;
 
         for (int i = 0; i < StickJsonData.Drivers.DataCount; i++)
         {
