@@ -738,6 +738,21 @@ public class RaceTests : IDisposable
         AssertNoErrors();
     }
 
+    /// <summary>A panel under the parent, whose animation slides it up from below in half a second.</summary>
+    static SprintUIAnimationScript SlidingPanel(Transform parent)
+    {
+        var panel = new GameObject("Panel", typeof(RectTransform));
+        panel.transform.SetParent(parent, false);
+        SprintUIAnimationScript slide = panel.AddComponent<SprintUIAnimationScript>();
+        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        slide.doMove = true;
+        slide.thisRectTransform = (RectTransform)panel.transform;
+        slide.fromPos = new Vector2(0f, -500f);
+        slide.toPos = Vector2.zero;
+        slide.animationTimer = 0.5f;
+        return slide;
+    }
+
     [Fact]
     public void AScreenShowsWithItsAnimationAndItsButtonsWaitUntilItHasPlayed()
     {
@@ -746,15 +761,7 @@ public class RaceTests : IDisposable
         var button = new GameObject("Button", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
         screen.allButtonsToDisableDuringAnimations = new[] { button };
         screen.disableWithAnimation = true;
-        var panel = new GameObject("Panel", typeof(RectTransform));
-        panel.transform.SetParent(root.transform, false);
-        SprintUIAnimationScript slide = screen.screenAnimation = panel.AddComponent<SprintUIAnimationScript>();
-        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        slide.doMove = true;
-        slide.thisRectTransform = (RectTransform)panel.transform;
-        slide.fromPos = new Vector2(0f, -500f);
-        slide.toPos = Vector2.zero;
-        slide.animationTimer = 0.5f;
+        SprintUIAnimationScript slide = screen.screenAnimation = SlidingPanel(root.transform);
         root.SetActive(false);
 
         screen.EnableUIScreen();
@@ -774,26 +781,11 @@ public class RaceTests : IDisposable
         Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -500f, -400f);
     }
 
-    /// <summary>A panel in a loaded scene, whose animation slides it up from below in half a second.</summary>
-    static SprintUIAnimationScript SlidingPanel()
-    {
-        Play.Scene();
-        var panel = new GameObject("Panel", typeof(RectTransform));
-        SprintUIAnimationScript slide = panel.AddComponent<SprintUIAnimationScript>();
-        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        slide.doMove = true;
-        slide.thisRectTransform = (RectTransform)panel.transform;
-        slide.fromPos = new Vector2(0f, -500f);
-        slide.toPos = Vector2.zero;
-        slide.animationTimer = 0.5f;
-        EngineLoop.RunFrame();
-        return slide;
-    }
-
     [Fact]
     public void AHiddenAnimationBegunForItsWakeUpActivatesAndPlays()
     {
-        SprintUIAnimationScript slide = SlidingPanel();
+        Play.Scene();
+        SprintUIAnimationScript slide = SlidingPanel(null);
         slide.activateOnBegin = true;
         slide.gameObject.SetActive(false);
 
@@ -810,7 +802,8 @@ public class RaceTests : IDisposable
     [InlineData(true, false)]
     public void AnAnimationWithAnEmptySlotInItsCompletionListStillCompletes(bool pingPong, bool passFinalValues)
     {
-        SprintUIAnimationScript slide = SlidingPanel();
+        Play.Scene();
+        SprintUIAnimationScript slide = SlidingPanel(null);
         slide.doPingPong = pingPong;
         slide.passFinalValues = passFinalValues;
         slide.disableOnComplete = true;
