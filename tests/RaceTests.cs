@@ -366,6 +366,29 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void AGhostPlayedToItsEndAndPlayedAgainDrivesItsRunFromTheStart()
+    {
+        LaunchOnMap();
+        OpenRace();
+        GhostCarReplayer replayer = PlayMan.GhostCarMan.ghost1Replayer;
+        VehicleMovement ghost = PlayMan.TrackManager.GarageMan.GhostVehicleController_1;
+        replayer.SetupGhost(new[]
+        {
+            new SimpleReplayDataPoint { timePoint = 0f, changedVehicleState = VehicleState.Accelerating, pointPos = new Vector3(18.5f, 0.5f, 42.8f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 1f, changedVehicleState = VehicleState.None, pointPos = new Vector3(18.5f, 0.5f, 80f), pointRotation = Quaternion.identity },
+            new SimpleReplayDataPoint { timePoint = 1.5f, changedVehicleState = VehicleState.Finished, pointPos = new Vector3(18.5f, 0.5f, 100f), pointRotation = Quaternion.identity },
+        });
+        replayer.PlayGhost();
+        EngineLoop.RunFor(2.5f);
+        Assert.Equal(100f, ghost.transform.position.z, 0);
+
+        replayer.PlayGhost();
+        EngineLoop.RunFor(0.5f);
+        Assert.InRange(ghost.transform.position.z, 50f, 75f);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void CrashPanelsOfferARestartThatRunsTheRaceAgain()
     {
         LaunchOnMap();
@@ -456,6 +479,23 @@ public class RaceTests : IDisposable
         Assert.Equal("1.00 SECONDS", PlayMan.gameOverUI.VictoryPanel.failureOppTimeDiffText.text);
         Assert.False(StickPlayerPrefs.HasKey("BestSprintPlacing_1"));
         Assert.False(StickPlayerPrefs.HasKey("SprintUnlocked_2"));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ARestartAfterADefeatKeepsTheBetterPlacingWhenTheNextFinishIsWorse()
+    {
+        LaunchOnMap();
+        OpenRace();
+        FinishIn(19f);
+        Assert.Equal(2, Events.currentActiveSprintResult);
+
+        Click(GameOver + "VictoryPanel/TrackDefeat/RestartButton");
+        Assert.True(Play.Until(() => State == RaceStates.Racing, 8f));
+        Car.canMove = false;
+        FinishIn(21.6f);
+        Assert.Equal(2, PlayMan.ScoreMan.currentBestPlacing);
+        Assert.Equal(2, Events.currentActiveSprintResult);
         AssertNoErrors();
     }
 
@@ -602,6 +642,18 @@ public class RaceTests : IDisposable
     }
 
     [Fact]
+    public void ADriverGivenWhileHiddenIsShownWhenItsDisplayIsShownAgain()
+    {
+        DriverUIElement display = Play.Scene(typeof(DriverUIElement))[0].GetComponent<DriverUIElement>();
+        ResourceDriverData driver = StickJsonData.Drivers.GetData<ResourceDriverData>(1);
+        display.gameObject.SetActive(false);
+
+        display.DisplayDriverUI(driver, DriverPositions.City);
+        display.gameObject.SetActive(true);
+        Assert.Equal(driver.DriverFirstName, display.driverFirstNameText.text);
+    }
+
+    [Fact]
     public void IntroCamerasTakeTurnsUntilTheTapThenTheFlyByLeadsIntoTheCountdown()
     {
         LaunchOnMap();
@@ -719,6 +771,21 @@ public class RaceTests : IDisposable
         AssertNoErrors();
     }
 
+    /// <summary>A panel under the parent, whose animation slides it up from below in half a second.</summary>
+    static SprintUIAnimationScript SlidingPanel(Transform parent)
+    {
+        var panel = new GameObject("Panel", typeof(RectTransform));
+        panel.transform.SetParent(parent, false);
+        SprintUIAnimationScript slide = panel.AddComponent<SprintUIAnimationScript>();
+        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        slide.doMove = true;
+        slide.thisRectTransform = (RectTransform)panel.transform;
+        slide.fromPos = new Vector2(0f, -500f);
+        slide.toPos = Vector2.zero;
+        slide.animationTimer = 0.5f;
+        return slide;
+    }
+
     [Fact]
     public void AScreenShowsWithItsAnimationAndItsButtonsWaitUntilItHasPlayed()
     {
@@ -727,15 +794,7 @@ public class RaceTests : IDisposable
         var button = new GameObject("Button", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
         screen.allButtonsToDisableDuringAnimations = new[] { button };
         screen.disableWithAnimation = true;
-        var panel = new GameObject("Panel", typeof(RectTransform));
-        panel.transform.SetParent(root.transform, false);
-        SprintUIAnimationScript slide = screen.screenAnimation = panel.AddComponent<SprintUIAnimationScript>();
-        slide.moveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        slide.doMove = true;
-        slide.thisRectTransform = (RectTransform)panel.transform;
-        slide.fromPos = new Vector2(0f, -500f);
-        slide.toPos = Vector2.zero;
-        slide.animationTimer = 0.5f;
+        SprintUIAnimationScript slide = screen.screenAnimation = SlidingPanel(root.transform);
         root.SetActive(false);
 
         screen.EnableUIScreen();
@@ -753,6 +812,40 @@ public class RaceTests : IDisposable
         EngineLoop.RunFor(0.6f);
         Assert.False(root.activeSelf);
         Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -500f, -400f);
+    }
+
+    [Fact]
+    public void AHiddenAnimationBegunForItsWakeUpActivatesAndPlays()
+    {
+        Play.Scene();
+        SprintUIAnimationScript slide = SlidingPanel(null);
+        slide.activateOnBegin = true;
+        slide.gameObject.SetActive(false);
+
+        slide.BeginAnimation(true);
+        Assert.True(slide.gameObject.activeSelf);
+        EngineLoop.RunFor(0.25f);
+        Assert.InRange(slide.thisRectTransform.anchoredPosition.y, -400f, -100f);
+        EngineLoop.RunFor(0.3f);
+        Assert.Equal(0f, slide.thisRectTransform.anchoredPosition.y, 3);
+    }
+
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void AnAnimationWithAnEmptySlotInItsCompletionListStillCompletes(bool pingPong, bool passFinalValues)
+    {
+        Play.Scene();
+        SprintUIAnimationScript slide = SlidingPanel(null);
+        slide.doPingPong = pingPong;
+        slide.passFinalValues = passFinalValues;
+        slide.disableOnComplete = true;
+        slide.animationsOnComplete.Add(null);
+
+        slide.BeginAnimation();
+        EngineLoop.RunFor(pingPong ? 1.2f : 0.6f);
+        Assert.False(slide.gameObject.activeSelf);
+        AssertNoErrors();
     }
 
     [Fact]
@@ -790,8 +883,10 @@ public class RaceTests : IDisposable
         Assert.False(Find("GamePrompt").activeSelf);
     }
 
-    [Fact]
-    public void AMinimumVersionFromTheServerShowsTheCompulsoryUpdate()
+    [Theory]
+    [InlineData(2, true)]
+    [InlineData(1, false)]
+    public void AMinimumVersionFromTheServerAboveTheInstalledOneShowsTheCompulsoryUpdate(int minimumVersion, bool shown)
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.NewDataDir());
         UpdateGameRemoteConfig lastLaunch = RemoteConfig.UpdateGameConfigData;
@@ -799,10 +894,10 @@ public class RaceTests : IDisposable
         Assert.True(Play.Until(() => RemoteConfig.UpdateGameConfigData != lastLaunch, 10f));
         try
         {
-            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", 2 } });
+            Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object> { { "MinimumVersion", minimumVersion } });
             Assert.True(Play.Until(() => Find("GamePrompt") != null, 20f));
-            Assert.True(Find("GamePrompt").activeSelf);
-            Assert.True(Shown("GamePrompt/CompulsoryUpdatePrompt(Clone)"));
+            Assert.Equal(shown, Find("GamePrompt").activeSelf);
+            Assert.Equal(shown, Shown("GamePrompt/CompulsoryUpdatePrompt(Clone)"));
         }
         finally
         {
@@ -855,7 +950,8 @@ public class RaceTests : IDisposable
         Drive(shift: false, until: () => zone.playerInside);
         EngineLoop.RunFor(1f);
         Assert.True(Shown("RaceCanvas/HotLapDamage/DamageImage"));
-        Assert.InRange(zone.hotLapManager.damageSpriteObj.material.color.a, 0.1f, 0.25f);
+        Assert.Equal(1f, PlayMan.gameHudObj.GetComponent<GameHUDDisplay>().speedFillImage.material.color.a);
+        Assert.InRange(zone.hotLapManager.damageSpriteObj.color.a, 0.1f, 0.25f);
         Assert.Equal(RaceStates.Racing, State);
         Assert.True(Play.Until(() => State == RaceStates.Crashed, 2f));
         Assert.True(zone.playerInside);
