@@ -314,6 +314,10 @@ public static partial class Scenes
         Wire(dock.m_openUpgradeCanvas, dock.OpenUpgradePanel);
         Wire(dock.m_upgradeButton, dock.OpenUpgradePanel);
         Wire(dock.m_unlockButton, dock.CheckUnlockPurchase);
+        // The flips to the dock's back and to its front are animations of their own, as quick as the panel's.
+        dock.flipToBackAni = Child<SprintUIAnimationScript>(dock, "flipToBackAni");
+        dock.flipToFrontAni = Child<SprintUIAnimationScript>(dock, "flipToFrontAni");
+        dock.flipToBackAni.animationTimer = dock.flipToFrontAni.animationTimer = 0.25f;
         return page;
     }
 

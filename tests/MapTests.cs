@@ -99,6 +99,22 @@ public class MapTests
     }
 
     [Fact]
+    public void ARoadSplitAtABranchKeepsTheBasesTheRoadSoFarReached()
+    {
+        LaunchMap();
+        CityBaseConnection road = City("c_sc_10").cityBaseConnections.First(c => c.connectedBase == City("c_sr_3"));
+        road.lastConnectedBase = City("b_1");
+        road.connectionToMain = true;
+
+        CityBaseConnection split = road.Clone();
+
+        Assert.Same(City("c_sr_3"), split.connectedBase);
+        Assert.Same(City("b_1"), split.lastConnectedBase);
+        Assert.True(split.connectionToMain);
+        Assert.Equal(road.connectedChain.Select(t => t.thisTile), split.connectedChain.Select(t => t.thisTile));
+    }
+
+    [Fact]
     public void WithoutTheRoadPastTheMainBaseNoCityIsJoined()
     {
         MetaMapManager map = LaunchMap(() => StickPlayerPrefs.DeleteKey("SprintTileLoc_Type_-1_6"));
@@ -264,6 +280,26 @@ public class MapTests
         Assert.Equal(100f, City("b_1").allIdleEarners[0].earningCap);
         Assert.Equal("2", dock.dockLevelText.text);
         Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Key == "Base_Dock_Upgraded");
+    }
+
+    [Fact]
+    public void ADockFlippedToItsBackFlipsToItsFrontAgain()
+    {
+        MetaMapManager map = LaunchMap();
+        BaseConnectionUIElement dock = OpenBase(map).baseConUIElements[0];
+        EngineLoop.RunFor(3f);
+
+        dock.FlipPanel();
+        EngineLoop.RunFor(dock.flipToBackAni.animationTimer + 0.5f);
+        Assert.True(dock.backSideObj_WUpgrades.activeSelf);
+        Assert.False(dock.connectWUpgrades.activeSelf);
+
+        Assert.False(dock.flipToFrontAni.nowAnimate);
+        dock.FlipPanel();
+        Assert.True(dock.flipToFrontAni.nowAnimate);
+        EngineLoop.RunFor(dock.flipToFrontAni.animationTimer + 0.5f);
+        Assert.True(dock.connectWUpgrades.activeSelf);
+        Assert.False(dock.backSideObj_WUpgrades.activeSelf);
     }
 
     [Fact]
@@ -474,6 +510,32 @@ public class MapTests
         Host.Execute("tap 540 900");
         EngineLoop.RunFor(1f);
         Assert.Equal(map.metaCam.MaxZoomFOV, map.metaCam.cam.fieldOfView);
+    }
+
+    /// <summary>The fingers on the screen for one frame (the host's pinch lifts both together).</summary>
+    static void Fingers(params (Vector2 at, TouchPhase phase)[] fingers)
+    {
+        var touches = (System.Collections.Generic.List<Touch>)typeof(Input).GetField("s_touches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        touches.Clear();
+        for (int i = 0; i < fingers.Length; i++) touches.Add(new Touch { fingerId = i, position = fingers[i].at, phase = fingers[i].phase, deltaTime = EngineLoop.FrameTime });
+        EngineLoop.RunFrame();
+    }
+
+    [Fact]
+    public void APinchWhoseSecondFingerLiftsFirstEndsTheZoom()
+    {
+        MetaMapManager map = LaunchMap();
+        Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f), up = new Vector2(0f, 1f);
+
+        Fingers((centre - up * 300f, TouchPhase.Began), (centre + up * 300f, TouchPhase.Began));
+        for (int gap = 500; gap >= 200; gap -= 100)
+            Fingers((centre - up * gap / 2f, TouchPhase.Moved), (centre + up * gap / 2f, TouchPhase.Moved));
+        Fingers((centre - up * 100f, TouchPhase.Stationary), (centre + up * 100f, TouchPhase.Ended));
+        Fingers((centre - up * 100f, TouchPhase.Ended));
+        EngineLoop.RunFor(1f);
+
+        Assert.Equal(map.metaCam.MinZoomFOV + 15f, map.metaCam.cam.fieldOfView);
+        Assert.Equal(map.metaCam.MinZoomFOV + 15f, StickPlayerPrefs.GetFloat("CameraZoomLevel", 0f));
     }
 
     [Fact]

@@ -386,6 +386,30 @@ public class TilesTests
     }
 
     [Fact]
+    public void TappingAnOpenBaseAgainLightsItsRoadsAsOftenAsTheAnimationRepeats()
+    {
+        LaunchOnMap(JoinFirstBase);
+        GameObject b1 = Map.metaTileBuilder.GetCityWithID("b_1").touchCollider.gameObject;
+        Transform line = TileAt(0, 6).idleEarnIndicators[0].lineMeshRendererForConnection.transform;
+        HostDevice.Click(b1);
+        EngineLoop.RunFor(1f);
+
+        HostDevice.Click(b1);
+        int lit = 0;
+        bool wasLit = false;
+        for (float t = 0f; t < 3f; t += EngineLoop.FrameTime)
+        {
+            bool isLit = line.localPosition.y == Map.playerClicker.animatedLineY;
+            if (isLit && !wasLit) lit++;
+            wasLit = isLit;
+            EngineLoop.RunFrame();
+        }
+
+        Assert.Equal(Map.playerClicker.aniRepeatCount, lit);
+        Assert.Equal(Map.playerClicker.earningLineY, line.localPosition.y);
+    }
+
+    [Fact]
     public void TappingAFilledBaseCollectsItsNutsAndStartsItAgain()
     {
         LaunchOnMap(() =>
@@ -530,13 +554,13 @@ public class TilesTests
         Assert.True(SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm);
         Assert.False(StickPlayerPrefs.HasKey("ExtraOnBoardingSteps_9"));
 
-        // left open, the question stays until answered, and the next launch asks again
+        // left open, the question stays until answered, and the next launch asks again; dismissed, it syncs nothing
         CloseDialogs();
         Host.Start();
         Assert.True(Play.Until(() => MNPopup.OpenPopups.Count > 0, 10f));
         Assert.True(ProgressSyncManager.Instance.IsAskingUser);
         MNPopup.OpenPopups[0].Dismiss();
-        Assert.True(ProgressSyncManager.Instance.IsBusy);
+        Assert.False(ProgressSyncManager.Instance.IsBusy);
         Assert.DoesNotContain("ExtraOnBoardingSteps_9", File.ReadAllText(Path.Combine(device, "StickSprintSave.stk")));
     }
 

@@ -315,13 +315,13 @@ public class ProgressSyncManager : MonoBehaviour
         MNPopup popup = new MNPopup("Save file found", message);
         popup.AddAction("Use save from server", () =>
         {
-            SaveDownloadedFileOnDisk();
+            bool isSaved = SaveDownloadedFileOnDisk();
 
             IsAskingUser = false;
             IsCompleted = true;
 
             // If not waiting, we can restart here, just silently download and change the save file
-            if (!m_isUserWaitingForDownload)
+            if (!m_isUserWaitingForDownload && isSaved)
             {
                 MetaMapManager.ResetDataAndGame(this);
             }
@@ -338,14 +338,17 @@ public class ProgressSyncManager : MonoBehaviour
 
         popup.AddDismissListener(() =>
         {
-            // Do nothing. Will not sync
+            // Will not sync
+            IsAskingUser = false;
+            IsCompleted = true;
         });
 
         popup.Show();
     }
 
-    private void SaveDownloadedFileOnDisk()
+    private bool SaveDownloadedFileOnDisk()
     {
+        bool isSaved = true;
         try
         {
             System.IO.File.WriteAllBytes(GetLocalSaveDataPath(), m_progressDownloaded);
@@ -358,10 +361,12 @@ public class ProgressSyncManager : MonoBehaviour
         catch (Exception exception)
         {
             Debug.LogException(exception);
+            isSaved = false;
         }
 
         m_metadata = null;
         m_progressDownloaded = null;
+        return isSaved;
     }
 
     public void OnProgressFileSaved(string json, bool forceUpload = false)
@@ -395,6 +400,8 @@ public class ProgressSyncManager : MonoBehaviour
 
         if (IsUploading)
         {
+            // Uploaded once the upload in flight ends
+            m_jsonToUpload = json;
             return;
         }
 
@@ -473,6 +480,9 @@ public class ProgressSyncManager : MonoBehaviour
 
             LogAnalytics(AnalyticsUploadKey, AnalyticsUploadSuccess);
         }
+
+        // Then the save made during this upload, if any
+        UploadToServer();
     }
 
     public void DeleteSaveOnServer()

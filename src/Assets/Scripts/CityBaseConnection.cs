@@ -27,6 +27,10 @@ public class CityBaseConnection
             cityBaseConnection.connectedChain.Add(connectedChain[i].Clone());
         }
 
+        cityBaseConnection.connectedBase = connectedBase;
+        cityBaseConnection.lastConnectedBase = lastConnectedBase;
+        cityBaseConnection.connectionToMain = connectionToMain;
+
         return cityBaseConnection;
     }
 }

@@ -290,6 +290,7 @@ public class GrabTileAnimation : MonoBehaviour
                         newPos.y = thisGT.ptGrabber.standardLineY;
                         break;
                     case LineConnectionState.Connected:
+                    case LineConnectionState.Possible_Earning:
                         newPos.y = thisGT.ptGrabber.standardLineY;
                         break;
                     case LineConnectionState.Earning:
@@ -360,7 +361,11 @@ public class GrabTileAnimation : MonoBehaviour
                 yield return null;
             }
 
+            // resets the line look without stopping this animation
+            IEnumerator runningAni = lineAni;
+            lineAni = null;
             UpdateLineAppearance();
+            lineAni = runningAni;
 
 
             float postDelayTimer = ((maxCount - indexNum) * thisGT.ptGrabber.colourAniTime) + thisGT.ptGrabber.cityScaleTimer;

@@ -116,8 +116,8 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
     }
 
     private Transform m_editTileGameobject;
-    private float screenHeight = Screen.height;
-    private float screenWidth = Screen.width;
+    private float screenHeight { get { return Screen.height; } }
+    private float screenWidth { get { return Screen.width; } }
     private Vector3 offSetPos = Vector3.zero;
     public void ThisTileGrabbed(bool tileOnMap)
     {
@@ -171,7 +171,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
         Camera cam = Camera.main;
         float distance = cam.WorldToScreenPoint(currentPos1).z;
         Vector3 mousePos = Vector3.zero;
-		mousePos = Input.GetTouch(0).position;
+		mousePos = Application.isEditor ? Input.mousePosition : (Vector3)Input.GetTouch(0).position;
         mousePos.x -= screenWidth / 8 - offSetPos.x;
         mousePos.y += screenHeight / 10 + offSetPos.z;
 		Vector3 newPos = cam.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, distance));
@@ -268,7 +268,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
             else if (inInventory)
             {
                 inInventory = false;
-                HoveringOverUI();
+                HoveringOverMap();
             }
 
             if (inInventory)

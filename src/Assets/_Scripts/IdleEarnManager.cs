@@ -56,6 +56,7 @@ public class BaseIdleEarners
 
                 DetermineEarning();
                 CheckEarnSinceLastLoad();
+                DetermineEarning();
             }
             else
             {                           
@@ -124,7 +125,10 @@ public class BaseIdleEarners
                 int numberOfEarns = (int)(earningCountdown_Seconds / earningTime_PerEarn);
                 AddEarn(numberOfEarns, true);
 
-                lastEarnTimer = lastEarnTimer.AddSeconds(earningTime_PerEarn * numberOfEarns);                        
+                if (isEarning)
+                {
+                    lastEarnTimer = lastEarnTimer.AddSeconds(earningTime_PerEarn * numberOfEarns);
+                }
                 StickPlayerPrefs.SetDate(lastEarnString, lastEarnTimer);                
                 StickPlayerPrefs.Save();                
             }

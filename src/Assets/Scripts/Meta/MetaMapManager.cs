@@ -294,7 +294,7 @@ public class MetaMapManager : MonoBehaviour
     void Update()
     {
         // ONLY A TEST
-        if (Input.GetKeyDown(KeyCode.P))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.P))
         {
             CityBaseTileHandler cityRef = metaTileBuilder.GetCityWithID("c_sc_1");
             AnimateRaceVictory(cityRef, cityRef.rookieSprint);

@@ -117,7 +117,7 @@ public class MainMenuPanelUI : SprintUIScreen
                     if(item.justReceivedFirstPart)
                     {
                         skinIDToScrollTo = item.itemRef.skinID;
-                        showedFirstSkin = true;
+                        showedFirstSkin = !showedSkinComplete;
                     }
                 }
             }

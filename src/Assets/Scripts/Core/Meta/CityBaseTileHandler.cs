@@ -1587,6 +1587,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
         {            
             baseFullIndicatorObj.SetActive(false);
             fillBar.fillAmount = 0f;
+            areEnoughNutsAvailableToDisplayIndicator = false;
         }
     }
 

@@ -1577,11 +1577,12 @@ public class CityInfoUI : SprintUIScreen
         for (int i = 0; i < baseUISpawnObjs.Count; i++)
         {
             ResourceIdleEarnData data = StickJsonData.IdleEarns.GetData<ResourceIdleEarnData>(maxbaseLevels * 4);
-            baseUISpawnObjs[i].baseConUIElements[4].unlockButtonText.color = Color.white;
+            baseUISpawnObjs[i].baseConUIElements[4].unlockButtonText.color = data.UpgradeCost > SpeedwayGameManager.Instance.rewardsMan.GetCurrencyValue(data.CurrencyType) ? transColor : Color.white;
 
             data = StickJsonData.IdleEarns.GetData<ResourceIdleEarnData>(maxbaseLevels * 5);
             if (data.UpgradeCost > SpeedwayGameManager.Instance.rewardsMan.GetCurrencyValue(data.CurrencyType))
             {
+                baseUISpawnObjs[i].baseConUIElements[5].unlockButtonText.color = transColor;
                 continue;
             }
             baseUISpawnObjs[i].baseConUIElements[5].unlockButtonText.color = Color.white;

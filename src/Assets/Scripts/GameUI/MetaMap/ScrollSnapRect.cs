@@ -54,7 +54,8 @@ public class ScrollSnapRect : MonoBehaviour
         }
     }
 
-    /// <summary>Lays the pages side by side, the current page first for bases, and makes one indicator per page.</summary>
+    /// <summary>Lays the pages side by side, the current page first for bases, makes one indicator per page and
+    /// shows the current page.</summary>
     public void SetupScrollRect()
     {
         List<RectTransform> pages = new List<RectTransform>();
@@ -92,7 +93,7 @@ public class ScrollSnapRect : MonoBehaviour
             pageIndicators.Add(indicator);
         }
 
-        UpdateIndicators();
+        SetPage(isABase ? 0 : currentPage);
     }
 
     Vector2 PagePosition(int page)

@@ -58,7 +58,8 @@ public class MapCameraPan {
 	
 	public void EndPan(Vector3 endInputPos, Vector3 minClampPos, Vector3 maxClampPos) {
 		goalInputPos = endInputPos;
-		Vector3 position = metaMapCamRef.transform.position + metaMapCamRef.cam.ScreenToViewportPoint(lastStableInputPos - goalInputPos);
+		Vector3 distance = metaMapCamRef.cam.ScreenToViewportPoint(lastStableInputPos - goalInputPos);
+		Vector3 position = metaMapCamRef.transform.position + new Vector3(distance.x * panXSpeed, 0.0f, distance.y * panYSpeed);
 		if(metaMapCamRef.inEditMode)
 			position -= metaMapCamRef.editModeOffset;
 		else

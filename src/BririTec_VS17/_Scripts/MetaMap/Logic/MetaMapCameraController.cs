@@ -265,7 +265,7 @@ public class MetaMapCameraController : MonoBehaviour
 					// Start zoom input
 					Input2Down(tapTouch.position, _mobileZoomSpeed);
 				}
-				else if (tapTouch.phase == TouchPhase.Ended)
+				else if (tapTouch.phase == TouchPhase.Ended || touch_2.phase == TouchPhase.Ended)
 				{
 					Input2Up();
 				}

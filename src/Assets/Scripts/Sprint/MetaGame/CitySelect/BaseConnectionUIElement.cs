@@ -138,7 +138,7 @@ public class BaseConnectionUIElement : MonoBehaviour
         backSideObj_WUpgrades.SetActive(false);
         backSideObj_NoUpgrades.SetActive(false);
 
-        int currentLevel = StickPlayerPrefs.GetInt(baseUiRef.baseRef.cityBaseID + "_dock_unlocks_" + baseIndex);
+        int currentLevel = StickPlayerPrefs.GetInt(baseUiRef.baseRef.cityBaseID + "_dock_unlocks_" + baseIndex, startingLevel);
 
         // connected, no upgrades
         if (currentLevel == baseUiRef._maxUpgrades && earnRef != null) {
@@ -275,6 +275,7 @@ public class BaseConnectionUIElement : MonoBehaviour
             {
                 currentEarnText_Right.text = ((int)earnRef.currentEarnedAmount).ToString();
                 currentEarnText_Right.gameObject.SetActive(true);
+                currentEarnText_Left.gameObject.SetActive(false);
             }
             else
             {
@@ -298,6 +299,7 @@ public class BaseConnectionUIElement : MonoBehaviour
             {
                 maxcurrentEarnText_Right.text = ((int)earnRef.currentEarnedAmount).ToString();
                 maxcurrentEarnText_Right.gameObject.SetActive(true);
+                maxcurrentEarnText_Left.gameObject.SetActive(false);
             }
             else
             {
@@ -333,6 +335,7 @@ public class BaseConnectionUIElement : MonoBehaviour
                 unlockButtonText.color = Color.white;
                 unlockButtonText.text = unlockCost.ToString();
             } else {
+                unlockButtonText.color = new Color32(241, 3, 10, 255);
                 unlockButtonText.text = unlockCost.ToString();
             }
         }
@@ -469,7 +472,7 @@ public class BaseConnectionUIElement : MonoBehaviour
     public void FlipPanel() {
         if (earnRef != null) {
             if (flipped) {
-                flipToBackAni.BeginAnimation();
+                flipToFrontAni.BeginAnimation();
             } else {
                 flipToBackAni.BeginAnimation();
             }
@@ -482,7 +485,7 @@ public class BaseConnectionUIElement : MonoBehaviour
         // flip panel
         if (flipped) {
             // wait until flip animation has finished
-            yield return new WaitForSeconds(flipToBackAni.animationTimer);
+            yield return new WaitForSeconds(flipToFrontAni.animationTimer);
             ChooseActivePanel();
             UpdateUiStuff();
         } else {
