@@ -140,6 +140,23 @@ public partial class CoreTests
     }
 
     [Fact]
+    public void ABoxReadiedWhileThePlayerWaitsLetsAnotherUnlockAndItsSlotTakesANewLockedBoxOnceOpened()
+    {
+        BootOnMap(() => StickPlayerPrefs.SetString("BoxSlot_BoxID_0", "box_rookie_01"));
+        StickPlayerPrefs.SetDate("BoxSlot_OpenTime_0", DateTime.Now.AddSeconds(0.5));
+        Rewards.LoadRewards();
+        Assert.True(Rewards.CheckIfBoxSlotIsUnlocking());
+        System.Threading.Thread.Sleep(600);
+        Host.Execute("frames 1");
+
+        Assert.True(Rewards.boxSlots[0].readyToOpen);
+        Assert.False(Rewards.CheckIfBoxSlotIsUnlocking());
+        Rewards.OpenAvailableBoxInSlot_New(0, false);
+        Rewards.AddReward_BoxSlot("rookieBoxArray");
+        Assert.Equal(15, Rewards.GetBoxUnlockCost_New(0));
+    }
+
+    [Fact]
     public void TheDailyBoxOpensOnceADayAndRemindsThePlayerWhenTheNextIsReady()
     {
         SpeedwayGameManager gm = BootOnMap();
@@ -242,6 +259,22 @@ public partial class CoreTests
 
         Rewards.SetupActiveDailyDeals();
         Assert.Equal(deals, Rewards.activeDailyDeals);
+    }
+
+    [Fact]
+    public void ADayThatTurnsOverBeforeTheMapIsLoadedDrawsTheNewDeals()
+    {
+        // a new process of the game: no map of an earlier launch in this test process
+        typeof(MetaMapManager).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Play.Launch();
+        SpeedwayGameManager gm = SpeedwayGameManager.Instance;
+        Assert.True(Play.Until(() => gm.loadingComplete, 20f));
+        Assert.Null(MetaMapManager.Instance);
+        StickPlayerPrefs.DeleteKey("ActiveStoreTile_0");
+
+        gm.TickOverDay();
+
+        Assert.Equal(Rewards.activeDailyDeals[0].DealID.ToString(), StickPlayerPrefs.GetString("ActiveStoreTile_0"));
     }
 
     /// <summary>Saved keys of a player who won Shortlands' rookie sprint and holds a best run of its track, so that
@@ -354,6 +387,18 @@ public partial class CoreTests
     }
 
     [Fact]
+    public void WithNoFreshEventTheOldestInTheHistoryIsPickedAgain()
+    {
+        BootOnMap(() =>
+        {
+            ShortlandsWon()();
+            StickPlayerPrefs.SetString("LastIDs_se1_0", "se_h2h_1");
+        });
+
+        Assert.Equal("se_h2h_1", HeadToHead.CurrentActiveSE.SprintEventID);
+    }
+
+    [Fact]
     public void TheMapLoadPicksTheEventAndShowsItInItsCityWithAnEventHistorySaved()
     {
         BootOnMap(() =>
@@ -412,6 +457,21 @@ public partial class CoreTests
         Assert.Equal(SpecialEventStatus.Unlocked, HeadToHead.CurrentStatus);
         Assert.InRange((DateTime.Now - StickPlayerPrefs.GetDate("se1AvailableTime")).TotalSeconds, 0, 5);
         Assert.False(HeadToHead.CanFastTrackWithAd());
+    }
+
+    [Fact]
+    public void AnEventScheduledWithNoTimeYetIsUnlockedAtOnce()
+    {
+        BootOnMap();
+        SpecialEventCategory category = new SpecialEventCategory { categoryFormat = RaceFormats.Head_to_Head, categoryID = "se1" };
+        category.LoadAllSaveData();
+        category.SetCurrentActiveSprint(StickJsonData.GetSpecialEvents(0).GetHead2Head("se_h2h_1"), MetaMapManager.Instance.metaTileBuilder.GetCityWithID("c_sc_1"));
+
+        category.UpdateSpecialEventSchedule();
+
+        Assert.True(category.isUnlocked);
+        Assert.False(category.isInWaitingTime);
+        Assert.InRange((DateTime.Now - StickPlayerPrefs.GetDate("se1AvailableTime")).TotalSeconds, 0, 5);
     }
 
     [Fact]

@@ -138,6 +138,24 @@ public class StoreTests
     }
 
     [Fact]
+    public void APlacementSetToShowNoVideoGivesItsRewardOnTheClick()
+    {
+        MetaMapManager map = MapTests.LaunchMap();
+        StoreUIV2 store = OpenStore(map);
+        Transform daily = store.boxElement_Daily.transform;
+        Press(daily, "availableObj/boxButton");
+        EngineLoop.RunFrame();
+        ResourceRVideoData freeBox = SpeedwayGameManager.Instance.apisdkMan.RewardedVideoMan.GetRVidPlacementData("free_box").resourceRef;
+
+        JsonUtility.FromJsonOverwrite("{\"m_useVideo\":false}", freeBox);
+        try { Press(daily, "_adAvaliableBox/adButton"); }
+        finally { JsonUtility.FromJsonOverwrite("{\"m_useVideo\":true}", freeBox); }
+
+        Assert.True(StickPlayerPrefs.GetBool("HasWatchedFreeGachaAd"));
+        Assert.True(daily.Find("boxUnavailableObj").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ATokenPackIsDeclinedUnpaidAndGivenWhenThePurchaseIsApproved()
     {
         MetaMapManager map = LaunchNewProcess();
@@ -310,6 +328,19 @@ public class StoreTests
         Assert.InRange(shown, 501, 5499);
         EngineLoop.RunFor(2f);
         Assert.Equal("5500", map.metaRewardsUI.softCurrencyText.text);
+    }
+
+    [Fact]
+    public void AFlyInOfFewerTokensThanItsLeastSpawnsCountsThemAllIn()
+    {
+        MetaMapManager map = MapTests.LaunchMap();
+        map.metaRewardsUI.softCurrencySpawner.minTokenVal = 5;
+        Rewards.AddReward(RewardType.Soft_Currency, 3);
+
+        map.metaRewardsUI.ShowRewardsUIForCurrency(RewardType.Soft_Currency, 3, Vector2.zero);
+        EngineLoop.RunFor(3f);
+
+        Assert.Equal(Rewards.softCurrencyVal.ToString(), map.metaRewardsUI.softCurrencyText.text);
     }
 
     [Fact]

@@ -111,7 +111,7 @@ public class SingleStoreBundleUI : MonoBehaviour
             tileItemObj.SetActive(false);
         }
 
-        if (bundleDataRef.GetHardCurrency > 0)
+        if (activeItemObjs.Count < 3 && bundleDataRef.GetHardCurrency > 0)
         {
             hardCurrencyObj.SetActive(true);
             hardCurrencyValue.text = bundleDataRef.GetHardCurrency.ToString();
@@ -122,7 +122,7 @@ public class SingleStoreBundleUI : MonoBehaviour
             hardCurrencyObj.SetActive(false);
         }
 
-        if (bundleDataRef.GetSoftCurrency > 0)
+        if (activeItemObjs.Count < 3 && bundleDataRef.GetSoftCurrency > 0)
         {
             softCurrencyObj.SetActive(true);
             softCurrencyValue.text = RewardManager.ValueToAbbreviatedValue(bundleDataRef.GetSoftCurrency);

@@ -15,7 +15,7 @@ public class StoreBoxPopUps : MonoBehaviour
 
     public void BoxPopupSetup(string boxID, ResourceBoxesData p_boxData)
     {
-        boxPopupCostText.text = SpeedwayGameManager.Instance.rewardsMan.GetCurrencyIconString(RewardType.Hard_Currency) + p_boxData.CurrencyPrice.ToString();
+        boxPopupCostText.text = SpeedwayGameManager.Instance.rewardsMan.GetCurrencyIconString(p_boxData.PriceCurrencyType) + p_boxData.CurrencyPrice.ToString();
         boxNameText.text = p_boxData.BoxName;
         boxPopupDescriptionText.text = p_boxData.StoreDescription;
 

@@ -207,6 +207,7 @@ public class SpecialEventCategory
             string key = "LastIDs_" + categoryID + "_" + i;
             StickPlayerPrefs.SetString(key, lastIDs[i]);
         }
+        StickPlayerPrefs.DeleteKey("LastIDs_" + categoryID + "_" + lastIDs.Count);
     }
 
     public void UpdateSpecialEventSchedule()
@@ -218,7 +219,9 @@ public class SpecialEventCategory
         }
         else
         {
+            // unlocks the event and saves its time
             ActivateSpecialEvent(true);
+            return;
         }
         if(isInstantUnlock)
         {

@@ -847,6 +847,7 @@ public class RewardManager : MonoBehaviour
 		}
 		boxSlots[slotNum].hasBox = false;
 		boxSlots[slotNum].boxDisplay = null;
+		boxSlots[slotNum].isUnlocking = false;
 		boxSlots[slotNum].readyToOpen = false;
 		boxSlots[slotNum].timeToUnlock = DateTime.MaxValue;
 		StickPlayerPrefs.DeleteKey("BoxSlot_BoxID_" + slotNum);
@@ -864,6 +865,7 @@ public class RewardManager : MonoBehaviour
 
 	public void SetBoxReadyToOpen(int slotNum)
 	{
+		boxSlots[slotNum].isUnlocking = false;
 		boxSlots[slotNum].readyToOpen = true;
 		UpdateBoxUnlockNotifiction();
 		if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.obMapMan != null)
@@ -1026,7 +1028,7 @@ public class RewardManager : MonoBehaviour
 			}
 			num3 += p_tileList[j].Odds;
 		}
-		return p_tileList[UnityEngine.Random.Range(0, p_tileList.Count - 1)];
+		return p_tileList[UnityEngine.Random.Range(0, p_tileList.Count)];
 	}
 
 	private void ResetStoreTiles()
@@ -1049,7 +1051,7 @@ public class RewardManager : MonoBehaviour
 			activeDailyDeals[i] = null;
 		}
 		SetupActiveDailyDeals();
-		MetaMapUIManager mapUIMan = MetaMapManager.Instance.mapUIMan;
+		MetaMapUIManager mapUIMan = MetaMapManager.Instance != null ? MetaMapManager.Instance.mapUIMan : null;
 		if (mapUIMan != null && mapUIMan.storePageV2Panel != null && mapUIMan.storePageV2Panel.m_tileStoreRef != null)
 		{
 			mapUIMan.storePageV2Panel.m_tileStoreRef.SetupDailyDealsStore();

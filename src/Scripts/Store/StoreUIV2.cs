@@ -264,7 +264,7 @@ public class StoreUIV2 : MonoBehaviour
                 if (tokenShopOption.SoftCurrencyShowInStore)
                 {
                     SingleTokenStoreUI newTokenStoreUI = Instantiate(softCurrencyUIPrefab, softCurrencyItemParent);
-                    newTokenStoreUI.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, softCurrency_startY - (softCurrency_yPerItem * i));
+                    newTokenStoreUI.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, softCurrency_startY - (softCurrency_yPerItem * softSpawnCount));
                     newTokenStoreUI.gameObject.SetActive(true);
                     var foundSprite = softTokenSprites[softTokenSprites.Length-1];
                     if (i < softTokenSprites.Length)
@@ -292,7 +292,7 @@ public class StoreUIV2 : MonoBehaviour
                 if (tokenShopOption.ShowInStore)
                 {
                     SingleTokenStoreUI newTokenStoreUI = Instantiate(hardCurrencyUIPrefab, hardCurrencyItemParent);
-                    newTokenStoreUI.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, hardCurrency_startY - (hardCurrency_yPerItem * i));
+                    newTokenStoreUI.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, hardCurrency_startY - (hardCurrency_yPerItem * hardSpawnCount));
                     newTokenStoreUI.gameObject.SetActive(true);
                     var foundSprite = hardTokenSprites[hardTokenSprites.Length-1];
                     if (i < hardTokenSprites.Length)

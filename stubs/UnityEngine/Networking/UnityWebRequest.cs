@@ -38,7 +38,12 @@ namespace UnityEngine.Networking
             m_body = body;
         }
 
+        public string method { get; set; }
+
         public static UnityWebRequest Post(string uri, string postData) { return new UnityWebRequest(uri, postData); }
+
+        /// <summary>The body goes as it is, in UTF-8.</summary>
+        public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest(uri, bodyData) { method = "PUT" }; }
 
         public void SetRequestHeader(string name, string value) { m_headers[name] = value; }
 

@@ -1392,14 +1392,14 @@ public class SpecialEventsManager : MonoBehaviour {
             authCode = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("USERNAME_PLACEHOLDER:PASSWORD_PLACEHOLDER"));
         }
         
-        using (UnityWebRequest www = UnityWebRequest.Post(sendAddy, jsonData)) {
+        // Put sends the JSON as it is (Post would form-encode it); the request stays a POST
+        using (UnityWebRequest www = UnityWebRequest.Put(sendAddy, jsonData)) {
+            www.method = "POST";
             www.SetRequestHeader("Content-Type", "application/json");
             www.SetRequestHeader("Authorization", authCode);
             yield return www.Send();
 
-            if (www.isError) {
-            }
-            else if(www.downloadHandler.text == "error")
+            if (www.isError || www.downloadHandler.text == "error")
             {
                 StickPlayerPrefs.SetString("social_event_data", "FalseData");
                 StickPlayerPrefs.Save(false, false);

@@ -18,6 +18,7 @@ public class VehiclePaintHandler : MonoBehaviour
     private const int LowQualityTextureSize = 256;
 
     private Material paintedBodyMat;
+    private Texture2D compoundTexture;
     private string decalNumber;
     private string decalName;
     private Coroutine paintRoutine;
@@ -27,7 +28,8 @@ public class VehiclePaintHandler : MonoBehaviour
         decalNumber = raceNumber;
         decalName = raceName;
 
-        //this vehicle's own copy of the skin material, so its decals go on no other vehicle
+        //this vehicle's own copy of the skin material, so its decals go on no other vehicle; an earlier paint's copy goes
+        Destroy(paintedBodyMat);
         paintedBodyMat = new Material(skin.SkinMat);
         bodyRenderer.sharedMaterial = paintedBodyMat;
 
@@ -94,7 +96,8 @@ public class VehiclePaintHandler : MonoBehaviour
     {
         int size = quality == CompoundTextureQuality.High ? HighQualityTextureSize : LowQualityTextureSize;
 
-        Texture2D compoundTexture = new Texture2D(size, size, TextureFormat.RGB24, false);
+        Destroy(compoundTexture);
+        compoundTexture = new Texture2D(size, size, TextureFormat.RGB24, false);
         //the decals drawn into it: race number and name
         compoundTexture.name = decalNumber + "_" + decalName;
         compoundTexture.Apply();

@@ -83,7 +83,7 @@ public class RewardedVideoHandler : IRewardedVideoHandler
             {
                 if (!allRVids[i].resourceRef.UseVideo)
                 {
-                    onRewardedVideoClosed();
+                    onRewardedVideoClosed(placementID, true);
                 }
                 else
                 {
@@ -131,7 +131,7 @@ public class RewardedVideoHandler : IRewardedVideoHandler
     private void subscribeToRewardedVideoEvents()
     {
         _rewardedVideoHandler.OnRewardedVideoOpen += onRewardedVideoOpen;
-        _rewardedVideoHandler.OnRewardedVideoClosed += onRewardedVideoClosed;
+        _rewardedVideoHandler.OnRewardedVideoClosed += () => onRewardedVideoClosed(_rewardedVideoHandler.CurrentPlacementID, _rewardedVideoHandler.HasRewardBeenAchieved);
         _rewardedVideoHandler.OnRewardedVideoAvailabilityChangedEvent += onRewardedVideoAvailabilityChangedEvent;
         _rewardedVideoHandler.OnRewardedVideoAdStartedEvent += onRewardedVideoAdStartedEvent;
         _rewardedVideoHandler.OnRewardedVideoAdEndedEvent += onRewardedVideoAdEndedEvent;
@@ -145,7 +145,7 @@ public class RewardedVideoHandler : IRewardedVideoHandler
         SpeedwayGameManager.Instance.soundMan.Pause();
     }
 
-    private void onRewardedVideoClosed()
+    private void onRewardedVideoClosed(string placementID, bool hasRewardBeenAchieved)
     {
         AnalyticsManager.Instance.LoadForegroundTimer();
         SpeedwayGameManager.Instance.soundMan.UnPause();
@@ -155,14 +155,14 @@ public class RewardedVideoHandler : IRewardedVideoHandler
             SpeedwayGameManager.Instance.apisdkMan.InterstitalHandler.ResetAllConditions(); //Reset interstital timers
         }
 
-        if (_rewardedVideoHandler.HasRewardBeenAchieved == true)
+        if (hasRewardBeenAchieved == true)
         {
-            RewardedVideoPlacementData rVidData = GetRVidPlacementData(_rewardedVideoHandler.CurrentPlacementID);
+            RewardedVideoPlacementData rVidData = GetRVidPlacementData(placementID);
 
 			if (rVidData != null)
 			{
 				rVidData.lastWatchTime = DateTime.Now;
-				StickPlayerPrefs.SetDate("LastRVidWatchTime_" + _rewardedVideoHandler.CurrentPlacementID, DateTime.Now);
+				StickPlayerPrefs.SetDate("LastRVidWatchTime_" + placementID, DateTime.Now);
 
 				if (rVidData.resourceRef.UseVideo)
 				{
@@ -172,12 +172,12 @@ public class RewardedVideoHandler : IRewardedVideoHandler
                     //log GA event for all rv watched
                     AnalyticsManager.Instance.LogEventWithParameters("Rewarded_Video_Viewed", new System.Collections.Generic.Dictionary<string, string>()
 						{
-							{ "PlacementID", _rewardedVideoHandler.CurrentPlacementID}
+							{ "PlacementID", placementID}
 						}, true);
 				}
 			}
 
-            switch (_rewardedVideoHandler.CurrentPlacementID)
+            switch (placementID)
             {
                 //Double ups
                 case "free_box":

@@ -76,8 +76,8 @@ public class BoxSlotUIElement : MonoBehaviour
     void Update()
     {
         BoxSlot slot = ThisSlot;
-        // RewardManager marks the box ready when its time comes; it stays unlocking until opened.
-        if (slot.hasBox && slot.isUnlocking)
+        // RewardManager marks the box ready, and no longer unlocking, when its time comes: the slot shows it once.
+        if (slot.hasBox && (slot.isUnlocking || slot.readyToOpen && !readyObj.activeSelf))
         {
             UpdateSlot();
         }

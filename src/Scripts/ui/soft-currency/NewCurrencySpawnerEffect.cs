@@ -52,7 +52,7 @@ public class NewCurrencySpawnerEffect : MonoBehaviour
         {
             savedSpawn = false;
 
-            SpawnItem(savedTokenNum, savedFromPos);
+            SpawnItem(savedTokenNum, savedFromPos, showText);
         }
     }
 
@@ -114,7 +114,7 @@ public class NewCurrencySpawnerEffect : MonoBehaviour
     {
         showText = showTokens;
 
-        if (showText)
+        if (showText && gameObject.activeInHierarchy)
         {
             currencyValText.gameObject.SetActive(true);;
             currencyValText.text = tokensNum.ToString();
@@ -146,7 +146,7 @@ public class NewCurrencySpawnerEffect : MonoBehaviour
         while (timer < totalNum)
         {
             int tokenAddNum = (int)(timer + countPerSpawn) - (int)timer;
-            timer += tokenAddNum;
+            timer += countPerSpawn;
 
             //play SFX on all item spawned - 11/4/18
             SpeedwayGameManager.Instance.soundMan.PlaySFX(SoundFX.TokenTick, 0);

@@ -458,7 +458,7 @@ public class SpecialEventCategoryBase
             // If we dont have enough options below the required loop amount, select the oldest
             if (specialEventToChallengeFrom.Count == 0 && lastIDs.Count > 0)
             {
-                for (int i = 1; i < lastIDs.Count; i++) // loop forwards to get the oldest recent
+                for (int i = 0; i < lastIDs.Count; i++) // loop forwards to get the oldest recent
                 {
                     ResourceSprintData ogSprint = specialEventsForCategory.Find(x => x.SprintEventID == lastIDs[i]);
 
@@ -623,6 +623,7 @@ public class SpecialEventCategoryBase
             string lastKey = "LastIDs_" + catData.CategoryID + "_" + i;
             StickPlayerPrefs.SetString(lastKey, lastIDs[i]);
         }
+        StickPlayerPrefs.DeleteKey("LastIDs_" + catData.CategoryID + "_" + lastIDs.Count);
         if (_format == RaceFormats.Elimination_Race)
         {
             DoDataRequest();
@@ -655,7 +656,7 @@ public class SpecialEventCategoryBase
     public void ExpireCurrentEvent() // this is called cause its been failed or ended
     {
         // Update Last Ids list and store (Remove the oldest, and add the new one at the end)
-        if (lastIDs.Count >= catData.LoopCount)
+        if (lastIDs.Count >= catData.LoopCount && _currentActiveSE != null)
         {
             lastIDs.RemoveAt(0);
         }

@@ -299,7 +299,7 @@ public class GarageManager : MonoBehaviour
 
         ghostVA.vehiclePaintHandler.ReplaceMaterial(ghostMaterial, false);
         ghostMaterial.SetFloat("_Alpha", 1f);
-        ghostVA.vehiclePaintHandler.OnTexturePainted = new Action( () => { ghostVA.vehiclePaintHandler.UpdateWheelTexture(ghostWheelTexture, ghostWheelMaterial); });
+        ghostVA.vehiclePaintHandler.OnTexturePainted += new Action( () => { ghostVA.vehiclePaintHandler.UpdateWheelTexture(ghostWheelTexture, ghostWheelMaterial); });
 
         VehicleAnimationController animator = null;
         VehicleCollision collider = null;

@@ -136,7 +136,7 @@ public class NewSpecialEventsManager : MonoBehaviour
 			{
 				if (foundNotification)
 				{
-					if (timeToApply < allSpecialEventCategories[i].SeAvailableTime)
+					if (timeToApply > allSpecialEventCategories[i].SeAvailableTime)
 					{
 						timeToApply = allSpecialEventCategories[i].SeAvailableTime;
 					}
@@ -277,8 +277,10 @@ public class NewSpecialEventsManager : MonoBehaviour
 			authCode = "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("USERNAME_PLACEHOLDER:PASSWORD_PLACEHOLDER"));
 		}
 
-		using (UnityWebRequest www = UnityWebRequest.Post(sendAddy, jsonData))
+		// Put sends the JSON as it is (Post would form-encode it); the request stays a POST
+		using (UnityWebRequest www = UnityWebRequest.Put(sendAddy, jsonData))
 		{
+			www.method = "POST";
 			www.SetRequestHeader("Content-Type", "application/json");
             www.SetRequestHeader("Authorization", authCode);
 			
