@@ -15,7 +15,7 @@ public class StartTests
 
     [Theory]
     [InlineData("2")]
-    [InlineData("0.5")]
+    [InlineData("1.5")]
     public void AMinimumVersionFromTheServersRemoteConfigOpensTheCompulsoryUpdateAtStart(string minimumVersion)
     {
         string server = Play.NewDataDir();

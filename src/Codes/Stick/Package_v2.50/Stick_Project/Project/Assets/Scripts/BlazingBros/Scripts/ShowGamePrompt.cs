@@ -94,8 +94,8 @@ public class UpdateGamePromptConditions
 
     bool haveCompulsaryUpdate()
     {
-        //the installed version (its major number) is below the minimum the server asks for
-        if (RemoteConfig.UpdateGameConfigData.MinimumVersion > 0 && new System.Version(Application.version).Major < RemoteConfig.UpdateGameConfigData.MinimumVersion)
+        //the installed version is below the minimum the server asks for (1.5 is version 1.5)
+        if (RemoteConfig.UpdateGameConfigData.MinimumVersion > 0 && new System.Version(Application.version) < new System.Version(RemoteConfig.UpdateGameConfigData.MinimumVersion.ToString("0.0###", System.Globalization.CultureInfo.InvariantCulture)))
         {
             return true;
         }
