@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application, Debug and Screen: the game runs as its Android player (DESIGN.md), logs go
+// Stand-in for UnityEngine.Application, Debug and Screen: the game runs as its Android player, logs go
 // to standard output, and the screen is the host's portrait display. It is a release build unless
 // $GAME_DEVELOPMENT_BUILD is 1 (Unity's "Development Build" setting).
 using System;

@@ -1,6 +1,6 @@
 // Stand-in only (no Unity counterpart): what Unity's serialization gives a scene or prefab. Unity loads a scene or
-// prefab with every serialized field set; here the fields that are still null are filled by the rules of
-// DESIGN.md ("Scene references"), and Instantiate copies an object's serialized fields, re-pointing the references
+// prefab with every serialized field set; here the fields that are still null are filled by the rules
+// below (FillScene, FillAsset, FillInstance), and Instantiate copies an object's serialized fields, re-pointing the references
 // that point inside the copied hierarchy.
 #pragma warning disable SYSLIB0050 // FieldAttributes.NotSerialized: how Unity reads [NonSerialized]
 using System;

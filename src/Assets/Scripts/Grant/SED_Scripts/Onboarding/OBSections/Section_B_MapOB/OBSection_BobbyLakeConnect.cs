@@ -1,6 +1,4 @@
 using UnityEngine;
-using Timeline;
-using Meldafen;
 using UnityEngine.UI;
 
 public class OBSection_BobbyLakeConnect : OnBoardingSection

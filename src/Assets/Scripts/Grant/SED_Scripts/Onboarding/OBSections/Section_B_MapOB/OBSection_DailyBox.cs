@@ -1,6 +1,4 @@
 using UnityEngine;
-using Meldafen;
-using Timeline;
 using UnityEngine.UI;
 
 public class OBSection_DailyBox : OnBoardingSection
