@@ -12,8 +12,7 @@ public class SprintProgressManager : MonoBehaviour
 
     public float GetTrackPB(int uniqueID)
     {
-        int _uniqueID = uniqueID;
-        string _key = FormatString("PersonalBest_", _uniqueID);
+        string _key = FormatString("PersonalBest_", uniqueID);
 
         return StickPlayerPrefs.GetFloat(_key, 99f);
     }
