@@ -100,9 +100,9 @@ public class FirebaseRemoteConfig : IRemoteConfig
 				break;
 		}
 
-		string resourceEntry = getResultForAnalytics(result);
+		string analyticsResult = getResultForAnalytics(result);
 		Dictionary<string, string> customParameters =
-			new Dictionary<string, string>() { { "result", resourceEntry } };
+			new Dictionary<string, string>() { { "result", analyticsResult } };
 
 		AnalyticsManager.Instance.LogEventWithParameters("FirebaseInit", customParameters, writeToConsole: false);
 	}
