@@ -541,14 +541,12 @@ public class VehicleMovement : MonoBehaviour
                     wasJumping = true;
 
                     //Length is based on the curent Gear Level
-                    float speedStep = ((float)currentGearLevel / 6f);
+                    float speedStep = currentGearLevel / 6f;
 
                     jumpStart = transform.position;
                     jumpHeight = Mathf.Lerp(jumpHeightMin, jumpHeightMax, speedStep);
 
-                    float cos90 = 0f;
-
-                    jumpLandTarget = transform.position + routeQuat * Vector3.forward * Mathf.Lerp(jumpDistanceMin + cos90, jumpDistanceMax, speedStep);
+                    jumpLandTarget = transform.position + routeQuat * Vector3.forward * Mathf.Lerp(jumpDistanceMin, jumpDistanceMax, speedStep);
 
                     Vector3 flatTraveled = transform.position - jumpLandTarget;
                     flatTraveled.y = 0;
@@ -564,15 +562,13 @@ public class VehicleMovement : MonoBehaviour
                     wasJumping = true;
 
                     //Length is based on the curent Gear Level
-                    float speedStep = ((float)currentGearLevel / 6f);
+                    float speedStep = currentGearLevel / 6f;
 
                     jumpStart = transform.position;
                     jumpHeight = Mathf.Lerp(jumpHeightMin, jumpHeightMax, speedStep);
                     routeQuat = Quaternion.LookRotation(transform.forward);
 
-                    float cos90 = 0f;
-
-                    jumpLandTarget = transform.position + routeQuat * Vector3.forward * Mathf.Lerp(jumpDistanceMin + cos90, jumpDistanceMax, speedStep);
+                    jumpLandTarget = transform.position + routeQuat * Vector3.forward * Mathf.Lerp(jumpDistanceMin, jumpDistanceMax, speedStep);
 
                     Vector3 flatTraveled = transform.position - jumpLandTarget;
                     flatTraveled.y = 0;
@@ -899,7 +895,7 @@ public class VehicleMovement : MonoBehaviour
 
 
             //Do Animation
-            vehicleAnimatorController.LeftTurnAnimate((float)currentGearLevel / (float)maxGearLevel);
+            vehicleAnimatorController.LeftTurnAnimate((float)currentGearLevel / maxGearLevel);
 
             //control bools
             isTurning = true; isLeftTurn = true; isRightTurn = false; isStraightening = false;
@@ -964,7 +960,7 @@ public class VehicleMovement : MonoBehaviour
             currentTargetEulerAngle = rightTurnGoalEulerAngles; //change the current target to the right target goal
 
             //Do Animation
-            vehicleAnimatorController.RightTurnAnimate((float)currentGearLevel / (float)maxGearLevel);
+            vehicleAnimatorController.RightTurnAnimate((float)currentGearLevel / maxGearLevel);
 
             //control bools
             isTurning = true; isLeftTurn = false; isRightTurn = true; isStraightening = false;
@@ -1006,7 +1002,7 @@ public class VehicleMovement : MonoBehaviour
         {
             currentGearLevel++;
 
-            vehicleAnimatorController.SpeedChange((float)currentGearLevel / (float)orderedGearSpeeds.Length);
+            vehicleAnimatorController.SpeedChange((float)currentGearLevel / orderedGearSpeeds.Length);
 
             vehicleAnimatorController.GearUp();
 
@@ -1064,7 +1060,7 @@ public class VehicleMovement : MonoBehaviour
             isChangingSpeed = true;
             vehiclePFXController.StopAfterburnerPFX();
 
-            vehicleAnimatorController.SpeedChange((float)currentGearLevel / (float)orderedGearSpeeds.Length);
+            vehicleAnimatorController.SpeedChange((float)currentGearLevel / orderedGearSpeeds.Length);
 
             if (fromInput)
             {
