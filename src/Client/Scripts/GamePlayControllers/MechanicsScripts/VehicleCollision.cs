@@ -204,8 +204,7 @@ public class VehicleCollision : MonoBehaviour
                         crashDir.y = 0f;
                         crashDir.Normalize();
                         crashDir.y = 0.5f;
-                        Vector3 belowFlyer = crashDir * crashForce;
-                        vehicleRB.velocity = belowFlyer;
+                        vehicleRB.velocity = crashDir * crashForce;
 
                         if (cols.collider.gameObject.CompareTag("Barrier"))
                         {
