@@ -20,12 +20,8 @@ public class ReplayDataSaveLoad : MonoBehaviour
 	{
 		if (StickPlayerPrefs.HasKey("SaveLoadWritten"))
 		{
-			string dataAsJson = string.Empty;
-				string filename = mobileFilename;
-
-
-				StreamReader reader = File.OpenText(Path.Combine(Application.persistentDataPath, filename + ".json"));
-				dataAsJson = reader.ReadToEnd();
+				StreamReader reader = File.OpenText(Path.Combine(Application.persistentDataPath, mobileFilename + ".json"));
+				string dataAsJson = reader.ReadToEnd();
 				reader.Close();
 
 			// Pass the json to JsonUtility, and tell it to create a GameData object from it
@@ -68,13 +64,7 @@ public class ReplayDataSaveLoad : MonoBehaviour
 		string dataAsJson = JsonUtility.ToJson(allReplayData);
 
 		// Establish what the filename will be, and where it will save
-		string filePath = string.Empty;
-
-		string filename = string.Empty;
-		
-		filename = mobileFilename;
-
-		filePath = Path.Combine(Application.persistentDataPath, filename + ".json");
+		string filePath = Path.Combine(Application.persistentDataPath, mobileFilename + ".json");
 		
 		// Write the file to the location
 		using (StreamWriter writer = new StreamWriter(filePath))
