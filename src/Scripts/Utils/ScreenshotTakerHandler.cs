@@ -42,7 +42,7 @@ public class ScreenshotTakerHandler
 
         int yOffset = Screen.width;
         int xOffset = yOffset;
-        float screenshotAspectRatio = (float)(Screen.width) / (float)Screen.height;
+        float screenshotAspectRatio = (float)Screen.width / Screen.height;
 
         if (screenshotAspectRatio > targetRatio)
         {

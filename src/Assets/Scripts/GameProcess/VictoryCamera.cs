@@ -102,7 +102,7 @@ public class VictoryCamera : MonoBehaviour
 
     private void updateUserControlledRotation()
     {
-        Vector3 currentPos = (Vector3)_inputTracker.CurrentPosition;
+        Vector3 currentPos = _inputTracker.CurrentPosition;
         goalY = ((currentPos.x - startPos.x) / (Screen.width / 2f)) * 180f;
         currentAddedY = Mathf.MoveTowards(currentAddedY, goalY, movePerSecond * Time.unscaledDeltaTime);
 
@@ -157,7 +157,7 @@ public class VictoryCamera : MonoBehaviour
     {
         controlling = true;
         canRotate = false;
-        startPos = (Vector3)_inputTracker.CurrentPosition;
+        startPos = _inputTracker.CurrentPosition;
         startEul = transform.localEulerAngles;
         timer = 0f;
         goalY = 0f;

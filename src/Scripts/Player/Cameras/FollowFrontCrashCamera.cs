@@ -35,7 +35,7 @@ namespace Cameras
                 Vector3 directionVector = targetTransform.position - targetPosition;
                 float magnitude = directionVector.magnitude;
                 RaycastHit hit;
-                if (Physics.SphereCast(crashFollow.transform.position, 0.5f, directionVector, out hit, magnitude * 0.8f, (int)crashFollow.CrashCamManager.CameraRaycastMask))
+                if (Physics.SphereCast(crashFollow.transform.position, 0.5f, directionVector, out hit, magnitude * 0.8f, crashFollow.CrashCamManager.CameraRaycastMask))
                 {
                     positionShift.y += 10 * Time.unscaledDeltaTime;
                 }
