@@ -1595,8 +1595,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
     {
         if (nutIndicatorObj != null)
         {
-            bool indicatorIsActive = areEnoughNutsAvailableToDisplayIndicator;
-            nutIndicatorObj.SetActive(indicatorIsActive);
+            nutIndicatorObj.SetActive(areEnoughNutsAvailableToDisplayIndicator);
         }
     }
 

@@ -978,7 +978,7 @@ public class CityInfoUI : SprintUIScreen
     {
         yield return null; //wait 1 frame
 
-        float startXPos = (((float)baseUISpawnObjs.Count - 1f) / 2f) * (-100);
+        float startXPos = ((baseUISpawnObjs.Count - 1f) / 2f) * (-100);
 
         for (int i = 0; i < baseUISpawnObjs.Count; i++)
         {

@@ -65,7 +65,7 @@ public class MapCameraZoom {
 		metaMapCamRef.AdjustBounds();
 		_zoomActive = false;
 
-		StickPlayerPrefs.SetFloat("CameraZoomLevel", (float)finalFOV);
+		StickPlayerPrefs.SetFloat("CameraZoomLevel", finalFOV);
 		StickPlayerPrefs.Save(false, false);
 	}
 }
