@@ -28,9 +28,9 @@ public class MapCameraPan {
 		lastStableInputPos = startInputPos;
 		startCamPos = metaMapCamRef.transform.position;
 		Vector3 screenCorner = metaMapCamRef.cam.ScreenToWorldPoint(new Vector3(0.0f, 0.0f, zDepth));
-		Vector3 screenCenter = metaMapCamRef.cam.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, zDepth * 2.0f));
-		panXSpeed = screenCenter.x - screenCorner.x;
-		panYSpeed = screenCenter.z - screenCorner.z + (screenCenter.y + screenCorner.y) + 1.0f;
+		Vector3 oppositeScreenCorner = metaMapCamRef.cam.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, zDepth * 2.0f));
+		panXSpeed = oppositeScreenCorner.x - screenCorner.x;
+		panYSpeed = oppositeScreenCorner.z - screenCorner.z + (oppositeScreenCorner.y + screenCorner.y) + 1.0f;
 	}
 	
 	public void ContinuePan(Vector3 currentInputPos)
