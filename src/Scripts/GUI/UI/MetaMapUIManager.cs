@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 public class MetaMapUIManager : MonoBehaviour
 {
     bool _isCityFirstUnlock;
-    public bool IsCityFirstUnlcok { set => _isCityFirstUnlock = value; }
+    public bool IsCityFirstUnlock { set => _isCityFirstUnlock = value; }
 
     [SerializeField] List<SprintUIScreen> activePanels = new List<SprintUIScreen>();
     public List<SprintUIScreen> ActivePanels => activePanels;

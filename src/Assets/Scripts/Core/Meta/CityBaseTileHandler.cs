@@ -1199,7 +1199,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
                 {
                     if (cityFirstUnlockCR == null)
                     {
-                        MetaMapManager.Instance.mapUIMan.IsCityFirstUnlcok = true;
+                        MetaMapManager.Instance.mapUIMan.IsCityFirstUnlock = true;
 
                         // Give Reward.
                         SpeedwayGameManager.Instance.rewardsMan.AddReward(RewardType.ExperiencePoints, CityData.XPReward, "CityBaseConnected", cityBaseID);
