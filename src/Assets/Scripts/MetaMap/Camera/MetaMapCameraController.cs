@@ -1,7 +1,6 @@
 using System.Collections; 
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UI;
 
 public class MetaMapCameraController : MonoBehaviour
 {
