@@ -1199,7 +1199,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
                 {
                     if (cityFirstUnlockCR == null)
                     {
-                        MetaMapManager.Instance.mapUIMan.IsCityFirstUnlcok = true;
+                        MetaMapManager.Instance.mapUIMan.IsCityFirstUnlock = true;
 
                         // Give Reward.
                         SpeedwayGameManager.Instance.rewardsMan.AddReward(RewardType.ExperiencePoints, CityData.XPReward, "CityBaseConnected", cityBaseID);
@@ -1595,8 +1595,7 @@ public class CityBaseTileHandler : MonoBehaviour, IPointerDownHandler, IPointerU
     {
         if (nutIndicatorObj != null)
         {
-            bool indicatorIsActive = areEnoughNutsAvailableToDisplayIndicator;
-            nutIndicatorObj.SetActive(indicatorIsActive);
+            nutIndicatorObj.SetActive(areEnoughNutsAvailableToDisplayIndicator);
         }
     }
 
