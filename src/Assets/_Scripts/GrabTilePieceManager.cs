@@ -72,7 +72,7 @@ public class GrabTilePieceManager : MonoBehaviour
             {
                 int placedTileID = TileDataManager.GetTileTypeID(x, y);
 
-                if (placedTileID != -99 && placedTileID != 0)
+                if (placedTileID != TileDataManager.NoTile && placedTileID != 0)
                 {
                     GrabTileSurfaceTypes placedSurface = TileDataManager.GetTileSurface(x, y);
 

@@ -126,7 +126,7 @@ public class IdleEarnManager : MonoBehaviour
                 for (int j = 0; j < _sortedList.Count; j++)
                 {
                     //Starter Docks + anyUpgrades the base already has
-                    if (j < 4 + extraDocks)
+                    if (j < maxNumberOfConnectionsPerBase + extraDocks)
                     {
                         mtBuilder.allCitySpawns[i].allIdleEarners.Add(_sortedList[j]);
                         allIdleEarners.Add(_sortedList[j]);
@@ -154,7 +154,7 @@ public class IdleEarnManager : MonoBehaviour
 
                         //Share docks + upgrade ones the base doesn't have
                     }
-                    else if (j < 6)
+                    else if (j < maxNumberOfDocks)
                     {
                         ResourceIdleEarnData upgradeData = StickJsonData.IdleEarns.GetData<ResourceIdleEarnData>(0); //Level 1 on all possible docks
 
@@ -231,14 +231,14 @@ public class IdleEarnManager : MonoBehaviour
                 for (int j = 0; j < _sortedList.Count; j++)
                 {
                     //Starter Docks + anyUpgrades the base already has
-                    if (j < 4 + extraDocks)
+                    if (j < maxNumberOfConnectionsPerBase + extraDocks)
                     {
                         mtBuilder.allCitySpawns[i].allIdleEarners.Add(_sortedList[j]);
                         allIdleEarners.Add(_sortedList[j]);
 
                         //Share docks + upgrade ones the base doesn't have
                     }
-                    else if (j < 6)
+                    else if (j < maxNumberOfDocks)
                     {
                         allPossibleEarners.Add(_sortedList[j]);
                     }
