@@ -164,24 +164,21 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
 
     public void DragTile()
     {
-        var thisTransform = transform;
 		Vector3 currentPos = transform.position;
-		Vector3 currentPos1 = new Vector3(currentPos.x, thisGT.setY, currentPos.z);
-		Vector3 currentPos2 = new Vector3(currentPos.x, currentPos.y, currentPos.z);
+		Vector3 setHeightPos = new Vector3(currentPos.x, thisGT.setY, currentPos.z);
         Camera cam = Camera.main;
-        float distance = cam.WorldToScreenPoint(currentPos1).z;
-        Vector3 mousePos = Vector3.zero;
-		mousePos = Application.isEditor ? Input.mousePosition : (Vector3)Input.GetTouch(0).position;
+        float distance = cam.WorldToScreenPoint(setHeightPos).z;
+		Vector3 mousePos = Application.isEditor ? Input.mousePosition : (Vector3)Input.GetTouch(0).position;
         mousePos.x -= screenWidth / 8 - offSetPos.x;
         mousePos.y += screenHeight / 10 + offSetPos.z;
 		Vector3 newPos = cam.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, distance));
-        thisGT.grabTileAnimation.UpdateTilePosition(new Vector3(newPos.x, currentPos2.y, newPos.z));
+        thisGT.grabTileAnimation.UpdateTilePosition(new Vector3(newPos.x, currentPos.y, newPos.z));
 
 
         Quaternion currentRot = transform.rotation;
         if (doLeft)
         {
-            thisTransform.rotation = Quaternion.RotateTowards(currentRot, maxLeftRot, Time.deltaTime * animRotSpeed);
+            transform.rotation = Quaternion.RotateTowards(currentRot, maxLeftRot, Time.deltaTime * animRotSpeed);
             if (currentRot == maxLeftRot)
             {
                 doLeft = false;
@@ -189,7 +186,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
         }
         else
         {
-            thisTransform.rotation = Quaternion.RotateTowards(currentRot, maxRightRot, Time.deltaTime * animRotSpeed);
+            transform.rotation = Quaternion.RotateTowards(currentRot, maxRightRot, Time.deltaTime * animRotSpeed);
             if (currentRot == maxRightRot)
             {
                 doLeft = true;
@@ -198,8 +195,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
 
         if (inUpgrader == false)
         {
-            Vector3 mousePosS = mousePos;
-            if (mousePosS.y <= Screen.height * 0.1f)
+            if (mousePos.y <= Screen.height * 0.1f)
             {
                 if (!inInventory)
                 {
@@ -208,7 +204,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
                 }
                 TileDropped();
             }
-            else if (mousePosS.y <= Screen.height * 0.325f)
+            else if (mousePos.y <= Screen.height * 0.325f)
             {
                 if (!inInventory)
                 {
@@ -247,8 +243,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
         }
         else
         {
-            Vector3 mousePosLocal = mousePos;
-            if (mousePosLocal.y <= Screen.height * 0.1f)
+            if (mousePos.y <= Screen.height * 0.1f)
             {
                 if (!inInventory)
                 {
@@ -257,7 +252,7 @@ public class GrabTilePointerHandler : MonoBehaviour, IPointerDownHandler
                 }
                 TileDropped();
             }
-            else if (mousePosLocal.y <= Screen.height * 0.325f)
+            else if (mousePos.y <= Screen.height * 0.325f)
             {
                 if (!inInventory)
                 {
