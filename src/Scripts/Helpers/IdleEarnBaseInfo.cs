@@ -65,9 +65,9 @@ public class IdleEarnBaseInfo : MonoBehaviour
 
         if (closestTimeTillFull > 0)
         {
-            var nextBottleRefillTime = DateTime.Now.AddSeconds(closestTimeTillFull);
+            var basesFullTime = DateTime.Now.AddSeconds(closestTimeTillFull);
 
-            if (nextBottleRefillTime > DateTime.Now)
+            if (basesFullTime > DateTime.Now)
             {
                 var constantData = StickJsonData.Constants.Get("local_notif_bases");
 
@@ -76,7 +76,7 @@ public class IdleEarnBaseInfo : MonoBehaviour
                     SpeedwayGameManager.Instance.LocalNotificationManager.RegisterNotification(new LocalNotificationData
                     {
                         ID = "BasesFull",
-                        TriggerDate = nextBottleRefillTime,
+                        TriggerDate = basesFullTime,
                         Title = "Stick Sprint",
                         Message = constantData.Value
                     });

@@ -86,9 +86,9 @@ public class InventoryUIButton : MonoBehaviour, IPointerDownHandler, IDragHandle
                 dragPositionToFlickItemOffscreen = (Screen.height / 2) - ((reduceSize / 2) * bottomScreenPercentage_Inventory);
             }
 
-            float debugXMouse = Mathf.Abs(Input.mousePosition.x - startPos.x);
+            float xDragDistance = Mathf.Abs(Input.mousePosition.x - startPos.x);
 
-            if (debugXMouse > xDistToReleaseButton)
+            if (xDragDistance > xDistToReleaseButton)
             {
                 isClicked = false;
             }
@@ -242,13 +242,13 @@ public class InventoryUIButton : MonoBehaviour, IPointerDownHandler, IDragHandle
 
     IEnumerator SlideButtonToPos(bool destroyOnComplete)
     {
-        float soonAskScalar = 0.35f;
-        float soonAskTimer = 0;
+        float slideTime = 0.35f;
+        float slideTimer = 0;
 
-        while (soonAskTimer < soonAskScalar)
+        while (slideTimer < slideTime)
         {
-            soonAskTimer += Time.deltaTime;
-            buttonRT.anchoredPosition = Vector2.Lerp(lastButtonPos, nextButtonPos, (soonAskTimer / soonAskScalar));
+            slideTimer += Time.deltaTime;
+            buttonRT.anchoredPosition = Vector2.Lerp(lastButtonPos, nextButtonPos, (slideTimer / slideTime));
             yield return null;
         }
 
