@@ -41,7 +41,7 @@ public partial class CoreTests
         Assert.False(Rewards.boxSlots[1].isUnlocking);
         Assert.False(Rewards.boxSlots[2].hasBox);
         Assert.Equal(new[] { "box_store_02" }, Rewards.toBeAwardedBoxes);
-        Assert.Equal(2, Rewards.GetSkinDisplayaData("3").currentNumber);
+        Assert.Equal(2, Rewards.GetSkinDisplayData("3").currentNumber);
 
         MetaMapManager.Instance.ResetDataAndGame();
         Assert.True(Play.Until(() => gm.sceneMan.isAsyncLoading, 5f));
@@ -194,13 +194,13 @@ public partial class CoreTests
     {
         BootOnMap();
         string starter = StickJsonData.Drivers.GetData<ResourceDriverData>(0).VehicleSkinID;
-        Assert.Equal(5, Rewards.GetSkinDisplayaData(starter).currentNumber);
+        Assert.Equal(5, Rewards.GetSkinDisplayData(starter).currentNumber);
         SpeedwayGameManager.Instance.sprintPlayerProfile.ReceiveNewVehicleSkin("3");
         int soft = Rewards.softCurrencyVal;
 
         Rewards.AddSkinPart("5", 3);
         Assert.Equal(3, StickPlayerPrefs.GetInt("VehicleParts_5"));
-        Assert.True(Rewards.GetSkinDisplayaData("5").justReceivedFirstPart);
+        Assert.True(Rewards.GetSkinDisplayData("5").justReceivedFirstPart);
         Assert.Equal(soft, Rewards.softCurrencyVal);
 
         Rewards.AddSkinPart("3", 2);

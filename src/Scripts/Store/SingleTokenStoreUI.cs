@@ -40,7 +40,7 @@ public class SingleTokenStoreUI : MonoBehaviour
 
         nameText.text = softData.SoftCurrencyName;
         amountText.text = softData.SoftCurrencyReceived.ToString();
-        labelText.text = softData.SoftCurrencyLebel;
+        labelText.text = softData.SoftCurrencyLabel;
         priceText.text = SpeedwayGameManager.Instance.rewardsMan.GetCurrencyIconString(RewardType.Hard_Currency) + softData.HardCurrencyCost;
         tokenImage.sprite = tokenSprite;
 

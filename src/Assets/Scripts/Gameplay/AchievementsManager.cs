@@ -89,7 +89,7 @@ public class AchievementsManager : MonoBehaviour
 		{
 			if (progress >= (float)aRef.achieveDataRef.Target1)
 			{
-				setAchcievementeadyToCollect(1, aRef);
+				setAchievementReadyToCollect(1, aRef);
 			}
 			SpeedwayGameManager.Instance.apisdkMan.socialHandler.ReportAchievementProgress(aRef.achieveDataRef.AchievementID, progress, 1);
 		}
@@ -97,16 +97,16 @@ public class AchievementsManager : MonoBehaviour
 		{
 			if (progress >= (float)aRef.achieveDataRef.Target2)
 			{
-				setAchcievementeadyToCollect(2, aRef);
+				setAchievementReadyToCollect(2, aRef);
 			}
 		}
 		else if (!aRef.collected3 && progress >= (float)aRef.achieveDataRef.Target3)
 		{
-			setAchcievementeadyToCollect(3, aRef);
+			setAchievementReadyToCollect(3, aRef);
 		}
 	}
 
-	private void setAchcievementeadyToCollect(int level, AchievementReference aRef)
+	private void setAchievementReadyToCollect(int level, AchievementReference aRef)
 	{
 		aRef.readyToCollect1 = false;
 		aRef.readyToCollect2 = false;

@@ -116,7 +116,7 @@ public class MenuGarageManager : MonoBehaviour
 
     public bool PartsComplete(string skinID)
     {
-        SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinID);
+        SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayData(skinID);
         return parts != null && parts.currentNumber >= parts.skinData.PartTotals;
     }
 

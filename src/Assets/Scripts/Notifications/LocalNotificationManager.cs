@@ -209,11 +209,11 @@ public class LocalNotificationManager : MonoBehaviour, ISprintLocalNotification
 
   private void scheduleAwayNotifications()
   {
-    scheuldeWeekNotification();
+    scheduleWeekNotification();
     scheduleDayNotification();
   }
 
-  private void scheuldeWeekNotification()
+  private void scheduleWeekNotification()
   {
     DateTime timeToTrigger = DateTime.Now.AddDays(7);
     ConstantsData message = StickJsonData.Constants.Get("local_notif_away_week");

@@ -658,7 +658,7 @@ public class RewardManager : MonoBehaviour
 	private void scheduleAppropriateNotifications()
 	{
 		scheduleBoxUnlockNotificationIfAppropriate();
-		UpdateBoxUnlockNotifiction();
+		UpdateBoxUnlockNotification();
 	}
 
 	private void scheduleBoxUnlockNotificationIfAppropriate()
@@ -709,7 +709,7 @@ public class RewardManager : MonoBehaviour
 		}
 	}
 
-	private void UpdateBoxUnlockNotifiction()
+	private void UpdateBoxUnlockNotification()
 	{
 		SpeedwayGameManager.Instance.LocalNotificationManager.CancelNotification("Box Opening");
 		ConstantsData constantsData = StickJsonData.Constants.Get("local_notif_boxes");
@@ -867,7 +867,7 @@ public class RewardManager : MonoBehaviour
 	{
 		boxSlots[slotNum].isUnlocking = false;
 		boxSlots[slotNum].readyToOpen = true;
-		UpdateBoxUnlockNotifiction();
+		UpdateBoxUnlockNotification();
 		if (SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm && SpeedwayGameManager.Instance.onBoardingMan.obMapMan != null)
 		{
 			SpeedwayGameManager.Instance.onBoardingMan.obMapMan.CheckBoxReadyToOpen();
@@ -1073,7 +1073,7 @@ public class RewardManager : MonoBehaviour
 		return null;
 	}
 
-	public SkinPartDisplayData GetSkinDisplayaData(string p_skinID)
+	public SkinPartDisplayData GetSkinDisplayData(string p_skinID)
 	{
 		for (int i = 0; i < skinDisplayData.Count; i++)
 		{

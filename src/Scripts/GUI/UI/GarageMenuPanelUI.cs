@@ -71,7 +71,7 @@ public class GarageMenuPanelUI : SprintUIScreen
         SprintPlayerProfile profile = SpeedwayGameManager.Instance.sprintPlayerProfile;
         bool equipped = profile.currentVehicleSkinID == skinID;
         bool canEquip = !equipped && (profile.ownedVehicleSkinIDs.Contains(skinID) || menuGarageMan.PartsComplete(skinID));
-        SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinID);
+        SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayData(skinID);
 
         if (equipped)
         {

@@ -99,7 +99,7 @@ public class ResourceAchievementData : ScriptableObject
 
     public string AchievementITunes_1 { get { return m_ach_itunes_1; } }
 
-    public string AchievementGoogle2 { get { return m_ach_google_2; } }
+    public string AchievementGoogle_2 { get { return m_ach_google_2; } }
 
     public string AchievementITunes_2 { get { return m_ach_itunes_2; } }
 

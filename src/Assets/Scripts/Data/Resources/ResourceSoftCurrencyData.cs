@@ -21,7 +21,7 @@ public class ResourceSoftCurrencyData : ScriptableObject
     public string SoftCurrencyId { get { return m_cID; } }
     public string SoftCurrencyName { get { return m_name; } }
     public string SoftCurrencyDesc { get { return m_desc; } }
-    public string SoftCurrencyLebel { get { return m_label; } }
+    public string SoftCurrencyLabel { get { return m_label; } }
     public int HardCurrencyCost { get { return m_hardCurrency; } }
     public int SoftCurrencyReceived { get { return m_softCurrency; } }
     public bool SoftCurrencyShowInStore { get { return m_showInStore; } }

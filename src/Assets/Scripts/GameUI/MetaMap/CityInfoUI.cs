@@ -798,7 +798,7 @@ public class CityInfoUI : SprintUIScreen
                     SkinPartDisplayData displayData = null;
                     if (skinPartData != null)
                     {
-                        displayData = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinPartData.SkinID);
+                        displayData = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayData(skinPartData.SkinID);
                     }
 
                     if (displayData != null)

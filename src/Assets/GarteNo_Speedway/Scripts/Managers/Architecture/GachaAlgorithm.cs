@@ -38,7 +38,7 @@ public class GachaAlgorithm
         if (boxData.SkinProb.Length > 0 && Random.Range(0, 100) < boxData.PartChance)
         {
             string skinID = boxData.SkinProb[Random.Range(0, boxData.SkinProb.Length)];
-            SkinPartDisplayData partData = rewardsMan.GetSkinDisplayaData(skinID);
+            SkinPartDisplayData partData = rewardsMan.GetSkinDisplayData(skinID);
             if (partData != null)
             {
                 rewardsMan.AddSkinPart(skinID, 1);

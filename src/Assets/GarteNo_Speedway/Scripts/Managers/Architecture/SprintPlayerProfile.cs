@@ -186,7 +186,7 @@ public class SprintPlayerProfile : MonoBehaviour
             if (skinData != null && StickPlayerPrefs.GetInt("VehicleParts_" + skinID) < skinData.PartTotals)
             {
                 StickPlayerPrefs.SetInt("VehicleParts_" + skinID, skinData.PartTotals);
-                SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayaData(skinID);
+                SkinPartDisplayData parts = SpeedwayGameManager.Instance.rewardsMan.GetSkinDisplayData(skinID);
                 if (parts != null)
                 {
                     parts.currentNumber = skinData.PartTotals;
