@@ -116,9 +116,9 @@ public class RewardManager : MonoBehaviour
 		}
 		if (StickPlayerPrefs.HasKey("StickSprintPresetTileVal"))
 		{
-			int @int = StickPlayerPrefs.GetInt("StickSprintPresetTileVal");
+			int presetTileCount = StickPlayerPrefs.GetInt("StickSprintPresetTileVal");
 			presetTileIDs.Clear();
-			for (int i = 0; i < @int; i++)
+			for (int i = 0; i < presetTileCount; i++)
 			{
 				presetTileIDs.Add(StickPlayerPrefs.GetString("StickSprintPresetTileID_" + i));
 			}
@@ -149,8 +149,7 @@ public class RewardManager : MonoBehaviour
 		}
 		else
 		{
-			int num = int.Parse(StickJsonData.Constants.Get("starting_seed_hard_currency").Value);
-			hardCurrencyVal = num;
+			hardCurrencyVal = int.Parse(StickJsonData.Constants.Get("starting_seed_hard_currency").Value);
 			StickPlayerPrefs.SetInt("HardCurrencyVal", hardCurrencyVal);
 		}
 		if (StickPlayerPrefs.HasKey("SoftCurrencyVal"))
@@ -159,8 +158,7 @@ public class RewardManager : MonoBehaviour
 		}
 		else
 		{
-			int num2 = int.Parse(StickJsonData.Constants.Get("starting_seed_soft_currency").Value);
-			softCurrencyVal = num2;
+			softCurrencyVal = int.Parse(StickJsonData.Constants.Get("starting_seed_soft_currency").Value);
 			StickPlayerPrefs.SetInt("SoftCurrencyVal", softCurrencyVal);
 		}
 		stickTokensPerGachaAmount = int.Parse(StickJsonData.Constants.Get("gacha_sticktokens_value").Value);
@@ -309,37 +307,36 @@ public class RewardManager : MonoBehaviour
 		{
 			return;
 		}
-		string empty = string.Empty;
-		empty = GetNextBoxForArray(arrayID);
+		string boxID = GetNextBoxForArray(arrayID);
 		ResourceBoxArrayData data = StickJsonData.BoxArrays.GetData<ResourceBoxArrayData>(arrayID);
-		int num = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
-		num++;
-		if (num >= data.BoxArray.Length)
+		int arrayIndex = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
+		arrayIndex++;
+		if (arrayIndex >= data.BoxArray.Length)
 		{
-			num = 0;
+			arrayIndex = 0;
 		}
-		StickPlayerPrefs.SetInt("BoxArrayIndex_" + data.ArrayID, num);
-		if (string.IsNullOrEmpty(empty))
+		StickPlayerPrefs.SetInt("BoxArrayIndex_" + data.ArrayID, arrayIndex);
+		if (string.IsNullOrEmpty(boxID))
 		{
 			return;
 		}
-		bool flag = false;
+		bool boxPlaced = false;
 		for (int i = 0; i < maxBoxCount; i++)
 		{
-			if (flag)
+			if (boxPlaced)
 			{
 				boxSlots[i].newestBox = false;
 			}
 			else if (!boxSlots[i].hasBox)
 			{
-				flag = true;
+				boxPlaced = true;
 				boxSlots[i].hasBox = true;
-				boxSlots[i].boxDisplay = SpeedwayGameManager.Instance.rewardsMan.GetBoxDisplayData(empty);
+				boxSlots[i].boxDisplay = SpeedwayGameManager.Instance.rewardsMan.GetBoxDisplayData(boxID);
 				boxSlots[i].timeToUnlock = DateTime.MaxValue;
 				boxSlots[i].readyToOpen = false;
 				boxSlots[i].newestBox = true;
-				boxSlots[i].boxData = StickJsonData.Boxes.GetData<ResourceBoxesData>(empty);
-				StickPlayerPrefs.SetString("BoxSlot_BoxID_" + i, empty);
+				boxSlots[i].boxData = StickJsonData.Boxes.GetData<ResourceBoxesData>(boxID);
+				StickPlayerPrefs.SetString("BoxSlot_BoxID_" + i, boxID);
 				StickPlayerPrefs.SetDate("BoxSlot_OpenTime_" + i, DateTime.MaxValue);
 			}
 			else
@@ -353,13 +350,13 @@ public class RewardManager : MonoBehaviour
 	public void AddReward_BoxFromArray(string arrayID)
 	{
 		ResourceBoxArrayData data = StickJsonData.BoxArrays.GetData<ResourceBoxArrayData>(arrayID);
-		int num = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
-		num++;
-		if (num >= data.BoxArray.Length)
+		int arrayIndex = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
+		arrayIndex++;
+		if (arrayIndex >= data.BoxArray.Length)
 		{
-			num = 0;
+			arrayIndex = 0;
 		}
-		StickPlayerPrefs.SetInt("BoxArrayIndex_" + data.ArrayID, num);
+		StickPlayerPrefs.SetInt("BoxArrayIndex_" + data.ArrayID, arrayIndex);
 	}
 
 	public void AddSkinPart(string skinID, int amountToAdd)
@@ -558,17 +555,16 @@ public class RewardManager : MonoBehaviour
 		}
 		SetupDailyNotification();
 		AddReward(RewardType.Daily_Box, 1);
-		string empty = string.Empty;
-		empty = ((!SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm) ? GetNextBoxForArray("dailyBoxArray") : GetNextBoxForArray("obBoxArray"));
-		if (!string.IsNullOrEmpty(empty))
+		string boxID = !SpeedwayGameManager.Instance.onBoardingMan.inOnBoarding_perm ? GetNextBoxForArray("dailyBoxArray") : GetNextBoxForArray("obBoxArray");
+		if (!string.IsNullOrEmpty(boxID))
 		{
 			if (metaRewardsUIHandler != null)
 			{
-				metaRewardsUIHandler.HandleGachaRewarding(empty);
+				metaRewardsUIHandler.HandleGachaRewarding(boxID);
 			}
 			else
 			{
-				SpeedwayGameManager.Instance.roadTileMan.gachaAlgorithm.RewardBoxContents(empty, false);
+				SpeedwayGameManager.Instance.roadTileMan.gachaAlgorithm.RewardBoxContents(boxID, false);
 			}
 		}
 	}
@@ -596,19 +592,19 @@ public class RewardManager : MonoBehaviour
 		ResourceBoxArrayData data = StickJsonData.BoxArrays.GetData<ResourceBoxArrayData>(arrayID);
 		if (data != null)
 		{
-			int num = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
-			if (num >= data.BoxArray.Length)
+			int arrayIndex = StickPlayerPrefs.GetInt("BoxArrayIndex_" + data.ArrayID);
+			if (arrayIndex >= data.BoxArray.Length)
 			{
-				num = 0;
+				arrayIndex = 0;
 			}
-			return data.BoxArray[num];
+			return data.BoxArray[arrayIndex];
 		}
 		return string.Empty;
 	}
 
 	public int GetBoxUnlockCost(int minutesToUnlock)
 	{
-		return (int)((float)minutesToUnlock * boxOpenCostPerMin) + 1;
+		return (int)(minutesToUnlock * boxOpenCostPerMin) + 1;
 	}
 
 	public void AttemptToPurchaseTokens(SingleTokenStoreUI storeItemRef)
@@ -663,32 +659,31 @@ public class RewardManager : MonoBehaviour
 
 	private void scheduleBoxUnlockNotificationIfAppropriate()
 	{
-		bool flag = false;
+		bool boxesWaiting = false;
 		foreach (BoxSlot boxSlot in boxSlots)
 		{
 			if (boxSlot.hasBox)
 			{
 				if (!boxSlot.isUnlocking)
 				{
-					flag = true;
+					boxesWaiting = true;
 					continue;
 				}
-				flag = false;
+				boxesWaiting = false;
 				break;
 			}
 		}
-		if (flag)
+		if (boxesWaiting)
 		{
-			ConstantsData constantsData = StickJsonData.Constants.Get("local_notif_forgot_time");
-			double value = int.Parse(constantsData.Value);
-			DateTime triggerDate = DateTime.Now.AddMinutes(value);
-			ConstantsData constantsData2 = StickJsonData.Constants.Get("local_notif_forgot");
+			ConstantsData forgotTimeData = StickJsonData.Constants.Get("local_notif_forgot_time");
+			DateTime triggerDate = DateTime.Now.AddMinutes(int.Parse(forgotTimeData.Value));
+			ConstantsData forgotMessageData = StickJsonData.Constants.Get("local_notif_forgot");
 			SpeedwayGameManager.Instance.LocalNotificationManager.RegisterNotification(new LocalNotificationData
 			{
 				ID = "BoxesAvailable",
 				TriggerDate = triggerDate,
 				Title = "Stick Sprint",
-				Message = constantsData2.Value,
+				Message = forgotMessageData.Value,
 				DestroyOnAppRefocus = true
 			});
 		}
@@ -799,12 +794,12 @@ public class RewardManager : MonoBehaviour
 		if (slotNum < boxSlots.Length)
 		{
 			TimeSpan timeSpan = boxSlots[slotNum].timeToUnlock - DateTime.Now;
-			int num = 0;
+			int fullSlotCount = 0;
 			for (int i = 0; i < boxSlots.Length; i++)
 			{
 				if (boxSlots[i].hasBox)
 				{
-					num++;
+					fullSlotCount++;
 				}
 			}
 			AnalyticsManager.Instance.LogEventWithParameters("Toolbox_Instant_Unlock", new Dictionary<string, string>
@@ -820,7 +815,7 @@ public class RewardManager : MonoBehaviour
 				},
 				{
 					"NumSlotsFull",
-					num.ToString()
+					fullSlotCount.ToString()
 				}
 			});
 			SpendReward(RewardType.Hard_Currency, GetBoxUnlockCost_New(slotNum), "FastTrackBoxOpen", boxSlots[slotNum].boxData.BoxID);
@@ -887,7 +882,7 @@ public class RewardManager : MonoBehaviour
 		}
 		if (boxSlots[slotNum].hasBox)
 		{
-			return (int)((float)boxSlots[slotNum].boxData.UnlockTimer * boxOpenCostPerMin);
+			return (int)(boxSlots[slotNum].boxData.UnlockTimer * boxOpenCostPerMin);
 		}
 		return 0;
 	}
@@ -902,15 +897,15 @@ public class RewardManager : MonoBehaviour
 		string text = string.Empty;
 		if (value >= 10000 && value < 100000)
 		{
-			text = ((value % 1000 == 0) ? ((float)value / 1000f).ToString("F0") + "k" : ((float)value / 1000f).ToString("F1") + "k");
+			text = ((value % 1000 == 0) ? (value / 1000f).ToString("F0") + "k" : (value / 1000f).ToString("F1") + "k");
 		}
 		else if (value >= 100000 && value < 1000000)
 		{
-			text = ((float)value / 1000f).ToString("F0") + "k";
+			text = (value / 1000f).ToString("F0") + "k";
 		}
 		else if (value >= 1000000)
 		{
-			text = ((float)value / 1000000f).ToString("F1") + "m";
+			text = (value / 1000000f).ToString("F1") + "m";
 		}
 		else
 		{
@@ -926,7 +921,7 @@ public class RewardManager : MonoBehaviour
 		{
 			activeDailyDeals.Add(null);
 		}
-		List<string> list = new List<string>();
+		List<string> chosenItemIDs = new List<string>();
 		if (StickPlayerPrefs.GetDate("StoreLastShownDate", DateTime.MinValue).Date < DateTime.Now.Date)
 		{
 			for (int j = 0; j < activeDailyDeals.Count; j++)
@@ -949,12 +944,12 @@ public class RewardManager : MonoBehaviour
 					continue;
 				}
 				activeDailyDeals[k] = StickJsonData.DailyDeals.GetData<ResourceDailyDealData>(l);
-				list.Add(activeDailyDeals[k].ItemID);
+				chosenItemIDs.Add(activeDailyDeals[k].ItemID);
 				break;
 			}
 			if (activeDailyDeals[k] == null)
 			{
-				List<ResourceDailyDealData> list2 = new List<ResourceDailyDealData>();
+				List<ResourceDailyDealData> candidateDeals = new List<ResourceDailyDealData>();
 				for (int m = 0; m < StickJsonData.DailyDeals.DataCount; m++)
 				{
 					ResourceDailyDealData tile = StickJsonData.DailyDeals.GetData<ResourceDailyDealData>(m);
@@ -962,27 +957,27 @@ public class RewardManager : MonoBehaviour
 					{
 						continue;
 					}
-					bool flag = true;
-					if (list.Exists((string y) => y == tile.ItemID))
+					bool eligible = true;
+					if (chosenItemIDs.Exists((string y) => y == tile.ItemID))
 					{
-						flag = false;
+						eligible = false;
 					}
 					if (tile.XPLevelMin > currentLevel && tile.XPLevelMin != 0)
 					{
-						flag = false;
+						eligible = false;
 					}
 					if (tile.XPLevelMax < currentLevel && tile.XPLevelMax != 0)
 					{
-						flag = false;
+						eligible = false;
 					}
-					if (flag)
+					if (eligible)
 					{
-						list2.Add(tile);
+						candidateDeals.Add(tile);
 					}
 				}
-				if (list2.Count > 0)
+				if (candidateDeals.Count > 0)
 				{
-					activeDailyDeals[k] = ChooseDeal(list2);
+					activeDailyDeals[k] = ChooseDeal(candidateDeals);
 				}
 				else
 				{
@@ -991,12 +986,12 @@ public class RewardManager : MonoBehaviour
 						ResourceDailyDealData resourceDailyDealData = StickJsonData.DailyDeals.GetData<ResourceDailyDealData>(n);
 						if (resourceDailyDealData.Placement == k + 1 && (resourceDailyDealData.XPLevelMin <= currentLevel || resourceDailyDealData.XPLevelMin == 0) && (resourceDailyDealData.XPLevelMax >= currentLevel || resourceDailyDealData.XPLevelMax == 0))
 						{
-							list2.Add(resourceDailyDealData);
+							candidateDeals.Add(resourceDailyDealData);
 						}
 					}
-					activeDailyDeals[k] = ChooseDeal(list2);
+					activeDailyDeals[k] = ChooseDeal(candidateDeals);
 				}
-				list.Add(activeDailyDeals[k].ItemID);
+				chosenItemIDs.Add(activeDailyDeals[k].ItemID);
 				if (activeDailyDeals != null)
 				{
 					StickPlayerPrefs.SetString("ActiveStoreTile_" + k, activeDailyDeals[k].DealID.ToString());
@@ -1011,22 +1006,22 @@ public class RewardManager : MonoBehaviour
 
 	private ResourceDailyDealData ChooseDeal(List<ResourceDailyDealData> p_tileList)
 	{
-		int num = 0;
+		int totalOdds = 0;
 		for (int i = 0; i < p_tileList.Count; i++)
 		{
-			num += p_tileList[i].Odds;
+			totalOdds += p_tileList[i].Odds;
 		}
-		int num2 = UnityEngine.Random.Range(0, num);
-		int num3 = 0;
-		int num4 = 0;
+		int roll = UnityEngine.Random.Range(0, totalOdds);
+		int oddsFrom = 0;
+		int oddsTo = 0;
 		for (int j = 0; j < p_tileList.Count; j++)
 		{
-			num4 += p_tileList[j].Odds;
-			if (num2 >= num3 && num2 < num4)
+			oddsTo += p_tileList[j].Odds;
+			if (roll >= oddsFrom && roll < oddsTo)
 			{
 				return p_tileList[j];
 			}
-			num3 += p_tileList[j].Odds;
+			oddsFrom += p_tileList[j].Odds;
 		}
 		return p_tileList[UnityEngine.Random.Range(0, p_tileList.Count)];
 	}
