@@ -87,7 +87,7 @@ public class AchievementsManager : MonoBehaviour
 	{
 		if (!aRef.collected1)
 		{
-			if (progress >= (float)aRef.achieveDataRef.Target1)
+			if (progress >= aRef.achieveDataRef.Target1)
 			{
 				setAchievementReadyToCollect(1, aRef);
 			}
@@ -95,12 +95,12 @@ public class AchievementsManager : MonoBehaviour
 		}
 		else if (!aRef.collected2)
 		{
-			if (progress >= (float)aRef.achieveDataRef.Target2)
+			if (progress >= aRef.achieveDataRef.Target2)
 			{
 				setAchievementReadyToCollect(2, aRef);
 			}
 		}
-		else if (!aRef.collected3 && progress >= (float)aRef.achieveDataRef.Target3)
+		else if (!aRef.collected3 && progress >= aRef.achieveDataRef.Target3)
 		{
 			setAchievementReadyToCollect(3, aRef);
 		}
@@ -196,22 +196,22 @@ public class AchievementsManager : MonoBehaviour
 
 	public int AchievementsReadyToCollect()
 	{
-		int num = 0;
+		int readyCount = 0;
 		for (int i = 0; i < allAchievements.Count; i++)
 		{
 			if (allAchievements[i].readyToCollect1)
 			{
-				num++;
+				readyCount++;
 			}
 			if (allAchievements[i].readyToCollect2)
 			{
-				num++;
+				readyCount++;
 			}
 			if (allAchievements[i].readyToCollect3)
 			{
-				num++;
+				readyCount++;
 			}
 		}
-		return num;
+		return readyCount;
 	}
 }

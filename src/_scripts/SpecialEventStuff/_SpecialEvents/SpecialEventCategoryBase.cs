@@ -130,17 +130,17 @@ public class SpecialEventCategoryBase
 
         for (int i = 0; i < catData.LoopCount; i++)
         {
-            string s = "LastIDs_" + catData.CategoryID + "_" + i.ToString();
+            string key = "LastIDs_" + catData.CategoryID + "_" + i.ToString();
 
-            if (StickPlayerPrefs.HasKey(s))
-                lastIDs.Add(StickPlayerPrefs.GetString(s));
+            if (StickPlayerPrefs.HasKey(key))
+                lastIDs.Add(StickPlayerPrefs.GetString(key));
 
         }
 
-        string a = "ActiveSpecialEvent_" + catData.CategoryID;
-        if (StickPlayerPrefs.HasKey(a))
+        string activeKey = "ActiveSpecialEvent_" + catData.CategoryID;
+        if (StickPlayerPrefs.HasKey(activeKey))
         {
-            string sprintID = StickPlayerPrefs.GetString(a);
+            string sprintID = StickPlayerPrefs.GetString(activeKey);
 
             switch (_format)
             {
