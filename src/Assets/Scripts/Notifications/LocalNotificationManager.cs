@@ -121,8 +121,8 @@ public class LocalNotificationManager : MonoBehaviour, ISprintLocalNotification
     if (m_isInitialized)
     {
       var tempNotifications = new Dictionary<string, LocalNotificationData>();
-      foreach (var id in m_localNotificationDatas)
-        tempNotifications.Add(id.Key, id.Value);
+      foreach (var entry in m_localNotificationDatas)
+        tempNotifications.Add(entry.Key, entry.Value);
 
       m_localNotificationDatas.Clear();
       m_localNotification.CancelAllNotifications();
