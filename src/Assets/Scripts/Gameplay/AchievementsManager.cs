@@ -87,26 +87,26 @@ public class AchievementsManager : MonoBehaviour
 	{
 		if (!aRef.collected1)
 		{
-			if (progress >= (float)aRef.achieveDataRef.Target1)
+			if (progress >= aRef.achieveDataRef.Target1)
 			{
-				setAchcievementeadyToCollect(1, aRef);
+				setAchievementReadyToCollect(1, aRef);
 			}
 			SpeedwayGameManager.Instance.apisdkMan.socialHandler.ReportAchievementProgress(aRef.achieveDataRef.AchievementID, progress, 1);
 		}
 		else if (!aRef.collected2)
 		{
-			if (progress >= (float)aRef.achieveDataRef.Target2)
+			if (progress >= aRef.achieveDataRef.Target2)
 			{
-				setAchcievementeadyToCollect(2, aRef);
+				setAchievementReadyToCollect(2, aRef);
 			}
 		}
-		else if (!aRef.collected3 && progress >= (float)aRef.achieveDataRef.Target3)
+		else if (!aRef.collected3 && progress >= aRef.achieveDataRef.Target3)
 		{
-			setAchcievementeadyToCollect(3, aRef);
+			setAchievementReadyToCollect(3, aRef);
 		}
 	}
 
-	private void setAchcievementeadyToCollect(int level, AchievementReference aRef)
+	private void setAchievementReadyToCollect(int level, AchievementReference aRef)
 	{
 		aRef.readyToCollect1 = false;
 		aRef.readyToCollect2 = false;
@@ -196,22 +196,22 @@ public class AchievementsManager : MonoBehaviour
 
 	public int AchievementsReadyToCollect()
 	{
-		int num = 0;
+		int readyCount = 0;
 		for (int i = 0; i < allAchievements.Count; i++)
 		{
 			if (allAchievements[i].readyToCollect1)
 			{
-				num++;
+				readyCount++;
 			}
 			if (allAchievements[i].readyToCollect2)
 			{
-				num++;
+				readyCount++;
 			}
 			if (allAchievements[i].readyToCollect3)
 			{
-				num++;
+				readyCount++;
 			}
 		}
-		return num;
+		return readyCount;
 	}
 }
