@@ -1,5 +1,4 @@
 using System;
-using App.Audio;
 using Firebase.Analytics;
 using InventorySystem;
 using UnityEngine;
