@@ -291,9 +291,9 @@ public class OnBoardingManager : MonoBehaviour
 	public void SendAnalytics(int step, int subsectionNum)
 	{
 		//format as 2 digit step
-		string stepString = ((int)step).ToString("00");
+		string stepString = step.ToString("00");
 		//format as 3 digit step
-		string subsection = ((int)subsectionNum).ToString("000");
+		string subsection = subsectionNum.ToString("000");
 
 		//combine
 		string eventName = "OB_" + stepString + "_" + subsection;
@@ -304,11 +304,11 @@ public class OnBoardingManager : MonoBehaviour
 	public void SendAnalytics(int step, int subsectionNum, int subSubSectionNum)
 	{
 		//format as 2 digit step
-		string stepString = ((int)step).ToString("00");
+		string stepString = step.ToString("00");
 		//format as 3 digit step
-		string subsection = ((int)subsectionNum).ToString("000");
+		string subsection = subsectionNum.ToString("000");
 		//format as 2 digit
-		string finalSubsection = ((int)subSubSectionNum).ToString("00");
+		string finalSubsection = subSubSectionNum.ToString("00");
 
 		//combine
 		string eventName = "OB_" + stepString + "_" + subsection + "_" + finalSubsection;
