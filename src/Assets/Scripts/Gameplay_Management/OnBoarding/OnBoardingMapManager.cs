@@ -549,7 +549,7 @@ public class OnBoardingMapManager : MonoBehaviour
             }
 
             //========================Keep player from panning until completing onboarding
-            if ((int)progressOnBoarding < 69)
+            if (progressOnBoarding < OnBoardingProgress.Open_Daily_Gacha)
             {
                 metaMapMan.metaCam.DisableCameraMover_HardMode_SetActive(false);
             }
@@ -585,7 +585,7 @@ public class OnBoardingMapManager : MonoBehaviour
                     this.abNotification();
                     SpeedwayGameManager.Instance.sprintPlayerProfile.UpdatePlayerProfile(this.playerNameText.text, this.playerNumText.text, SpeedwayGameManager.Instance.sprintPlayerProfile.playerCountryCode);
 
-                    SetOnBoardingToState(23);
+                    SetOnBoardingToState((int)OnBoardingProgress.First_Map_Appearance);
                     DoOnBoardingStepStuff(false);
                     break;
                 case OnBoardingProgress.First_Map_Appearance:
