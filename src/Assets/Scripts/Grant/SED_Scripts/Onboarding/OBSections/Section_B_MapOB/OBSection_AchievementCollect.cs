@@ -30,13 +30,13 @@ public class OBSection_AchievementCollect : OnBoardingSection
                 MetaMapManager.Instance.mapUIMan.mainMenuPanel.achievementsButton.interactable = true;
                 break;
             case OBStates_AchievementCollect.Go_to_Profile:
-                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_8", 9);
+                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_8", (int)ExtraOnBoardingSteps.Achievement_Collect);
 
                 break;
             case OBStates_AchievementCollect.Achievement_Collected:
                 MetaMapManager.Instance.mapUIMan.mainMenuPanel.editModeButton.interactable = true;
-                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_7", 9);
-                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_8", 9);
+                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_7", (int)ExtraOnBoardingSteps.Achievement_Collect);
+                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_8", (int)ExtraOnBoardingSteps.Achievement_Collect);
 
                 break;
             case OBStates_AchievementCollect.Finish:

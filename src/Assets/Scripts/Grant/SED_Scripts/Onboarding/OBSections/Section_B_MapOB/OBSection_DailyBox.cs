@@ -75,7 +75,7 @@ public class OBSection_DailyBox : OnBoardingSection
             case OBStates_DailyBox.DailyBox_Prompt:
 
                 SpeedwayGameManager.Instance.rewardsMan.AddDailyGacha(true);
-                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_2", 7);
+                StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_2", (int)ExtraOnBoardingSteps.Open_Daily_Box);
                 break;
         }
 
@@ -88,7 +88,7 @@ public class OBSection_DailyBox : OnBoardingSection
         {
             case OBSectionCheckActions_Map.Gacha_Step:
 
-                if (currentIndex == 4)
+                if (currentIndex == (int)OBStates_DailyBox.Hard_Currency)
                 {
                     gachaStepsDetected++;
 
@@ -105,7 +105,7 @@ public class OBSection_DailyBox : OnBoardingSection
 
                 break;
             case OBSectionCheckActions_Map.Gacha_Closed:
-                if (currentIndex == 4)
+                if (currentIndex == (int)OBStates_DailyBox.Hard_Currency)
                 {
                     FinishStep();
                 }

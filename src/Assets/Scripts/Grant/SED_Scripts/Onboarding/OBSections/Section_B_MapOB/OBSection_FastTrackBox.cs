@@ -84,7 +84,7 @@ public class OBSection_FastTrackBox : OnBoardingSection
                     SetActiveForStep(currentIndex, false);
                     currentIndex = (int)OBStates_FastTrackBox.Fast_Track_Popup;
                     SetActiveForStep(currentIndex, false);
-                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", 10);
+                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", (int)ExtraOnBoardingSteps.Fast_Track_Box);
 
                     MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI.allBoxSlots[0].OpenBox();
                 }
@@ -94,7 +94,7 @@ public class OBSection_FastTrackBox : OnBoardingSection
                 if (SpeedwayGameManager.Instance.rewardsMan.boxSlots[0].readyToOpen == false)
                 {
                     MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI.boxPopup.FastTrackOpeningBox();
-                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", 10);
+                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", (int)ExtraOnBoardingSteps.Fast_Track_Box);
 
                     SetActiveForStep(currentIndex, false);
                 }
@@ -102,7 +102,7 @@ public class OBSection_FastTrackBox : OnBoardingSection
                 {
                     MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI.boxPopup.ClosePopup();
                     MetaMapManager.Instance.mapUIMan.mainMenuPanel.boxSlotUI.allBoxSlots[0].OpenBox();
-                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", 10);
+                    StickPlayerPrefs.SetInt("ExtraOnBoardingSteps_9", (int)ExtraOnBoardingSteps.Fast_Track_Box);
                     SetActiveForStep(currentIndex, false);
 
                 }
@@ -121,7 +121,7 @@ public class OBSection_FastTrackBox : OnBoardingSection
         base.CheckOBSectionForAction(checkAction);
         if(checkAction == OBSectionCheckActions_Map.Gacha_Closed)
         {
-            if(currentIndex == 2)
+            if(currentIndex == (int)OBStates_FastTrackBox.Fast_Track_Popup)
             {
                 base.FinishStep();
             }
@@ -129,7 +129,7 @@ public class OBSection_FastTrackBox : OnBoardingSection
         else
         if (checkAction == OBSectionCheckActions_Map.Box_Popup_Closed)
         {
-            if (currentIndex == 2)
+            if (currentIndex == (int)OBStates_FastTrackBox.Fast_Track_Popup)
             {
                 FinishStep();
             }
