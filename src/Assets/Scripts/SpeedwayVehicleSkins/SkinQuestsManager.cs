@@ -585,10 +585,7 @@ public class SkinQuestsManager : MonoBehaviour
 
     public SkinQuestReference GetQuestForSkinID(int sID)
     {
-        SkinQuestReference toReturn = null;
-        toReturn = allQuests.Find(x => x.questDataRef != null && x.questDataRef.SkinID == sID);
-
-        return toReturn;
+        return allQuests.Find(x => x.questDataRef != null && x.questDataRef.SkinID == sID);
     }
 
     public bool IsAQuestReadyToCollect()
