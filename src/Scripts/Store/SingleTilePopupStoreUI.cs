@@ -56,9 +56,9 @@ public class SingleTilePopupStoreUI : SprintUIScreen
 
     private void UpdatePopupUI()
     {
-        int iD = StickPlayerPrefs.GetInt("AvailableStore" + storeTileDataRef.Placement);
+        int availableCount = StickPlayerPrefs.GetInt("AvailableStore" + storeTileDataRef.Placement);
 
-        if (iD == 0)
+        if (availableCount == 0)
         {
             tilesAvailableObj.SetActive(false);
             tilesUnavailableObj.SetActive(true);
@@ -85,24 +85,24 @@ public class SingleTilePopupStoreUI : SprintUIScreen
                 tiles[i].Initialise(tileRef);
             }
 
-            if (iD == 0)
+            if (availableCount == 0)
             {
                 tiles[1].SetActive(false);
                 tiles[2].SetActive(false);
             }
             else
             {
-                if (iD == 2)
+                if (availableCount == 2)
                 {
                     tiles[1].SetActive(true);
                     tiles[2].SetActive(false);
                 }
-                else if(iD >= 3)
+                else if(availableCount >= 3)
                 {
                     tiles[1].SetActive(true);
                     tiles[2].SetActive(true);
                 }
-                else if(iD == 1)
+                else if(availableCount == 1)
                 {
                     tiles[1].SetActive(false);
                     tiles[2].SetActive(false);
@@ -139,24 +139,24 @@ public class SingleTilePopupStoreUI : SprintUIScreen
                 skinPopupImages[i].sprite = skinRef.itemRef.skinPartSprite;
             }
 
-            if (iD == 0)
+            if (availableCount == 0)
             {
                 skinPopupImages[1].transform.parent.gameObject.SetActive(false);
                 skinPopupImages[2].transform.parent.gameObject.SetActive(false);
             }
             else
             {
-                if (iD == 2)
+                if (availableCount == 2)
                 {
                     skinPopupImages[1].transform.parent.gameObject.SetActive(true);
                     skinPopupImages[2].transform.parent.gameObject.SetActive(false);
                 }
-                else if(iD >= 3)
+                else if(availableCount >= 3)
                 {
                     skinPopupImages[1].transform.parent.gameObject.SetActive(true);
                     skinPopupImages[2].transform.parent.gameObject.SetActive(true);
                 }
-                else if(iD == 1)
+                else if(availableCount == 1)
                 {
                     skinPopupImages[1].transform.parent.gameObject.SetActive(false);
                     skinPopupImages[2].transform.parent.gameObject.SetActive(false);

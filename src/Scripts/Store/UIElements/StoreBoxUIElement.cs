@@ -175,8 +175,8 @@ public class StoreBoxUIElement : MonoBehaviour
         else if (_currentDailyBoxState == DailyBoxStates.Ad)
         {
     
-            var tr = SpeedwayGameManager.Instance.rewardsMan.nextDailyCollectionTime - DateTime.Now;
-            _adTimerText.text = SpeedwayTime.SecondsToHMSString((int)tr.TotalSeconds);
+            var timeRemaining = SpeedwayGameManager.Instance.rewardsMan.nextDailyCollectionTime - DateTime.Now;
+            _adTimerText.text = SpeedwayTime.SecondsToHMSString((int)timeRemaining.TotalSeconds);
         }
         
     }
