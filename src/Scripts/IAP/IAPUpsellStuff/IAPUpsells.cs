@@ -87,13 +87,13 @@ public class IAPUpsells : SprintUIScreen
 					ResourceUpsellData upsellData = StickJsonData.Upsells.GetData<ResourceUpsellData>(i);
 					if (!StickPlayerPrefs.GetBool("Upsell_" + upsellData.CurrencyID + "_Used", false))
 					{
-						bool boolForCheck = false;
+						bool triggerIAP = false;
 						if (upsellData.TriggerIAP == "TRUE")
 						{
-							boolForCheck = true;
+							triggerIAP = true;
 						}
 
-						if (upsellData.TriggerIAP == "TRUE" || StickPlayerPrefs.GetBool("HasMadePurchase") == boolForCheck || ignoreIAPChecks)
+						if (upsellData.TriggerIAP == "TRUE" || StickPlayerPrefs.GetBool("HasMadePurchase") == triggerIAP || ignoreIAPChecks)
 						{
 							if (ignoreIAPChecks || (SpeedwayGameManager.Instance.rewardsMan.hardCurrencyVal <= upsellData.TriggerTokens && SpeedwayGameManager.Instance.rewardsMan.currentTokenProgressionIndex >= upsellData.TriggerLevel))
 							{
@@ -172,13 +172,13 @@ public class IAPUpsells : SprintUIScreen
 		tokenText.text = activeUpsellData.Currency.ToString();
 		priceText.text = SpeedwayGameManager.Instance.apisdkMan.purchaseHandler.GetPriceForProductID(activeUpsellData.CurrencyID, string.Empty);
 
-		var siblingID = StickJsonData.HardCurrency.GetData<ResourceHardCurrencyData>(activeUpsellData.SiblingID);
+		var siblingData = StickJsonData.HardCurrency.GetData<ResourceHardCurrencyData>(activeUpsellData.SiblingID);
 
-		if (siblingID != null)
+		if (siblingData != null)
 		{
 			savingsPercentageObj.SetActive(true);
 			var saleOfferPrice = SpeedwayGameManager.Instance.apisdkMan.purchaseHandler.GetRawPrice(activeUpsellData.CurrencyID);
-			var originalPrice = SpeedwayGameManager.Instance.apisdkMan.purchaseHandler.GetRawPrice(siblingID.CurrencyID);
+			var originalPrice = SpeedwayGameManager.Instance.apisdkMan.purchaseHandler.GetRawPrice(siblingData.CurrencyID);
 			var percentageSavings = 100 - Mathf.RoundToInt((saleOfferPrice / originalPrice) * 100f);
 			percentageSavings = Mathf.Clamp(percentageSavings, 0, 99);
 			savingPercentageText.text = percentageSavings + "%";
