@@ -302,9 +302,9 @@ public class PurchaseHandler : MonoBehaviour, IStoreListener
                         MetaMapManager.Instance.mapUIMan.storePageV2Panel.m_tileStoreRef.singleBundleUI.FinalisePurchaseOfBundle();
                     }
                     itemFound = true;
-                    AdjustEvent adjustEbundlevent = new AdjustEvent(data.GetAdjustId);
-                    adjustEbundlevent.setRevenue((double)args.purchasedProduct.metadata.localizedPrice, args.purchasedProduct.metadata.isoCurrencyCode);
-                    Adjust.trackEvent(adjustEbundlevent);
+                    AdjustEvent adjustBundleEvent = new AdjustEvent(data.GetAdjustId);
+                    adjustBundleEvent.setRevenue((double)args.purchasedProduct.metadata.localizedPrice, args.purchasedProduct.metadata.isoCurrencyCode);
+                    Adjust.trackEvent(adjustBundleEvent);
                 }
             }
 
