@@ -207,7 +207,6 @@ public class SingleStoreBundleUI : MonoBehaviour
             }
             else
             {
-                double hoursInDay = (StickPlayerPrefs.GetDate("SpecialOfferEndDate") - DateTime.Now).TotalHours;
                 _bundleTimerText.text = splitTime[0] + "d " + splitTime[1] + "h " + splitTime[2] + "m";
             }
 
@@ -259,10 +258,10 @@ public class SingleStoreBundleUI : MonoBehaviour
         int column = 0;
         float xSpace;
 
-        float xSeperation = Mathf.Lerp(_xSeperation.x, _xSeperation.y, (float)amountOfTiles / (float)_tilesPerRow);
-        float scalePerTile = Mathf.Lerp(_scalePerTile.x, _scalePerTile.y, (float)amountOfTiles / (float)_tilesPerRow);
-        float xOffSet = Mathf.Lerp(_xOffset.x, _xOffset.y, (float)amountOfTiles/ (float)_tilesPerRow);
-        float yOffSet = Mathf.Lerp(_yOffset.x, _yOffset.y, (float)amountOfTiles / (float)_tilesPerRow);
+        float xSeperation = Mathf.Lerp(_xSeperation.x, _xSeperation.y, (float)amountOfTiles / _tilesPerRow);
+        float scalePerTile = Mathf.Lerp(_scalePerTile.x, _scalePerTile.y, (float)amountOfTiles / _tilesPerRow);
+        float xOffSet = Mathf.Lerp(_xOffset.x, _xOffset.y, (float)amountOfTiles/ _tilesPerRow);
+        float yOffSet = Mathf.Lerp(_yOffset.x, _yOffset.y, (float)amountOfTiles / _tilesPerRow);
 
         if (amountOfTiles < _tilesPerRow)
         {

@@ -121,7 +121,7 @@ public class SingleTilePopupStoreUI : SprintUIScreen
 
             if (!SpeedwayGameManager.Instance.sprintPlayerProfile.ownedVehicleSkinIDs.Contains(skinRef.skinData.SkinID))
             {
-                skinCollectedBar.fillAmount = (float)skinRef.currentNumber / (float)skinRef.skinData.PartTotals;
+                skinCollectedBar.fillAmount = (float)skinRef.currentNumber / skinRef.skinData.PartTotals;
                 skinCollectedText.text = skinRef.currentNumber + "/" + skinRef.skinData.PartTotals;
             }
             else
