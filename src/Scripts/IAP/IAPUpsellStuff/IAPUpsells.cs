@@ -63,7 +63,7 @@ public class IAPUpsells : SprintUIScreen
 
 	private void Update()
 	{
-		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.O))
+		if (Input.GetKeyDown(KeyCode.O))
 		{
 			CheckForUpsell();
 		}

@@ -170,7 +170,7 @@ public class RewardedVideoHandler : IRewardedVideoHandler
 					var adjustEvent = new com.adjust.sdk.AdjustEvent("YOUR_ADJUST_EVENT_TOKEN");
 					com.adjust.sdk.Adjust.trackEvent(adjustEvent);
                     //log GA event for all rv watched
-                    AnalyticsManager.Instance.LogEventWithParameters("Rewarded_Video_Viewed", new System.Collections.Generic.Dictionary<string, string>()
+                    AnalyticsManager.Instance.LogEventWithParameters("Rewarded_Video_Viewed", new Dictionary<string, string>()
 						{
 							{ "PlacementID", placementID}
 						}, true);

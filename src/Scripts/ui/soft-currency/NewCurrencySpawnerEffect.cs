@@ -116,7 +116,7 @@ public class NewCurrencySpawnerEffect : MonoBehaviour
 
         if (showText && gameObject.activeInHierarchy)
         {
-            currencyValText.gameObject.SetActive(true);;
+            currencyValText.gameObject.SetActive(true);
             currencyValText.text = tokensNum.ToString();
             Vector3 currencyValTextPos = fromPos - gameObject.GetComponent<RectTransform>().anchoredPosition;
             currencyValText.GetComponent<RectTransform>().anchoredPosition = currencyValTextPos;
