@@ -135,7 +135,7 @@ public class SpecialOffersConditions
             StickPlayerPrefs.SetInt("SpecialOfferShows", StickPlayerPrefs.GetInt("SpecialOfferShows") + 1);
             if(_remoteData.numbShows <= StickPlayerPrefs.GetInt("SpecialOfferShows")) { StickPlayerPrefs.SetBool("HasEndedOffer", true); }
         }
-        if(StickPlayerPrefs.GetDate("SpecialOfferCoolDowwDate") > DateTime.Now.AddMinutes((double)_remoteData.Cooldown)) { StickPlayerPrefs.SetDate("SpecialOfferCoolDowwDate", DateTime.Now.AddMinutes(_remoteData.Cooldown)); }
+        if(StickPlayerPrefs.GetDate("SpecialOfferCoolDowwDate") > DateTime.Now.AddMinutes(_remoteData.Cooldown)) { StickPlayerPrefs.SetDate("SpecialOfferCoolDowwDate", DateTime.Now.AddMinutes(_remoteData.Cooldown)); }
     }
     private bool isShowingOffer()
     {
