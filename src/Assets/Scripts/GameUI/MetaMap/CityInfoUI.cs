@@ -1303,9 +1303,9 @@ public class CityInfoUI : SprintUIScreen
         AnalyticsManager.Instance.LogEventWithParameters("Bases_Collected", eventParameters, true);
 
         int count = 0;
-        int i2 = 0;
+        int baseIndex = 0;
 
-        int startIndex = i2;
+        int startIndex = baseIndex;
         float subtractVal = 0f;
 
         float startCollectVal = baseCurrentCollectVal;
@@ -1318,12 +1318,12 @@ public class CityInfoUI : SprintUIScreen
 
             float currentBaseEarningVal = 0f;
 
-            for (int i = 0; i < baseUISpawnObjs[i2].baseConUIElements.Count; i++)
+            for (int i = 0; i < baseUISpawnObjs[baseIndex].baseConUIElements.Count; i++)
             {
-                currentBaseEarningVal += baseUISpawnObjs[i2].baseConUIElements[i].currentDisplayVal;
+                currentBaseEarningVal += baseUISpawnObjs[baseIndex].baseConUIElements[i].currentDisplayVal;
             }
 
-            baseUISpawnObjs[i2].baseRef.CollectAllLocalEarners();
+            baseUISpawnObjs[baseIndex].baseRef.CollectAllLocalEarners();
 
             while (timer < 1)
             {
@@ -1332,12 +1332,12 @@ public class CityInfoUI : SprintUIScreen
 
                 float totalVal = 0f;
 
-                for (int i = 0; i < baseUISpawnObjs[i2].baseConUIElements.Count; i++)
+                for (int i = 0; i < baseUISpawnObjs[baseIndex].baseConUIElements.Count; i++)
                 {
-                    if (baseUISpawnObjs[i2].baseConUIElements[i].currentDisplayVal != 0)
+                    if (baseUISpawnObjs[baseIndex].baseConUIElements[i].currentDisplayVal != 0)
                     {
-                        float displayValue = baseUISpawnObjs[i2].baseConUIElements[i].currentDisplayVal;
-                        float capacityVal = baseUISpawnObjs[i2].baseConUIElements[i].earningCapVal;
+                        float displayValue = baseUISpawnObjs[baseIndex].baseConUIElements[i].currentDisplayVal;
+                        float capacityVal = baseUISpawnObjs[baseIndex].baseConUIElements[i].earningCapVal;
                         float endValue = displayValue - Mathf.RoundToInt(timer * displayValue);
 
                         if (endValue < 0f)
@@ -1347,17 +1347,17 @@ public class CityInfoUI : SprintUIScreen
 
                         totalVal += endValue;
 
-                        if (baseUISpawnObjs[i2].baseConUIElements[i].CurrentState == BaseStates.ConnectedNotMaxUpgrades)
+                        if (baseUISpawnObjs[baseIndex].baseConUIElements[i].CurrentState == BaseStates.ConnectedNotMaxUpgrades)
                         {
-                            baseUISpawnObjs[i2].baseConUIElements[i].currentEarnText_Left.text = endValue.ToString();
-                            baseUISpawnObjs[i2].baseConUIElements[i].currentEarnText_Right.text = endValue.ToString();
-                            baseUISpawnObjs[i2].baseConUIElements[i].currentEarnFillBar.fillAmount = endValue / capacityVal;
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].currentEarnText_Left.text = endValue.ToString();
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].currentEarnText_Right.text = endValue.ToString();
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].currentEarnFillBar.fillAmount = endValue / capacityVal;
                         }
-                        else if (baseUISpawnObjs[i2].baseConUIElements[i].CurrentState == BaseStates.ConnectedMaxUpgrades)
+                        else if (baseUISpawnObjs[baseIndex].baseConUIElements[i].CurrentState == BaseStates.ConnectedMaxUpgrades)
                         {
-                            baseUISpawnObjs[i2].baseConUIElements[i].maxcurrentEarnText_Left.text = endValue.ToString();
-                            baseUISpawnObjs[i2].baseConUIElements[i].maxcurrentEarnText_Right.text = endValue.ToString();
-                            baseUISpawnObjs[i2].baseConUIElements[i].maxcurrentEarnFillBar.fillAmount = endValue / capacityVal;
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].maxcurrentEarnText_Left.text = endValue.ToString();
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].maxcurrentEarnText_Right.text = endValue.ToString();
+                            baseUISpawnObjs[baseIndex].baseConUIElements[i].maxcurrentEarnFillBar.fillAmount = endValue / capacityVal;
                         }
                         subtractMiniVal += Mathf.RoundToInt(timer * displayValue);
                     }
@@ -1380,7 +1380,7 @@ public class CityInfoUI : SprintUIScreen
             while (!foundCollectibleBase)
             {
                 count += 1;
-                if (i2 < baseUISpawnObjs.Count - 1)
+                if (baseIndex < baseUISpawnObjs.Count - 1)
                 {
                     if (count == 1)
                     {
@@ -1391,7 +1391,7 @@ public class CityInfoUI : SprintUIScreen
                     }
 
                     scrollSnapRectSetup.NextScreen();
-                    i2++;
+                    baseIndex++;
                 }
                 else
                 {
@@ -1404,15 +1404,15 @@ public class CityInfoUI : SprintUIScreen
                     break;
                 }
 
-                for (int i3 = 0; i3 < baseUISpawnObjs[i2].baseRef.allIdleEarners.Count; i3++)
+                for (int i3 = 0; i3 < baseUISpawnObjs[baseIndex].baseRef.allIdleEarners.Count; i3++)
                 {
-                    if (baseUISpawnObjs[i2].baseRef.allIdleEarners[i3].currentEarnedAmount > 0)
+                    if (baseUISpawnObjs[baseIndex].baseRef.allIdleEarners[i3].currentEarnedAmount > 0)
                     {
                         foundCollectibleBase = true;
                     }
                 }
 
-                if (i2 == startIndex)
+                if (baseIndex == startIndex)
                 {
                     foundCollectibleBase = true;
                     break;
