@@ -383,8 +383,8 @@ public class RewardManager : MonoBehaviour
 
 	private void ConvertSkinToSoft(SkinPartDisplayData skinPart)
 	{
-		int num = skinPart.currentNumber - skinPart.skinData.PartTotals;
-		int addAmount = num * skinPart.skinData.ConversionRate;
+		int extraParts = skinPart.currentNumber - skinPart.skinData.PartTotals;
+		int addAmount = extraParts * skinPart.skinData.ConversionRate;
 		AddReward(RewardType.Soft_Currency, addAmount);
 		skinPart.currentNumber = skinPart.skinData.PartTotals;
 	}
