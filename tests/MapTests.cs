@@ -247,11 +247,15 @@ public class MapTests
         Assert.True(map.mapUIMan.gachaPanel.gameObject.activeSelf);
     }
 
-    [Fact]
-    public void CollectButtonEmptiesTheBasesIntoNuts()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CollectButtonEmptiesTheBasesIntoNuts(bool secondBaseJoined)
     {
         MetaMapManager map = LaunchMap(() => BaseEarnings(3f, 4f, 0f, 0f));
-        OpenBase(map);
+        if (secondBaseJoined) Click("unlockEverythingButton");
+        TapOnMap(City("b_1").transform.position);
+        Assert.Equal(secondBaseJoined ? 2 : 1, map.mapUIMan.cityUIPanel.BaseUIOBJ.Count);
 
         Click("collectButton");
         EngineLoop.RunFor(5f);
